@@ -16,6 +16,11 @@ public enum CarCategory {
 }
 
 public enum CarName {
+	Default = 0,
+	/// <summary>
+	/// Outside every category's hundreds band and not in the registry.
+	/// </summary>
+	AlienRacer = 1,
 	/// <summary>
 	/// Values are spaced in groups per category, so hundreds digits likely align with CarCategory
 	/// order; keep explicit numbers stable as they may be stored.
@@ -72,23 +77,6 @@ public enum ScreenSizes {
 	LD,
 	MD,
 	HD
-}
-
-public enum SkillNames {
-	OwnersBenefit,
-	WorkBenefit,
-	ReinforcedChassie,
-	LargeTank,
-	Bargainer,
-	LuckyOvertake,
-	ccDouble,
-	PrAgent,
-	mTaxi,
-	mPizza,
-	mExpress,
-	mChauffeur,
-	mHeavy,
-	mTraining
 }
 
 public enum WheelPos {

@@ -22,7 +22,9 @@ public enum SkillNames : int
     mExpress = 10,
     mChauffeur = 11,
     mHeavy = 12,
-    mTraining = 13
+    mTraining = 13,
+
+    NumberOfSkills = 14
 }
 
 public static class gSkillReg
