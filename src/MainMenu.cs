@@ -427,7 +427,7 @@ public class MainMenu : MonoBehaviour
         Object loadIcon = Instantiate(LoadingIndicator, new Vector3(0.78f, 0.32f, 0f), Quaternion.identity);
 
         // apply cubemap
-        DisplayCar.MatBody.SetTexture("_Cube",   (Texture)(car.Shade == GarageCar.ShadingTypes.Mirror	? DisplayCar.HighGloss
+        DisplayCar.MatBody.SetTexture("_Cube",   (Texture)(car.Shade == GarageCar.ShadingTypes.HighGloss	? DisplayCar.HighGloss
             : car.Shade == GarageCar.ShadingTypes.Gloss	? DisplayCar.Gloss
                 : DisplayCar.Matte));
 

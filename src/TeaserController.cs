@@ -50,8 +50,8 @@ public class TeaserController : MonoBehaviour {
 
 		// sign for
 		gSys.Info.BackLink = (int)SignFor;
-		// This runs on every start, after any first-run seating, so it is the seat that remains.
-		gPlayer.SetCarSeat (CarName.Civic48);
+		// This runs on every start, after any first-run seating, and loads the stored seat.
+		gPlayer.SetCarSeat (CarName.Default);
 		
 		// logo present by chance?
 		wl = GetComponent<WsLogoController> ();

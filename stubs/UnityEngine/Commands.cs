@@ -79,7 +79,7 @@ namespace UnityEngine
 			foreach (GameObject g in PlayerLoop.AllObjects().Where(o => o.activeInHierarchy))
 			{
 				GUIText text = g.GetComponent<GUIText>();
-				if (text != null && text.enabled) sb.Append("text ").Append(g.name).Append(": ").Append(text.text.Replace("\n", "\\n")).Append('\n');
+				if (text != null && text.enabled) sb.Append("text ").Append(g.name).Append(": ").Append((text.richText ? System.Text.RegularExpressions.Regex.Replace(text.text, "<[^>]*>", "") : text.text).Replace("\n", "\\n")).Append('\n');
 				GUITexture tex = g.GetComponent<GUITexture>();
 				if (tex != null && tex.enabled) sb.Append("texture ").Append(g.name).Append(' ').Append(tex.GetScreenRect()).Append('\n');
 			}

@@ -19,7 +19,7 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		static int blankCount;
-		static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new ValueConverter() } });
+		static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new ValueConverter(), new RefConverter() } });
 
 		static string assetsDir
 		{
@@ -166,18 +166,34 @@ namespace UnityEngine
 
 		static object convert(JToken token, Type type, List<GameObject> roots)
 		{
-			if (token.Type == JTokenType.Null) return null;
-			if (typeof(Object).IsAssignableFrom(type)) return reference((string)token, type, roots);
-			Type elem = type.IsArray ? type.GetElementType() : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
-			if (elem != null && typeof(Object).IsAssignableFrom(elem))
+			RefConverter.Roots = roots;
+			return token.Type == JTokenType.Null ? null : token.ToObject(type, serializer);
+		}
+
+		/// <summary>Reads a reference field: a path (see reference), or an inline asset such as {"length": 2}.</summary>
+		class RefConverter : JsonConverter
+		{
+			[ThreadStatic] internal static List<GameObject> Roots;
+			public override bool CanWrite { get { return false; } }
+			public override bool CanConvert(Type t) { return typeof(Object).IsAssignableFrom(t); }
+			public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotSupportedException(); }
+			public override object ReadJson(JsonReader reader, Type t, object existing, JsonSerializer serializer)
 			{
-				IList items = token.Select(t => convert(t, elem, roots)).Aggregate((IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elem)), (l, v) => { l.Add(v); return l; });
-				if (!type.IsArray) return items;
-				Array a = Array.CreateInstance(elem, items.Count);
-				items.CopyTo(a, 0);
-				return a;
+				JToken tok = JToken.Load(reader);
+				if (tok.Type == JTokenType.String) return reference((string)tok, t, Roots);
+				if (tok is JObject o && !typeof(Component).IsAssignableFrom(t) && t != typeof(GameObject))
+				{
+					Object asset = (Object)Activator.CreateInstance(t, true);
+					foreach (JProperty p in o.Properties())
+					{
+						MemberInfo m = Serialization.FindMember(t, p.Name);
+						if (m is PropertyInfo pi && pi.CanWrite) pi.SetValue(asset, p.Value.ToObject(pi.PropertyType, serializer));
+						else if (m is FieldInfo fi) fi.SetValue(asset, p.Value.ToObject(fi.FieldType, serializer));
+					}
+					return asset;
+				}
+				return null;
 			}
-			return token.ToObject(type, serializer);
 		}
 
 		/// <summary>A path inside the same scene or prefab ("Tutorial", "UI/Button"), or "@path" for a prefab.</summary>
@@ -214,16 +230,33 @@ namespace UnityEngine
 			return null;
 		}
 
-		/// <summary>Every public reference field still null gets a blank: a child carrying the component, or a blank asset.</summary>
+		/// <summary>
+		/// Every public reference field still null gets a blank: a child carrying the component, or a
+		/// blank asset; asset fields of the component's serializable classes too.
+		/// </summary>
 		internal static void AddBlanks(Component c, int depth)
 		{
 			if (!(c is MonoBehaviour) || depth > 2) return;
 			foreach (FieldInfo f in Serialization.Fields(c.GetType()))
+				if (f.IsPublic) blankField(c, f, c, depth);
+		}
+
+		static void blankField(object owner, FieldInfo f, Component c, int depth)
+		{
+			object value = f.GetValue(owner);
+			if (value == null)
 			{
-				if (!f.IsPublic || f.GetValue(c) != null) continue;
 				object blank = MakeBlank(f.FieldType, f.Name, c.transform, depth);
-				if (blank != null) f.SetValue(c, blank);
+				if (blank != null) f.SetValue(owner, blank);
+				return;
 			}
+			if (depth > 0 || value is Object || value is string) return;
+			IEnumerable items = value is Array a ? a : value.GetType().IsDefined(typeof(SerializableAttribute), false) && value.GetType().IsClass ? new[] { value } : null;
+			if (items == null) return;
+			foreach (object item in items)
+				if (item != null && item.GetType().IsClass && item.GetType().IsDefined(typeof(SerializableAttribute), false) && !(item is Object))
+					foreach (FieldInfo nf in item.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+						if (typeof(Object).IsAssignableFrom(nf.FieldType) && !typeof(Component).IsAssignableFrom(nf.FieldType) && nf.FieldType != typeof(GameObject)) blankField(item, nf, c, depth + 1);
 		}
 
 		internal static object MakeBlank(Type type, string name, Transform parent, int depth)

@@ -1,6 +1,5 @@
 // Part of the engine stand-in: Color, an RGBA colour with float channels 0..1.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -51,7 +50,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+			return "RGBA(" + Mathf.Format(r, "F3") + ", " + Mathf.Format(g, "F3") + ", " + Mathf.Format(b, "F3") + ", " + Mathf.Format(a, "F3") + ")";
 		}
 	}
 }

@@ -1,5 +1,6 @@
 // Part of the engine stand-in: Mathf, the engine's float math helpers.
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -119,6 +120,13 @@ namespace UnityEngine
 			float n01 = Grad(x0, y0 + 1, fx, fy - 1f), n11 = Grad(x0 + 1, y0 + 1, fx - 1f, fy - 1f);
 			float n = LerpUnclamped(LerpUnclamped(n00, n10, u), LerpUnclamped(n01, n11, u), v);
 			return (n + 1f) * 0.5f;
+		}
+
+		/// <summary>A float as the engine's runtime prints it: 7 significant digits, halves away from zero, no "-0".</summary>
+		internal static string Format(float f, string format)
+		{
+			if (float.IsNaN(f) || float.IsInfinity(f) || Math.Abs(f) > 1E+28f) return f.ToString(format, CultureInfo.InvariantCulture);
+			return ((decimal)f).ToString(format, CultureInfo.InvariantCulture);
 		}
 
 		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }

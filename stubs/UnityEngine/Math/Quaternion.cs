@@ -1,6 +1,5 @@
 // Part of the engine stand-in: Quaternion, a rotation (Euler angles in degrees, applied z, then x, then y).
 using System;
-using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -52,7 +51,7 @@ namespace UnityEngine
 			double d = radians * (180.0 / Math.PI) % 360.0;
 			if (d < 0.0) d += 360.0;
 			float f = (float)d;
-			return f >= 360f ? 0f : f;
+			return f >= 360f || f == 0f ? 0f : f;
 		}
 
 		public static Quaternion Euler(float x, float y, float z)
@@ -207,7 +206,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+			return "(" + Mathf.Format(x, "F1") + ", " + Mathf.Format(y, "F1") + ", " + Mathf.Format(z, "F1") + ", " + Mathf.Format(w, "F1") + ")";
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Part of the engine stand-in: Rect, a screen or GUI rectangle (x, y is its minimum corner).
 using System;
-using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -60,7 +59,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", m_XMin, m_YMin, m_Width, m_Height);
+			return "(x:" + Mathf.Format(m_XMin, "F2") + ", y:" + Mathf.Format(m_YMin, "F2") + ", width:" + Mathf.Format(m_Width, "F2") + ", height:" + Mathf.Format(m_Height, "F2") + ")";
 		}
 	}
 }

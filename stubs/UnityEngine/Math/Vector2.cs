@@ -1,6 +1,5 @@
 // Part of the engine stand-in: Vector2, a 2D point or direction (screen and GUI positions).
 using System;
-using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -82,8 +81,7 @@ namespace UnityEngine
 		public override string ToString() { return ToString("F1"); }
 		public string ToString(string format)
 		{
-			return string.Format(CultureInfo.InvariantCulture, "({0}, {1})",
-				x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture));
+			return "(" + Mathf.Format(x, format) + ", " + Mathf.Format(y, format) + ")";
 		}
 	}
 }

@@ -1,6 +1,5 @@
 // Part of the engine stand-in: Vector3, a 3D point or direction (left-handed, y up).
 using System;
-using System.Globalization;
 using System.Runtime.Serialization;
 
 namespace UnityEngine
@@ -118,8 +117,7 @@ namespace UnityEngine
 		public override string ToString() { return ToString("F1"); }
 		public string ToString(string format)
 		{
-			return string.Format(CultureInfo.InvariantCulture, "({0}, {1}, {2})",
-				x.ToString(format, CultureInfo.InvariantCulture), y.ToString(format, CultureInfo.InvariantCulture), z.ToString(format, CultureInfo.InvariantCulture));
+			return "(" + Mathf.Format(x, format) + ", " + Mathf.Format(y, format) + ", " + Mathf.Format(z, format) + ")";
 		}
 	}
 }

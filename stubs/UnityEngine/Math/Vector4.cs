@@ -1,6 +1,5 @@
 // Part of the engine stand-in: Vector4, four floats (lightmap scale and offset, colours as vectors).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -37,7 +36,7 @@ namespace UnityEngine
 
 		public override string ToString()
 		{
-			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+			return "(" + Mathf.Format(x, "F1") + ", " + Mathf.Format(y, "F1") + ", " + Mathf.Format(z, "F1") + ", " + Mathf.Format(w, "F1") + ")";
 		}
 	}
 }
