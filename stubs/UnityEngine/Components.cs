@@ -63,7 +63,15 @@ namespace UnityEngine
 
 	public class AudioClip : Object
 	{
+		internal float[] data;
 		public float length { get; set; }
+		/// <summary>Sample data, as a clip from art would carry it; a blank clip has none.</summary>
+		public bool SetData(float[] samples, int offsetSamples)
+		{
+			if (data == null || data.Length < offsetSamples + samples.Length) Array.Resize(ref data, offsetSamples + samples.Length);
+			Array.Copy(samples, 0, data, offsetSamples, samples.Length);
+			return true;
+		}
 		public int samples { get { return Mathf.RoundToInt(length * frequency); } }
 		public int frequency { get; set; } = 44100;
 		public int channels { get; set; } = 1;
@@ -191,12 +199,25 @@ namespace UnityEngine
 		public void Stop() { startedAt = -1f; }
 		public void Pause() { startedAt = -1f; }
 		public void UnPause() { Play(); }
-		public void GetOutputData(float[] samples, int channel) { Array.Clear(samples, 0, samples.Length); }
+		/// <summary>The last samples played: the clip's data up to the play position, times the volume.</summary>
+		public void GetOutputData(float[] samples, int channel)
+		{
+			Array.Clear(samples, 0, samples.Length);
+			if (!isPlaying || clip == null || clip.data == null || clip.data.Length == 0 || mute) return;
+			int pos = (int)(time * clip.frequency);
+			for (int i = 0; i < samples.Length; i++)
+			{
+				int at = pos - samples.Length + i;
+				if (loop) at = ((at % clip.data.Length) + clip.data.Length) % clip.data.Length;
+				if (at >= 0 && at < clip.data.Length) samples[i] = clip.data[at] * volume * AudioListener.volume;
+			}
+		}
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
 		internal void AutoPlay() { if (playOnAwake && clip != null) Play(); }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
 		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
+	public static class AudioSettings { public static int outputSampleRate { get { return 44100; } } }
 	public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
 	public class AudioListener : Behaviour
 	{
