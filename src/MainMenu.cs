@@ -314,8 +314,8 @@ public class MainMenu : MonoBehaviour
             this.callSound("button");
             var ts = gSys.Info.MenuMusic;
             gSys.Info.MenuMusic = !ts;
-            // Passes the new MenuMusic value, so turning music on calls muteMusic(true).
-            this.switchMusic(!ts);
+            // Mutes when the music is now off, as the loader does.
+            this.switchMusic(!gSys.Info.MenuMusic);
             this.refreshSettings();
             dialog.respond = 0;
         }
