@@ -90,19 +90,21 @@ namespace UnityEngine
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		/// <summary>What OnGUI drew in the last frame, for the start program's screen command.</summary>
 		public static readonly List<string> Drawn = new List<string>();
+		/// <summary>True during the OnGUI call for a press or release: buttons answer then, and draw in the repaint call.</summary>
+		internal static bool eventPass;
 
 		static bool released(Rect r)
 		{
-			if (!enabled || !Input.GetMouseButtonUp(0)) return false;
+			if (!eventPass || !enabled || !Input.GetMouseButtonUp(0)) return false;
 			Vector3 m = Input.mousePosition;
 			return r.Contains(new Vector2(m.x, Screen.height - m.y));
 		}
-		public static bool Button(Rect position, string text) { Drawn.Add("button \"" + text + "\" " + position); return released(position); }
+		public static bool Button(Rect position, string text) { if (!eventPass) Drawn.Add("button \"" + text + "\" " + position); return released(position); }
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
 		public static bool Button(Rect position, Texture image) { return Button(position, image == null ? "" : image.name); }
-		public static void Label(Rect position, string text) { Drawn.Add("label \"" + text + "\" " + position); }
+		public static void Label(Rect position, string text) { if (!eventPass) Drawn.Add("label \"" + text + "\" " + position); }
 		public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
-		public static void Box(Rect position, string text) { Drawn.Add("box \"" + text + "\" " + position); }
+		public static void Box(Rect position, string text) { if (!eventPass) Drawn.Add("box \"" + text + "\" " + position); }
 		public static void DrawTexture(Rect position, Texture image) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }

@@ -63,6 +63,7 @@ namespace UnityEngine
 		public static void KeyUp(KeyCode key) { held.Remove(key); up.Add(key); }
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
+		internal static bool PointerEdge { get { return pointerDown || pointerUp; } }
 		internal static void EndFrame() { down.Clear(); up.Clear(); pointerDown = pointerUp = false; }
 		internal static void Reset() { held.Clear(); EndFrame(); axes.Clear(); pointerHeld = false; pointer = Vector2.zero; acceleration = Vector3.zero; }
 		#endregion

@@ -73,6 +73,8 @@ namespace UnityEngine
 			StepCoroutines(Coroutine.Phase.Frame);
 			Broadcast("LateUpdate");
 			GUI.Drawn.Clear();
+			// The engine calls OnGUI once for a press or release event, and once more to repaint.
+			if (Input.PointerEdge) { GUI.eventPass = true; Broadcast("OnGUI"); GUI.eventPass = false; }
 			Broadcast("OnGUI");
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			RunDestroys();
