@@ -90,10 +90,12 @@ namespace UnityEngine
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
 		/// <summary>What OnGUI drew in the last frame, for the start program's screen command.</summary>
 		public static readonly List<string> Drawn = new List<string>();
+		/// <summary>True in the frame's repaint pass of OnGUI, where no button answers.</summary>
+		internal static bool repaint;
 
 		static bool released(Rect r)
 		{
-			if (!enabled || !Input.GetMouseButtonUp(0)) return false;
+			if (!enabled || repaint || !Input.GetMouseButtonUp(0)) return false;
 			Vector3 m = Input.mousePosition;
 			return r.Contains(new Vector2(m.x, Screen.height - m.y));
 		}

@@ -72,8 +72,13 @@ namespace UnityEngine
 			Broadcast("Update");
 			StepCoroutines(Coroutine.Phase.Frame);
 			Broadcast("LateUpdate");
+			// The engine sends OnGUI for the frame's input events and again to repaint; buttons answer in the first pass only.
 			GUI.Drawn.Clear();
 			Broadcast("OnGUI");
+			GUI.Drawn.Clear();
+			GUI.repaint = true;
+			Broadcast("OnGUI");
+			GUI.repaint = false;
 			StepCoroutines(Coroutine.Phase.EndOfFrame);
 			RunDestroys();
 			Input.EndFrame();
