@@ -124,6 +124,11 @@ public class MissionBrowser : MonoBehaviour
 		}
 		else
 		{
+			if (requiresCapableCheck)
+			{
+				// loadMissionList rebuilds unreadable slots through buildSingleMission.
+				scanCapableMissions();
+			}
 			loadMissionList();
 		}
 		// Row pitch is the texture height plus 2 pixels, as a fraction of screen height. At 100 px
