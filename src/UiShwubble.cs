@@ -52,7 +52,6 @@ public class UiShwubble : MonoBehaviour
 	{
 		if (isIn) return;
 		isIn = true;
-		setVisible (true);
 		StartCoroutine (slide (transform.localPosition, home, true, ++order));
 	}
 
@@ -78,10 +77,17 @@ public class UiShwubble : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A newer slide replaces a running one; an element slid out is disabled at the end.
+	/// A newer slide replaces a running one; an element slid in is enabled from the end of
+	/// the frame it was called in (a click tested later in that frame misses it), one slid
+	/// out is disabled at the end.
 	/// </summary>
 	IEnumerator slide (Vector3 from, Vector3 to, bool show, int myOrder)
 	{
+		if (show) {
+			yield return new WaitForEndOfFrame ();
+			if (myOrder != order) yield break;
+			setVisible (true);
+		}
 		float timeStamp = Time.time;
 		float lerp = 0f;
 		while (lerp < 1f && myOrder == order) {
