@@ -336,7 +336,7 @@ public class MobileCarController : CarController
 				}
 				if (camMode.enabled && camMode.HitTest(touch.position))
 				{
-					if (cb.cam.ViewMode == CameraController.ViewModes.Default)
+					if (cb.cam.ViewMode == CameraController.ViewModes.Far)
 					{
 						cb.cam.ViewMode = CameraController.ViewModes.Near;
 					}

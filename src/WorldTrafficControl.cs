@@ -75,7 +75,7 @@ public class WorldTrafficControl : MonoBehaviour {
 		}
 	}
 	bool laneDirectionOk(float newY){
-		if(gp.currentTile && gp.currentTile.type != TileProperties.LaneType.Intersection)
+		if(gp.currentTile && gp.currentTile.type != TileProperties.TileType.Intersection)
 			return (newY != lastDir);
 		
 		return true;

@@ -137,7 +137,7 @@ namespace UnityEngine
 		public static Material skybox { get; set; }
 	}
 
-	public class LightmapData { public Texture2D lightmapFar { get; set; } public Texture2D lightmapNear { get; set; } public Texture2D lightmapColor { get { return lightmapFar; } set { lightmapFar = value; } } public Texture2D lightmapDir { get { return lightmapNear; } set { lightmapNear = value; } } }
+	public class LightmapData { public Texture2D lightmapFar { get; set; } public Texture2D lightmapNear { get; set; } public Texture2D lightmapColor { get { return lightmapFar; } set { lightmapFar = value; } } public Texture2D lightmapDir { get { return lightmapNear; } set { lightmapNear = value; } } public Texture2D shadowMask { get; set; } }
 	public static class LightmapSettings { public static LightmapData[] lightmaps { get; set; } = new LightmapData[0]; }
 
 	public class ParticleSystem : Component
@@ -152,6 +152,7 @@ namespace UnityEngine
 		public float startSize { get; set; } = 1f;
 		public float startLifetime { get; set; } = 5f;
 		public Color startColor { get; set; } = Color.white;
+		public int maxParticles { get; set; } = 1000;
 		public int particleCount { get; private set; }
 		public void Play() { playing = true; }
 		public void Play(bool withChildren) { Play(); }
@@ -175,6 +176,7 @@ namespace UnityEngine
 		public bool playOnAwake { get; set; } = true;
 		public bool ignoreListenerVolume { get; set; }
 		public bool ignoreListenerPause { get; set; }
+		public bool bypassEffects { get; set; }
 		public float spatialBlend { get; set; }
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;

@@ -8,6 +8,9 @@ using Xunit;
 
 namespace Game.Tests
 {
+	// the game has an Environment class of its own
+	using Environment = System.Environment;
+
 	/// <summary>Drives the game through the engine stand-in, as the start program does.</summary>
 	public static class Harness
 	{
