@@ -60,6 +60,8 @@ public class CameraController : MonoBehaviour {
         GetComponent<Camera>().farClipPlane = 250;
         GetComponent<Camera>().backgroundColor = Color.black;
         releaseStatic=true;
+        // The player's car is spawned at runtime, so its target is looked up the way LateUpdate does.
+        if (!camTarget) camTarget = GameObject.Find("camTarget").transform;
         // This is the target's own local position. Far and Reverse restore it because Wide and
         // Near move camTarget.
         cacheTarget = camTarget.localPosition;

@@ -19,6 +19,8 @@ namespace UnityEngine
 		static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
 		static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
 		static int blankCount;
+		/// <summary>Fields the data sets to null, as a reference left empty in the editor: they get no blank.</summary>
+		static readonly HashSet<KeyValuePair<Component, string>> keptNull = new HashSet<KeyValuePair<Component, string>>();
 		static readonly JsonSerializer serializer = JsonSerializer.Create(new JsonSerializerSettings { Converters = { new ValueConverter(), new RefConverter() } });
 
 		static string assetsDir
@@ -150,6 +152,7 @@ namespace UnityEngine
 			List<Component> all = new List<Component>();
 			foreach (GameObject r in roots) all.AddRange(r.GetComponentsInChildren<Component>(true));
 			foreach (Component c in all) AddBlanks(c, 0);
+			keptNull.RemoveWhere(k => roots.Contains(k.Key.transform.root.gameObject));
 		}
 
 		static void populate(Component target, JObject values, List<GameObject> roots)
@@ -160,6 +163,7 @@ namespace UnityEngine
 				if (m == null) { Debug.LogError("[SceneData]: " + target.GetType().Name + " has no field '" + p.Name + "'"); continue; }
 				Type mt = m is FieldInfo fi ? fi.FieldType : ((PropertyInfo)m).PropertyType;
 				object value = convert(p.Value, mt, roots);
+				if (p.Value.Type == JTokenType.Null) keptNull.Add(new KeyValuePair<Component, string>(target, p.Name));
 				if (m is FieldInfo f) f.SetValue(target, value); else ((PropertyInfo)m).SetValue(target, value);
 			}
 		}
@@ -238,7 +242,7 @@ namespace UnityEngine
 		{
 			if (!(c is MonoBehaviour) || depth > 2) return;
 			foreach (FieldInfo f in Serialization.Fields(c.GetType()))
-				if (f.IsPublic) blankField(c, f, c, depth);
+				if (f.IsPublic && !keptNull.Contains(new KeyValuePair<Component, string>(c, f.Name))) blankField(c, f, c, depth);
 		}
 
 		static void blankField(object owner, FieldInfo f, Component c, int depth)
