@@ -15,6 +15,7 @@ namespace UnityEngine
 		public static void LogWarning(object message, Object context) { LogWarning(message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 		public static void LogError(object message, Object context) { LogError(message); }
+		public static void LogException(Exception exception, Object context) { LogException(exception); }
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception.GetType().Name + ": " + exception.Message + " " + firstFrame(exception)); }
 		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }

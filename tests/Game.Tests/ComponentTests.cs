@@ -158,11 +158,17 @@ namespace Game.Tests
 			finally { System.Console.SetOut(console); }
 			Assert.Contains("TotalTimeDriven: 5", output.ToString());
 
-			// the third mission's button: column 0, row 3
-			Commands.Execute("tap 90 " + (Screen.height - 80 - 132 - 16));
-			Assert.Equal(2, gMissionReg.ReadSlotIndex(0));
-			Assert.Equal(gMissionReg.Missions[2].InternalSceneName, gSys.LoadInfo.Scene);
-			Assert.Equal(SkillNames.mTaxi, gSys.Cached.RelatedSkill);
+			// the interstitial sample shows its ad and waits out the delay before the next
+			Assert.Contains(GUI.Drawn, d => d.StartsWith("label \"Interstitial ready to show (non-personalized).\""));
+			Commands.Execute("tap 156 " + (Screen.height - 270));
+			Assert.Contains(GUI.Drawn, d => d.StartsWith("button \"Not ready (59sec)\""));
+			Assert.True(InterstitialManager.IsReady);
+
+			// the 24th mission's button: column 3, row 0
+			Commands.Execute("tap 486 " + (Screen.height - 96));
+			Assert.Equal(23, gMissionReg.ReadSlotIndex(0));
+			Assert.Equal(gMissionReg.Missions[23].InternalSceneName, gSys.LoadInfo.Scene);
+			Assert.Equal(SkillNames.mHeavy, gSys.Cached.RelatedSkill);
 			Harness.Wait(0.1f);
 			Assert.Equal("Loader", Harness.Scene);
 		}
