@@ -30,6 +30,9 @@ public class ForceParkingNpc : MonoBehaviour
 		}
 		else if(distance > 160f)
 		{
+			// The parked car counted itself in at Start but is under this spot's control, so its
+			// count is given back here.
+			wpc.Actives--;
 			Destroy(ParkingCar.gameObject);
 			ParkingCar = null;
 		}

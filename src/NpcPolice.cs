@@ -84,6 +84,9 @@ public class NpcPolice : MonoBehaviour {
 					policeControl.Pursuer--;
 				}
 				Destroy ( gameObject);
+				// The car stays until the end of the frame; no further physics step may count it
+				// off again.
+				enabled = false;
 			}
 			// A car joins a pursuit only within 80 units of a law-breaking player, and once
 			// pursuing it is not counted again.
