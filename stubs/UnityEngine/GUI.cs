@@ -105,7 +105,7 @@ namespace UnityEngine
 		public static void Label(Rect position, string text) { if (!eventPass) Drawn.Add("label \"" + text + "\" " + position); }
 		public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
 		public static void Box(Rect position, string text) { if (!eventPass) Drawn.Add("box \"" + text + "\" " + position); }
-		public static void DrawTexture(Rect position, Texture image) { }
+		public static void DrawTexture(Rect position, Texture image) { if (!eventPass) Drawn.Add("texture \"" + (image == null ? "" : image.name) + "\" " + position); }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
 	}
