@@ -57,7 +57,7 @@ public class CountMissionController : MonoBehaviour
 	int precalculateSkills()
 	{
 		float gainShortTerm = cachedRewards + cachedOptionals + cachedCarBonus;
-		float ownerFactor = (gSkillReg.Skills[SkillNames.OwnersBenefit].Factor * gPlayer.Current.SkillLevel(SkillNames.OwnersBenefit)) * 0.01f;
+		float ownerFactor = (gSkillReg.Skills[SkillNames.OwnersBenefit].Factor * gSkillReg.GetPassiveSkillLevel(SkillNames.OwnersBenefit)) * 0.01f;
 		float carFactor = 0f;
 		try
 		{

@@ -243,9 +243,9 @@ public class MissionHandler : MonoBehaviour
                         gSys.Cached.OptionalsDone = new bool[gSys.Cached.OptionalRewards.Length];
                         foreach (var T in Mission.Optional)
                         {
-                            // An optional counts as done unless it was violated without also
-                            // succeeding.
-                            if (T.Violated && !T.Success)
+                            // An optional counts as done only when it has succeeded: a goal not
+                            // yet reached is marked violated only after it sees Stop.
+                            if (!T.Success)
                                 gSys.Cached.OptionalsDone[k] = false;
                             else
                                 gSys.Cached.OptionalsDone[k] = true;
@@ -325,7 +325,7 @@ public class MissionHandler : MonoBehaviour
         StartCoroutine(shwubble(FieldObjective.Container[0].transform, new Vector2(0f, -0.03f), true));
 
         // condition stuff
-        if (currentObjective.Condition != Objective.ConditionType.NONE)
+        if (currentObjective.Condition != Objective.ConditionTypes.None)
         {
             StartCoroutine(shwubble(FieldCondition.Mover.transform, FieldCondition.Origine, false));
             // optionalHeightAdd is set before the 0.3 s wait so the optionals move down while the

@@ -104,8 +104,9 @@ public class MissionTree : MonoBehaviour
                         gSys.Cached.OptionalsDone = new bool[gSys.Cached.OptionalRewards.Length];
                         foreach (var T in Optional)
                         {
-                            // Counted as done unless violated without success.
-                            if (T.Violated && !T.Success)
+                            // Counted as done only when it has succeeded; a goal not yet reached
+                            // is marked violated only after it sees Stop.
+                            if (!T.Success)
                             {
                                 gSys.Cached.OptionalsDone[k] = false;
                                 Debug.Log("[Optionals]: <" + T.Type.ToString() + "> has been failed.");
