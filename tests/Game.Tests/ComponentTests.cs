@@ -172,5 +172,14 @@ namespace Game.Tests
 			Harness.Wait(0.1f);
 			Assert.Equal("Loader", Harness.Scene);
 		}
+
+		[Fact]
+		public void RunInfoShowsTheRunsTime()
+		{
+			Harness.StartAt("CC_Endless");
+			new GameObject("info").AddComponent<AdvInfo>();
+			Harness.Wait(6f);
+			Assert.Matches(@"^(0[.,]9|1[.,]0)sec <CC_Endless>$", Harness.Text("debugText"));
+		}
 	}
 }
