@@ -8,8 +8,6 @@ public class GoogleIABPurchaseInfo
 {
 	/// <summary>0 is purchased.</summary>
 	public int purchaseState;
-	public string productId;
-	public string developerPayload;
 }
 
 public class GoogleIAB
@@ -33,7 +31,7 @@ public class GoogleIAB
 
 	public GoogleIABPurchaseInfo GetPurchaseInfo(string sku)
 	{
-		return bought.Contains(sku) ? new GoogleIABPurchaseInfo { purchaseState = 0, productId = sku } : null;
+		return bought.Contains(sku) ? new GoogleIABPurchaseInfo { purchaseState = 0 } : null;
 	}
 
 	public void Purchase(string sku, PurchaseType type, string tag)

@@ -8,18 +8,14 @@ using System.Linq;
 namespace UnityEngine
 {
 	#region assets
-	public class Texture : Object { public int width { get; set; } = 32; public int height { get; set; } = 32; public TextureWrapMode wrapMode { get; set; } public FilterMode filterMode { get; set; } }
+	public class Texture : Object { public int width { get; set; } = 32; public int height { get; set; } = 32; }
 	public class Texture2D : Texture
 	{
 		public Texture2D() { }
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public void SetPixel(int x, int y, Color color) { }
-		public Color GetPixel(int x, int y) { return Color.white; }
 		public void Apply() { }
 	}
 	public class Cubemap : Texture { }
-	public enum TextureWrapMode { Repeat, Clamp }
-	public enum FilterMode { Point, Bilinear, Trilinear }
 	public class Shader : Object { public static Shader Find(string name) { return new Shader { name = name }; } }
 
 	public class Material : Object
@@ -32,33 +28,18 @@ namespace UnityEngine
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
-		public Vector2 mainTextureScale { get { object v; return props.TryGetValue("_MainTex_ST", out v) ? (Vector2)v : Vector2.one; } set { props["_MainTex_ST"] = value; } }
 		T get<T>(string key, T fallback) { object v; return props.TryGetValue(key, out v) && v is T t ? t : fallback; }
 		public void SetColor(string name, Color value) { props[name] = value; }
 		public Color GetColor(string name) { return get(name, Color.white); }
-		public void SetFloat(string name, float value) { props[name] = value; }
-		public float GetFloat(string name) { return get(name, 0f); }
 		public void SetTexture(string name, Texture value) { props[name] = value; }
 		public Texture GetTexture(string name) { return get<Texture>(name, null); }
 		public void SetTextureOffset(string name, Vector2 value) { props[name + "_Offset"] = value; }
 		public Vector2 GetTextureOffset(string name) { return get(name + "_Offset", Vector2.zero); }
-		public void SetVector(string name, Vector4 value) { props[name] = value; }
-		public Vector4 GetVector(string name) { return get(name, Vector4.zero); }
-		public bool HasProperty(string name) { return true; }
-		public void EnableKeyword(string keyword) { }
-		public void DisableKeyword(string keyword) { }
 	}
 
 	public class Mesh : Object
 	{
-		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
-		public void RecalculateNormals() { }
-		public void RecalculateBounds() { }
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; }
 	}
 
 	public class AudioClip : Object
@@ -74,14 +55,12 @@ namespace UnityEngine
 		}
 		public int samples { get { return Mathf.RoundToInt(length * frequency); } }
 		public int frequency { get; set; } = 44100;
-		public int channels { get; set; } = 1;
 	}
 
 	public class AnimationClip : Object
 	{
 		public float length { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 	}
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 	#endregion
@@ -92,44 +71,25 @@ namespace UnityEngine
 		bool enabledValue = true;
 		Material[] mats;
 		public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
-		public bool isVisible { get { return enabledValue && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial { get { return sharedMaterials.FirstOrDefault(); } set { sharedMaterials = new[] { value }; } }
 		public Material[] sharedMaterials { get { return mats ?? (mats = new[] { new Material { name = name } }); } set { mats = value; } }
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
 		public Material[] materials { get { return sharedMaterials; } set { sharedMaterials = value; } }
 		public int lightmapIndex { get; set; } = -1;
 		public Vector4 lightmapScaleOffset { get; set; }
-		public bool castShadows { get; set; }
-		public bool receiveShadows { get; set; }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
-	public class LineRenderer : Renderer { }
-	public class TrailRenderer : Renderer { }
-	public class MeshFilter : Component { public Mesh mesh { get; set; } = new Mesh(); public Mesh sharedMesh { get { return mesh; } set { mesh = value; } } }
+	public class MeshFilter : Component { public Mesh mesh { get; set; } = new Mesh(); }
 
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 	public class Camera : Behaviour
 	{
-		public static Camera main { get { return PlayerLoop.AllObjects().Where(g => g.activeInHierarchy && g.CompareTag("MainCamera")).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null) ?? current; } }
 		public static Camera current { get { return PlayerLoop.AllObjects().Where(g => g.activeInHierarchy).Select(g => g.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled); } }
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
 		public Color backgroundColor { get; set; }
-		public CameraClearFlags clearFlags { get; set; }
-		public int cullingMask { get; set; } = -1;
 		public float depth { get; set; }
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
-		public Vector3 WorldToScreenPoint(Vector3 p) { Vector3 v = WorldToViewportPoint(p); return new Vector3(v.x * Screen.width, v.y * Screen.height, v.z); }
-		public Vector3 WorldToViewportPoint(Vector3 p)
-		{
-			Vector3 local = transform.InverseTransformPoint(p);
-			float h = (float)System.Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad) * Mathf.Max(local.z, 1e-4f);
-			return new Vector3(0.5f + local.x / (h * aspect) * 0.5f, 0.5f + local.y / h * 0.5f, local.z);
-		}
-		public Ray ScreenPointToRay(Vector3 p) { return new Ray(transform.position, transform.forward); }
 	}
 
 	public class Light : Behaviour { public Color color { get; set; } = Color.white; public float intensity { get; set; } = 1f; public float range { get; set; } = 10f; }
@@ -140,35 +100,27 @@ namespace UnityEngine
 		public static Color fogColor { get; set; }
 		public static float fogStartDistance { get; set; }
 		public static float fogEndDistance { get; set; } = 300f;
-		public static float fogDensity { get; set; }
-		public static Color ambientLight { get; set; }
-		public static Material skybox { get; set; }
 	}
 
-	public class LightmapData { public Texture2D lightmapFar { get; set; } public Texture2D lightmapNear { get; set; } public Texture2D lightmapColor { get { return lightmapFar; } set { lightmapFar = value; } } public Texture2D lightmapDir { get { return lightmapNear; } set { lightmapNear = value; } } public Texture2D shadowMask { get; set; } }
+	public class LightmapData { public Texture2D lightmapColor { get; set; } public Texture2D lightmapDir { get; set; } public Texture2D shadowMask { get; set; } }
 	public static class LightmapSettings { public static LightmapData[] lightmaps { get; set; } = new LightmapData[0]; }
 
 	public class ParticleSystem : Component
 	{
 		bool playing;
 		public bool isPlaying { get { return playing; } }
-		public bool isStopped { get { return !playing; } }
 		public bool loop { get; set; } = true;
 		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
 		public float startSpeed { get; set; } = 5f;
 		public float startSize { get; set; } = 1f;
 		public float startLifetime { get; set; } = 5f;
-		public Color startColor { get; set; } = Color.white;
 		public int maxParticles { get; set; } = 1000;
-		public int particleCount { get; private set; }
 		public void Play() { playing = true; }
 		public void Play(bool withChildren) { Play(); }
 		public void Stop() { playing = false; }
 		public void Stop(bool withChildren) { Stop(); }
 		public void Pause() { playing = false; }
-		public void Clear() { particleCount = 0; }
-		public void Emit(int count) { particleCount += count; }
 	}
 	#endregion
 
@@ -182,25 +134,16 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public bool ignoreListenerVolume { get; set; }
-		public bool ignoreListenerPause { get; set; }
 		public bool bypassEffects { get; set; }
-		public float spatialBlend { get; set; }
-		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
-		public float dopplerLevel { get; set; } = 1f;
-		public int priority { get; set; } = 128;
 		public float time { get { return isPlaying ? Time.unscaledTime - startedAt : 0f; } set { } }
 		/// <summary>Playing until the clip's length has passed (a looping clip plays on).</summary>
 		public bool isPlaying { get { return startedAt >= 0f && (loop || (clip != null && Time.unscaledTime - startedAt < clip.length / Mathf.Max(0.01f, Mathf.Abs(pitch)))); } }
 		public void Play() { startedAt = Time.unscaledTime; }
 		public void Play(ulong delay) { Play(); }
-		public void PlayDelayed(float delay) { Play(); }
 		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 		public void Stop() { startedAt = -1f; }
 		public void Pause() { startedAt = -1f; }
-		public void UnPause() { Play(); }
 		/// <summary>The last samples played: the clip's data up to the play position, times the volume.</summary>
 		public void GetOutputData(float[] samples, int channel)
 		{
@@ -216,8 +159,6 @@ namespace UnityEngine
 		}
 		public void GetSpectrumData(float[] samples, int channel, FFTWindow window) { Array.Clear(samples, 0, samples.Length); }
 		internal void AutoPlay() { if (playOnAwake && clip != null) Play(); }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-		public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
 	}
 	public static class AudioSettings { public static int outputSampleRate { get { return 44100; } } }
 	public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
@@ -226,46 +167,36 @@ namespace UnityEngine
 		public static float volume { get; set; } = 1f;
 		public static bool pause { get; set; }
 	}
-	public enum AudioReverbPreset { Off, Generic, PaddedCell, Room, Bathroom, Livingroom, Stoneroom, Auditorium, Concerthall, Cave, Arena, Hangar, CarpetedHallway, Hallway, StoneCorridor, Alley, Forest, City, Mountains, Quarry, Plain, ParkingLot, SewerPipe, Underwater, Drugged, Dizzy, Psychotic, User }
 	public class AudioReverbFilter : Behaviour
 	{
-		public AudioReverbPreset reverbPreset { get; set; }
-		public float dryLevel { get; set; }
 		public float room { get; set; }
 		public float roomHF { get; set; }
-		public float roomLF { get; set; }
 		public float decayTime { get; set; } = 1f;
 		public float decayHFRatio { get; set; } = 0.5f;
 		public float reflectionsLevel { get; set; }
-		public float reflectionsDelay { get; set; }
 		public float reverbLevel { get; set; }
 		public float reverbDelay { get; set; }
 		public float diffusion { get; set; } = 100f;
 		public float density { get; set; } = 100f;
-		public float hfReference { get; set; } = 5000f;
-		public float lfReference { get; set; } = 250f;
 	}
-	public class AudioLowPassFilter : Behaviour { public float cutoffFrequency { get; set; } = 5000f; }
 	#endregion
 
 	#region animation
-	public class AnimationState : TrackedReference
+	public class AnimationState
 	{
 		public AnimationClip clip { get; internal set; }
 		public string name { get; set; }
 		public float speed { get; set; } = 1f;
 		public float time { get; set; }
-		public float normalizedTime { get { return length > 0f ? time / length : 1f; } set { time = value * length; } }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float weight { get; set; } = 1f;
 		public bool enabled { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public int layer { get; set; }
 	}
-	public class TrackedReference { }
 
 	/// <summary>Clips by name; Play runs a clip for its length. An unknown name gives a blank state, as for missing art.</summary>
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
 		AnimationState playing;
@@ -292,19 +223,9 @@ namespace UnityEngine
 		public bool IsPlaying(string name) { advance(); return playing != null && playing.name == name; }
 		public bool Play() { return clip != null ? Play(clip.name) : false; }
 		public bool Play(string animation) { advance(); playing = state(animation); playing.time = playing.speed < 0f ? playing.length : 0f; playing.enabled = true; lastTime = Time.time; return true; }
-		public bool Play(PlayMode mode) { return Play(); }
-		public bool Play(string animation, PlayMode mode) { return Play(animation); }
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
-		public AnimationState PlayQueued(string animation) { if (!isPlaying) Play(animation); return state(animation); }
 		public void Stop() { if (playing != null) playing.enabled = false; playing = null; }
 		public void Stop(string name) { if (playing != null && playing.name == name) Stop(); }
-		public void Rewind() { if (playing != null) playing.time = 0f; }
-		public void Sample() { }
 		public void AddClip(AnimationClip clip, string newName) { states[newName] = new AnimationState { clip = clip, name = newName, wrapMode = clip != null ? clip.wrapMode : WrapMode.Default }; }
-		public AnimationClip GetClip(string name) { return state(name).clip; }
-		public int GetClipCount() { return states.Count; }
-		public IEnumerator GetEnumerator() { return states.Values.ToList().GetEnumerator(); }
 		void advance()
 		{
 			if (playing == null) return;
@@ -316,79 +237,40 @@ namespace UnityEngine
 		}
 		void Update() { advance(); }
 	}
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	#endregion
 
 	#region physics
 	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
-	public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic }
-	[Flags] public enum RigidbodyConstraints { None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64, FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126 }
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
 
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
-		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
-		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
-		public bool detectCollisions { get; set; } = true;
 		public Vector3 centerOfMass { get; set; }
-		public Vector3 inertiaTensor { get; set; } = Vector3.one;
-		public float maxAngularVelocity { get; set; } = 7f;
-		public RigidbodyInterpolation interpolation { get; set; }
-		public CollisionDetectionMode collisionDetectionMode { get; set; }
-		public RigidbodyConstraints constraints { get; set; }
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
-		public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
 		public void AddForce(Vector3 force) { AddForce(force, ForceMode.Force); }
 		public void AddForce(Vector3 force, ForceMode mode) { velocity += mode == ForceMode.Force ? force / mass * Time.fixedDeltaTime : mode == ForceMode.Acceleration ? force * Time.fixedDeltaTime : mode == ForceMode.Impulse ? force / mass : force; }
 		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
-		public void AddRelativeForce(Vector3 force) { AddForce(transform.TransformDirection(force)); }
-		public void AddRelativeForce(Vector3 force, ForceMode mode) { AddForce(transform.TransformDirection(force), mode); }
 		public void AddForceAtPosition(Vector3 force, Vector3 position) { AddForce(force); }
 		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode) { AddForce(force, mode); }
-		public void AddTorque(Vector3 torque) { }
-		public void AddTorque(Vector3 torque, ForceMode mode) { }
-		public void AddRelativeTorque(Vector3 torque) { }
-		public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity; }
-		public Vector3 GetRelativePointVelocity(Vector3 relativePoint) { return velocity; }
-		public void MovePosition(Vector3 position) { transform.position = position; }
-		public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-		public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-		public void WakeUp() { }
-		public bool IsSleeping() { return velocity == Vector3.zero; }
 	}
 
-	public class PhysicMaterial : Object { public float dynamicFriction { get; set; } public float staticFriction { get; set; } public float bounciness { get; set; } }
 	public class Collider : Component
 	{
 		bool enabledValue = true;
 		public bool enabled { get { return enabledValue; } set { enabledValue = value; } }
-		public bool isTrigger { get; set; }
 		public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
-		public PhysicMaterial material { get; set; }
-		public PhysicMaterial sharedMaterial { get; set; }
-		public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
 	}
 	public class BoxCollider : Collider { public Vector3 center { get; set; } public Vector3 size { get; set; } = Vector3.one; }
 	public class SphereCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; }
-	public class CapsuleCollider : Collider { public Vector3 center { get; set; } public float radius { get; set; } = 0.5f; public float height { get; set; } = 2f; public int direction { get; set; } = 1; }
-	public class MeshCollider : Collider { public Mesh sharedMesh { get; set; } public bool convex { get; set; } }
 
-	public struct WheelFrictionCurve { public float extremumSlip { get; set; } public float extremumValue { get; set; } public float asymptoteSlip { get; set; } public float asymptoteValue { get; set; } public float stiffness { get; set; } }
-	public struct JointSpring { public float spring; public float damper; public float targetPosition; }
 	public struct WheelHit
 	{
 		public Collider collider { get; set; }
 		public Vector3 point { get; set; }
 		public Vector3 normal { get; set; }
-		public Vector3 forwardDir { get; set; }
-		public Vector3 sidewaysDir { get; set; }
 		public float force { get; set; }
 		public float forwardSlip { get; set; }
 		public float sidewaysSlip { get; set; }
@@ -397,21 +279,12 @@ namespace UnityEngine
 	{
 		public float radius { get; set; } = 0.5f;
 		public float suspensionDistance { get; set; } = 0.3f;
-		public JointSpring suspensionSpring { get; set; }
 		public Vector3 center { get; set; }
 		public float mass { get; set; } = 20f;
-		public float wheelDampingRate { get; set; } = 0.25f;
-		public float forceAppPointDistance { get; set; }
-		public float motorTorque { get; set; }
-		public float brakeTorque { get; set; }
 		public float steerAngle { get; set; }
 		public float rpm { get; set; }
 		public bool isGrounded { get { return true; } }
-		public WheelFrictionCurve forwardFriction { get; set; }
-		public WheelFrictionCurve sidewaysFriction { get; set; }
-		public bool GetGroundHit(out WheelHit hit) { hit = new WheelHit { point = transform.position - transform.up * radius, normal = Vector3.up, forwardDir = transform.forward, sidewaysDir = transform.right }; return true; }
-		public void GetWorldPose(out Vector3 pos, out Quaternion quat) { pos = transform.position; quat = transform.rotation; }
-		public void ConfigureVehicleSubsteps(float speedThreshold, int stepsBelowThreshold, int stepsAboveThreshold) { }
+		public bool GetGroundHit(out WheelHit hit) { hit = new WheelHit { point = transform.position - transform.up * radius, normal = Vector3.up }; return true; }
 	}
 
 	public struct ContactPoint
@@ -420,7 +293,6 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public Collider thisCollider { get; set; }
 		public Collider otherCollider { get; set; }
-		public float separation { get; set; }
 	}
 	public class Collision
 	{
@@ -430,7 +302,6 @@ namespace UnityEngine
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
 		public ContactPoint[] contacts { get; set; } = new ContactPoint[0];
-		public Vector3 impulse { get; set; }
 	}
 
 	public struct Ray
@@ -439,7 +310,6 @@ namespace UnityEngine
 		Vector3 dir;
 		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-		public Vector3 GetPoint(float distance) { return origin + dir * distance; }
 	}
 	public struct RaycastHit
 	{
@@ -449,14 +319,11 @@ namespace UnityEngine
 		public Collider collider { get; set; }
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
 		public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-		public Vector2 textureCoord { get; set; }
-		public int triangleIndex { get; set; }
 	}
 
 	/// <summary>Plain physics: no ray hits anything.</summary>
 	public static class Physics
 	{
-		public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
 		public const int DefaultRaycastLayers = -5;
 		public const int AllLayers = -1;
 		public static bool Raycast(Vector3 origin, Vector3 direction) { return false; }
@@ -465,18 +332,9 @@ namespace UnityEngine
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction q) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { hitInfo = new RaycastHit(); return false; }
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask) { hitInfo = new RaycastHit(); return false; }
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance) { return new RaycastHit[0]; }
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance) { return new RaycastHit[0]; }
-		public static bool Linecast(Vector3 start, Vector3 end) { return false; }
-		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo) { hitInfo = new RaycastHit(); return false; }
-		public static Collider[] OverlapSphere(Vector3 position, float radius) { return new Collider[0]; }
-		public static void IgnoreCollision(Collider a, Collider b) { }
-		public static void IgnoreLayerCollision(int layer1, int layer2) { }
-		public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { }
 	}
 	#endregion
 }

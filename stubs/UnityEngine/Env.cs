@@ -17,14 +17,9 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) { LogError(message); }
 		public static void LogException(Exception exception, Object context) { LogException(exception); }
 		public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception.GetType().Name + ": " + exception.Message + " " + firstFrame(exception)); }
-		public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static bool isDebugBuild { get { return true; } }
 		static string firstFrame(Exception e)
 		{
 			string trace = e.StackTrace ?? string.Empty;
@@ -77,19 +72,12 @@ namespace UnityEngine
 
 		static void set(string key, string value) { store[key] = value; Save(); }
 		public static void SetInt(string key, int value) { set(key, "i:" + value); }
-		public static void SetFloat(string key, float value) { set(key, "f:" + value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString(string key, string value) { set(key, "s:" + (value ?? string.Empty)); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
 			string v; int r;
 			return store.TryGetValue(key, out v) && v.StartsWith("i:") && int.TryParse(v.Substring(2), out r) ? r : defaultValue;
-		}
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue)
-		{
-			string v; float r;
-			return store.TryGetValue(key, out v) && v.StartsWith("f:") && float.TryParse(v.Substring(2), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out r) ? r : defaultValue;
 		}
 		public static string GetString(string key) { return GetString(key, string.Empty); }
 		public static string GetString(string key, string defaultValue)
@@ -106,21 +94,11 @@ namespace UnityEngine
 
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown }
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor = 7, IPhonePlayer, Android = 11, LinuxPlayer = 13 }
 
 	public static class Application
 	{
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
-		public static int targetFrameRate { get; set; }
-		public static bool runInBackground { get; set; }
-		public static string version { get { return "1.0"; } }
-		public static string persistentDataPath { get { return Directory.GetCurrentDirectory(); } }
-		public static string loadedLevelName { get { return SceneManagement.SceneManager.GetActiveScene().name; } }
-		public static int loadedLevel { get { return SceneManagement.SceneManager.GetActiveScene().buildIndex; } }
 		public static void OpenURL(string url) { Console.WriteLine("open url: " + url); }
 		public static void Quit() { Console.WriteLine("quit"); PlayerLoop.QuitRequested = true; }
 		public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
@@ -131,24 +109,11 @@ namespace UnityEngine
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get { return 160f; } }
-		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-		public static bool autorotateToPortrait { get; set; }
-		public static bool autorotateToPortraitUpsideDown { get; set; }
-		public static bool autorotateToLandscapeLeft { get; set; }
-		public static bool autorotateToLandscapeRight { get; set; }
 	}
-	public enum ScreenOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, AutoRotation }
-	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier { get { return "standin-device"; } }
-		public static string deviceModel { get { return "stand-in"; } }
-		public static int systemMemorySize { get { return 2048; } }
-		public static int graphicsMemorySize { get { return 512; } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public static class QualitySettings

@@ -5,8 +5,6 @@ namespace UnityEngine
 {
 	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum TextAlignment { Left, Center, Right }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
 
 	public class GUIElement : Behaviour
 	{
@@ -22,7 +20,6 @@ namespace UnityEngine
 		public Color color { get; set; } = new Color(0.5f, 0.5f, 0.5f, 0.5f);
 		public Texture texture { get; set; }
 		public Rect pixelInset { get; set; }
-		public RectOffset border { get; set; } = new RectOffset();
 		public override Rect GetScreenRect()
 		{
 			Vector3 p = transform.position;
@@ -38,12 +35,10 @@ namespace UnityEngine
 		public Font font { get; set; }
 		public Material material { get; set; }
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
 		public Color color { get; set; } = Color.white;
 		public TextAnchor anchor { get; set; }
 		public TextAlignment alignment { get; set; }
 		public Vector2 pixelOffset { get; set; }
-		public float lineSpacing { get; set; } = 1f;
 		public float tabSize { get; set; } = 4f;
 		public bool richText { get; set; } = true;
 	}
@@ -54,13 +49,10 @@ namespace UnityEngine
 		public string text { get { return textValue; } set { textValue = value ?? string.Empty; } }
 		public Font font { get; set; }
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
 		public Color color { get; set; } = Color.white;
 		public TextAnchor anchor { get; set; }
 		public TextAlignment alignment { get; set; }
 		public float characterSize { get; set; } = 1f;
-		public float offsetZ { get; set; }
-		public float lineSpacing { get; set; } = 1f;
 		public float tabSize { get; set; } = 4f;
 		public bool richText { get; set; } = true;
 	}
@@ -71,15 +63,6 @@ namespace UnityEngine
 		public int fontSize { get { return 16; } }
 	}
 
-	public class RectOffset
-	{
-		public int left, right, top, bottom;
-		public RectOffset() { }
-		public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
-	}
-
-	public class GUIStyle { public int fontSize; public FontStyle fontStyle; public TextAnchor alignment; public bool richText; }
-	public class GUIContent { public string text; public GUIContent() { } public GUIContent(string text) { this.text = text; } }
 
 	/// <summary>Immediate-mode GUI: coordinates from the top left; a button is true when a release falls inside it that frame.</summary>
 	public static class GUI
@@ -100,14 +83,9 @@ namespace UnityEngine
 			return r.Contains(new Vector2(m.x, Screen.height - m.y));
 		}
 		public static bool Button(Rect position, string text) { if (!eventPass) Drawn.Add("button \"" + text + "\" " + position); return released(position); }
-		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
-		public static bool Button(Rect position, Texture image) { return Button(position, image == null ? "" : image.name); }
 		public static void Label(Rect position, string text) { if (!eventPass) Drawn.Add("label \"" + text + "\" " + position); }
-		public static void Label(Rect position, string text, GUIStyle style) { Label(position, text); }
 		public static void Box(Rect position, string text) { if (!eventPass) Drawn.Add("box \"" + text + "\" " + position); }
 		public static void DrawTexture(Rect position, Texture image) { if (!eventPass) Drawn.Add("texture \"" + (image == null ? "" : image.name) + "\" " + position); }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
-		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
 	}
 
 	public static class GUIUtility
@@ -117,6 +95,5 @@ namespace UnityEngine
 			Matrix4x4 m = Matrix4x4.TRS(new Vector3(pivotPoint.x, pivotPoint.y, 0f), Quaternion.Euler(0f, 0f, angle), Vector3.one) * Matrix4x4.TRS(new Vector3(-pivotPoint.x, -pivotPoint.y, 0f), Quaternion.identity, Vector3.one);
 			GUI.matrix = m * GUI.matrix;
 		}
-		public static void ScaleAroundPivot(Vector2 scale, Vector2 pivotPoint) { }
 	}
 }

@@ -9,9 +9,7 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
-		public int tapCount { get; set; }
 	}
 
 	public enum KeyCode
@@ -33,9 +31,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return new Vector3(pointer.x, pointer.y, 0f); } }
 		public static Vector3 acceleration { get; set; }
-		public static bool multiTouchEnabled { get; set; }
-		public static bool anyKey { get { return held.Count > 0 || pointerHeld; } }
-		public static bool anyKeyDown { get { return down.Count > 0 || pointerDown; } }
 
 		public static bool GetMouseButton(int button) { return button == 0 && pointerHeld; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && pointerDown; }
@@ -44,14 +39,13 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
 
 		/// <summary>Touch 0 follows the pointer: it lasts from the press to the frame of the release.</summary>
 		public static int touchCount { get { return pointerHeld || pointerUp ? 1 : 0; } }
 		public static Touch GetTouch(int index)
 		{
 			TouchPhase phase = pointerDown ? TouchPhase.Began : pointerUp ? TouchPhase.Ended : TouchPhase.Stationary;
-			return new Touch { fingerId = 0, position = pointer, phase = phase, tapCount = 1 };
+			return new Touch { fingerId = 0, position = pointer, phase = phase };
 		}
 		public static Touch[] touches { get { return touchCount > 0 ? new[] { GetTouch(0) } : new Touch[0]; } }
 

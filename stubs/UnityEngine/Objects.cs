@@ -15,9 +15,7 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public string name { get { return this is Component c && !ReferenceEquals(c.gameObject, null) ? c.gameObject.name : objName; } set { if (this is Component c && !ReferenceEquals(c.gameObject, null)) c.gameObject.name = value; else objName = value ?? string.Empty; } }
-		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return id; }
 		internal Object ShallowCopy() { Object o = (Object)MemberwiseClone(); o.id = nextId++; return o; }
 		public override int GetHashCode() { return id; }
 		public override bool Equals(object other) { return other is Object o ? this == o : (other == null && destroyed); }
@@ -62,9 +60,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public sealed class GameObject : Object
 	{
@@ -89,10 +84,7 @@ namespace UnityEngine
 		public GameObject gameObject { get { return this; } }
 		public string tag { get { return tagValue; } set { tagValue = value ?? "Untagged"; } }
 		public int layer { get; set; }
-		public bool activeSelf { get { return activeSelfValue; } }
 		public bool activeInHierarchy { get { if (destroyed || isTemplate || !activeSelfValue) return false; Transform p = transform.parent; return p == null || p.gameObject.activeInHierarchy; } }
-		public bool isStatic { get; set; }
-		public SceneManagement.Scene scene { get { return SceneManagement.SceneManager.GetActiveScene(); } }
 
 		public void SetActive(bool value)
 		{
@@ -101,8 +93,6 @@ namespace UnityEngine
 			activeSelfValue = value;
 			if (value) PlayerLoop.Activate(this); else foreach (Behaviour b in before) PlayerLoop.Send(b, "OnDisable");
 		}
-		public void SetActiveRecursively(bool value) { SetActive(value); }
-		public bool CompareTag(string t) { return tagValue == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
@@ -120,12 +110,9 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type type) { foreach (Component c in components) if (!c.destroyed && type.IsInstanceOfType(c)) return c; return null; }
-		public Component GetComponent(string type) { foreach (Component c in components) if (!c.destroyed && c.GetType().Name == type) return c; return null; }
-		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 		public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-		public Component GetComponentInChildren(Type type) { return GetComponentsInChildren(type, false).FirstOrDefault(); }
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray(); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
@@ -141,21 +128,13 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.children.ToArray()) collect(child.gameObject, type, includeInactive, found);
 		}
 		public T GetComponentInParent<T>() { for (Transform t = transform; t != null; t = t.parent) { T c = t.gameObject.GetComponent<T>(); if (c != null) return c; } return default(T); }
-		public T[] GetComponentsInParent<T>() { List<T> l = new List<T>(); for (Transform t = transform; t != null; t = t.parent) l.AddRange(t.gameObject.GetComponents<T>()); return l.ToArray(); }
 
-		public void SendMessage(string method) { SendMessage(method, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method, object value) { SendMessage(method, value, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string method, SendMessageOptions options) { SendMessage(method, null, options); }
-		public void SendMessage(string method, object value, SendMessageOptions options)
+
+		/// <summary>Calls the message on every script of this object, as the engine does (tests deliver collisions so).</summary>
+		public void SendMessage(string method, object value)
 		{
-			bool any = false;
 			foreach (Component c in components.ToArray())
-				if (c is MonoBehaviour && !c.destroyed) any |= PlayerLoop.Send(c, method, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
-		}
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (MonoBehaviour c in GetComponentsInChildren<MonoBehaviour>()) PlayerLoop.Send(c, method, value);
+				if (!c.destroyed) PlayerLoop.Send(c, method, value);
 		}
 
 		public static GameObject Find(string name)
@@ -175,15 +154,7 @@ namespace UnityEngine
 			}
 			return !path.StartsWith("/") || t == null;
 		}
-		public static GameObject FindGameObjectWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag) { return PlayerLoop.AllObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray(); }
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString(), typeof(MeshFilter), typeof(MeshRenderer));
-			go.AddComponent(type == PrimitiveType.Sphere ? typeof(SphereCollider) : typeof(BoxCollider));
-			return go;
-		}
+		public static GameObject FindGameObjectWithTag(string tag) { return PlayerLoop.AllObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag); }
 	}
 
 	public class Component : Object
@@ -193,23 +164,13 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go?.transform; } }
 		public string tag { get { return go.tag; } set { go.tag = value; } }
-		public bool CompareTag(string t) { return go.CompareTag(t); }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return go.GetComponent(type); }
-		public Component GetComponent(string type) { return go.GetComponent(type); }
-		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
-		public Component[] GetComponents(Type type) { return go.GetComponents(type); }
+		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
 		public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-		public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return go.GetComponentsInParent<T>(); }
-		public void SendMessage(string method) { go.SendMessage(method); }
-		public void SendMessage(string method, object value) { go.SendMessage(method, value); }
-		public void SendMessage(string method, object value, SendMessageOptions options) { go.SendMessage(method, value, options); }
-		public void SendMessage(string method, SendMessageOptions options) { go.SendMessage(method, options); }
-		public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { go.BroadcastMessage(method, value, options); }
 	}
 
 	public class Behaviour : Component
@@ -227,29 +188,11 @@ namespace UnityEngine
 				else if (awakeDone) PlayerLoop.Send(this, "OnDisable");
 			}
 		}
-		public bool isActiveAndEnabled { get { return enabledValue && go != null && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; }
 		public Coroutine StartCoroutine(IEnumerator routine) { return PlayerLoop.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo m = PlayerLoop.FindMethod(GetType(), methodName);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return StartCoroutine((IEnumerator)m.Invoke(this, m.GetParameters().Length == 1 ? new[] { value } : null));
-		}
-		public void StopCoroutine(IEnumerator routine) { PlayerLoop.StopCoroutines(this, c => c.Routine == routine); }
-		public void StopCoroutine(Coroutine routine) { PlayerLoop.StopCoroutines(this, c => c == routine); }
-		public void StopCoroutine(string methodName) { PlayerLoop.StopCoroutines(this, c => c.MethodName == methodName); }
-		public void StopAllCoroutines() { PlayerLoop.StopCoroutines(this, c => true); }
-		public void Invoke(string methodName, float time) { PlayerLoop.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { PlayerLoop.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { PlayerLoop.CancelInvoke(this, null); }
-		public void CancelInvoke(string methodName) { PlayerLoop.CancelInvoke(this, methodName); }
-		public bool IsInvoking(string methodName) { return PlayerLoop.IsInvoking(this, methodName); }
 		public static void print(object message) { Debug.Log(message); }
 	}
 
@@ -264,12 +207,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
 }

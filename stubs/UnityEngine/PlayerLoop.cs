@@ -15,7 +15,6 @@ namespace UnityEngine
 
 		static readonly List<GameObject> roots = new List<GameObject>();
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
-		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<KeyValuePair<Object, float>> destroys = new List<KeyValuePair<Object, float>>();
 		static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
 		static readonly List<AsyncOperation> loads = new List<AsyncOperation>();
@@ -37,7 +36,7 @@ namespace UnityEngine
 		public static void Start(string scene = null)
 		{
 			foreach (GameObject go in roots.ToArray()) DestroyNow(go);
-			roots.Clear(); coroutines.Clear(); invokes.Clear(); destroys.Clear(); loads.Clear();
+			roots.Clear(); coroutines.Clear(); destroys.Clear(); loads.Clear();
 			Time.Reset(); Input.Reset(); fixedAccum = 0f; QuitRequested = false;
 			AudioListener.volume = 1f; AudioListener.pause = false;
 			PlayerPrefs.Reload();
@@ -66,9 +65,7 @@ namespace UnityEngine
 				Time.inFixedStep = true;
 				Broadcast("FixedUpdate");
 				Time.inFixedStep = false;
-				StepCoroutines(Coroutine.Phase.Fixed);
 			}
-			RunInvokes();
 			Broadcast("Update");
 			StepCoroutines(Coroutine.Phase.Frame);
 			Broadcast("LateUpdate");
@@ -246,11 +243,6 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
-		{
-			foreach (Coroutine c in coroutines.ToArray()) if (c.Owner == owner && which(c)) { c.Done = true; coroutines.Remove(c); }
-		}
-
 		static void StepCoroutines(Coroutine.Phase phase)
 		{
 			foreach (Coroutine c in coroutines.ToArray())
@@ -259,25 +251,6 @@ namespace UnityEngine
 				if (!c.Owner || !c.Owner.gameObject.activeInHierarchy) { c.Done = true; coroutines.Remove(c); continue; }
 				if (c.Ready(phase)) c.MoveNext();
 				if (c.Done) coroutines.Remove(c);
-			}
-		}
-
-		class Invocation { public MonoBehaviour Owner; public string Name; public float Due, Repeat; }
-
-		internal static void AddInvoke(MonoBehaviour owner, string name, float time, float repeat)
-		{
-			invokes.Add(new Invocation { Owner = owner, Name = name, Due = Time.time + time, Repeat = repeat });
-		}
-		internal static void CancelInvoke(MonoBehaviour owner, string name) { invokes.RemoveAll(i => i.Owner == owner && (name == null || i.Name == name)); }
-		internal static bool IsInvoking(MonoBehaviour owner, string name) { return invokes.Any(i => i.Owner == owner && i.Name == name); }
-		static void RunInvokes()
-		{
-			foreach (Invocation i in invokes.ToArray())
-			{
-				if (!i.Owner) { invokes.Remove(i); continue; }
-				if (i.Due > Time.time + 1e-5f || !i.Owner.isActiveAndEnabled) continue;
-				if (i.Repeat > 0f) i.Due += i.Repeat; else invokes.Remove(i);
-				Send(i.Owner, i.Name);
 			}
 		}
 
@@ -294,14 +267,11 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		internal enum Phase { Fixed, Frame, EndOfFrame }
+		internal enum Phase { Frame, EndOfFrame }
 		internal readonly MonoBehaviour Owner;
-		internal readonly IEnumerator Routine;
-		internal readonly string MethodName;
 		internal bool Done;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitFor;
@@ -310,15 +280,12 @@ namespace UnityEngine
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			Owner = owner; Routine = routine; stack.Push(routine);
-			string n = routine.GetType().Name;
-			MethodName = n.StartsWith("<") ? n.Substring(1, n.IndexOf('>') - 1) : n;
+			Owner = owner; stack.Push(routine);
 		}
 
 		internal bool Ready(Phase phase)
 		{
 			if (waitFor is WaitForEndOfFrame) return phase == Phase.EndOfFrame;
-			if (waitFor is WaitForFixedUpdate) return phase == Phase.Fixed;
 			if (phase != Phase.Frame) return false;
 			if (Time.frameCount <= startFrame) return false;
 			if (waitFor is WaitForSeconds) return Time.time + 1e-5f >= resumeAt;
@@ -341,7 +308,7 @@ namespace UnityEngine
 				waitFor = y;
 				startFrame = Time.frameCount;
 				if (y is WaitForSeconds w) { resumeAt = Time.time + w.seconds; startFrame = -1; }
-				if (y is WaitForEndOfFrame || y is WaitForFixedUpdate || y is Coroutine || y is AsyncOperation) startFrame = -1;
+				if (y is WaitForEndOfFrame || y is Coroutine || y is AsyncOperation) startFrame = -1;
 				return;
 			}
 			Done = true;
@@ -354,7 +321,6 @@ namespace UnityEngine
 		public bool allowSceneActivation { get; set; } = true;
 		public bool isDone { get; private set; }
 		public float progress { get; private set; }
-		public int priority { get; set; }
 
 		internal AsyncOperation(Action activate) { this.activate = activate; if (activate != null) PlayerLoop.AddLoad(this); else { isDone = true; progress = 1f; } }
 
@@ -376,21 +342,15 @@ namespace UnityEngine
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time - levelLoadTime; } }
-		internal static float levelLoadTime;
 		public static float deltaTime { get { return inFixedStep ? fixedDeltaTime : scaledDelta; } }
-		public static float smoothDeltaTime { get { return scaledDelta; } }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float fixedTime { get { return time; } }
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; private set; }
 
-		internal static void Reset() { time = unscaledTime = scaledDelta = unscaledDeltaTime = levelLoadTime = 0f; timeScale = 1f; frameCount = 0; fixedDeltaTime = 0.02f; }
+		internal static void Reset() { time = unscaledTime = scaledDelta = 0f; timeScale = 1f; frameCount = 0; fixedDeltaTime = 0.02f; }
 		internal static void Advance(float dt)
 		{
 			frameCount++;
-			unscaledDeltaTime = dt;
 			unscaledTime += dt;
 			scaledDelta = dt * timeScale;
 			time += scaledDelta;

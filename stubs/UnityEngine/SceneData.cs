@@ -435,7 +435,6 @@ namespace UnityEngine
 		{
 			GameObject go = new GameObject(source.name) { tag = source.tag, layer = source.layer };
 			go.activeSelfValue = source.activeSelfValue;
-			go.isStatic = source.isStatic;
 			Transform t = go.transform, st = source.transform;
 			if (parent != null) { t.parentValue = parent; parent.children.Add(t); }
 			t.localPosition = st.localPosition; t.localRotation = st.localRotation; t.localScale = st.localScale;
@@ -501,14 +500,11 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-	public enum LoadSceneMode { Single, Additive }
 
 	public struct Scene
 	{
 		public string name { get; internal set; }
 		public int buildIndex { get; internal set; }
-		public bool isLoaded { get { return buildIndex >= 0; } }
-		public bool IsValid() { return buildIndex >= 0; }
 		public GameObject[] GetRootGameObjects() { return PlayerLoop.Roots.ToArray(); }
 	}
 
@@ -518,13 +514,10 @@ namespace UnityEngine.SceneManagement
 		static int pending = -1;
 
 		public static int sceneCountInBuildSettings { get { return SceneData.SceneNames.Length; } }
-		public static int sceneCount { get { return 1; } }
 		public static Scene GetActiveScene() { return active; }
 
-		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { int i = indexOf(sceneName); if (i >= 0) pending = i; }
-		public static void LoadScene(int sceneBuildIndex) { LoadScene(sceneBuildIndex, LoadSceneMode.Single); }
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { if (valid(sceneBuildIndex)) pending = sceneBuildIndex; }
+		public static void LoadScene(string sceneName) { int i = indexOf(sceneName); if (i >= 0) pending = i; }
+		public static void LoadScene(int sceneBuildIndex) { if (valid(sceneBuildIndex)) pending = sceneBuildIndex; }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { int i = indexOf(sceneName); return i < 0 ? null : new AsyncOperation(() => load(i)); }
 		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return valid(sceneBuildIndex) ? new AsyncOperation(() => load(sceneBuildIndex)) : null; }
 
@@ -548,7 +541,6 @@ namespace UnityEngine.SceneManagement
 			foreach (GameObject go in PlayerLoop.Roots.ToArray()) if (!go.keepOnLoad) PlayerLoop.DestroyNow(go);
 			List<GameObject> built = SceneData.BuildScene(index);
 			active = new Scene { name = SceneData.SceneNames[index], buildIndex = index };
-			Time.levelLoadTime = Time.time;
 			Console.WriteLine("scene: " + active.name);
 			foreach (GameObject go in built) PlayerLoop.Activate(go);
 		}

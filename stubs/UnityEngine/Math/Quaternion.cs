@@ -156,18 +156,6 @@ namespace UnityEngine
 				a.x + t * (sign * b.x - a.x), a.y + t * (sign * b.y - a.y),
 				a.z + t * (sign * b.z - a.z), a.w + t * (sign * b.w - a.w)));
 		}
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t) { return SlerpUnclamped(a, b, Mathf.Clamp01(t)); }
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			a = Normalize(a);
-			b = Normalize(b);
-			double dot = Dot(a, b);
-			if (dot < 0.0) { dot = -dot; b = new Quaternion(-b.x, -b.y, -b.z, -b.w); }
-			if (dot > 0.9995) return LerpUnclamped(a, b, t);
-			double theta = Math.Acos(dot), sin = Math.Sin(theta);
-			float wa = (float)(Math.Sin((1.0 - t) * theta) / sin), wb = (float)(Math.Sin(t * theta) / sin);
-			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
-		}
 
 		static Quaternion Normalize(Quaternion q)
 		{

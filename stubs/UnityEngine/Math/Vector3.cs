@@ -61,7 +61,6 @@ namespace UnityEngine
 			float mag = value.magnitude;
 			return mag > kEpsilon ? value / mag : zero;
 		}
-		public static float Magnitude(Vector3 vector) { return vector.magnitude; }
 		public static float Dot(Vector3 lhs, Vector3 rhs) { return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z; }
 		public static Vector3 Cross(Vector3 lhs, Vector3 rhs)
 		{
@@ -80,17 +79,6 @@ namespace UnityEngine
 			float dist = toVector.magnitude;
 			if (dist <= maxDistanceDelta || dist < float.Epsilon) return target;
 			return current + toVector / dist * maxDistanceDelta;
-		}
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqrMag = Dot(onNormal, onNormal);
-			if (sqrMag < Mathf.Epsilon) return zero;
-			return onNormal * Dot(vector, onNormal) / sqrMag;
-		}
-		public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
-		{
-			if (vector.sqrMagnitude > maxLength * maxLength) return vector.normalized * maxLength;
-			return vector;
 		}
 		/// <summary>Unsigned angle in degrees, 0..180.</summary>
 		public static float Angle(Vector3 from, Vector3 to)
