@@ -28,13 +28,15 @@ namespace UnityEngine
 			{
 				case "wait": PlayerLoop.Run(float.Parse(arg, inv)); break;
 				case "click": if (Press(arg)) { Release(); PlayerLoop.Frame(); } break;
-				case "press": Press(arg); break;
-				case "release": Release(); break;
-				case "tap":
+				case "press":
 					string[] xy = arg.Split(' ');
-					Input.PointerDown(new Vector2(float.Parse(xy[0], inv), float.Parse(xy[1], inv)));
-					PlayerLoop.Frame(); Release(); PlayerLoop.Frame();
+					float x;
+					if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, inv, out x)) { Input.PointerDown(Point(arg)); PlayerLoop.Frame(); }
+					else Press(arg);
 					break;
+				case "move": Input.PointerMove(Point(arg)); PlayerLoop.Frame(); break;
+				case "release": Release(); break;
+				case "tap": Input.PointerDown(Point(arg)); PlayerLoop.Frame(); Release(); PlayerLoop.Frame(); break;
 				case "key":
 					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), arg, true);
 					Input.KeyDown(key); PlayerLoop.Frame(); Input.KeyUp(key); PlayerLoop.Frame();
@@ -52,6 +54,13 @@ namespace UnityEngine
 			return true;
 		}
 
+		/// <summary>The pixel "X Y".</summary>
+		static Vector2 Point(string text)
+		{
+			string[] xy = text.Split(' ');
+			return new Vector2(float.Parse(xy[0], inv), float.Parse(xy[1], inv));
+		}
+
 		/// <summary>The active, enabled GUITexture on the object named so; null when there is none.</summary>
 		public static GUITexture FindButton(string name)
 		{
@@ -59,7 +68,7 @@ namespace UnityEngine
 				.Select(g => g.GetComponent<GUITexture>()).LastOrDefault(t => t != null && t.enabled);
 		}
 
-		/// <summary>Presses the pointer at the centre of the named GUITexture and runs a frame.</summary>
+		/// <summary>Puts a finger down at the centre of the named GUITexture and runs a frame.</summary>
 		public static bool Press(string name)
 		{
 			GUITexture t = FindButton(name);
@@ -69,7 +78,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>Lets go of the pointer and runs a frame.</summary>
+		/// <summary>Lifts every finger and runs a frame.</summary>
 		public static void Release() { Input.PointerUp(); PlayerLoop.Frame(); }
 
 		/// <summary>Every active GUIText's text and every enabled GUITexture's name and rect, one a line.</summary>

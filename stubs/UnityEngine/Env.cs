@@ -97,7 +97,11 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+		/// <summary>The member of SystemLanguage named by SYSTEM_LANGUAGE; English when it is unset.</summary>
+		public static SystemLanguage systemLanguage
+		{
+			get { SystemLanguage l; return Enum.TryParse(Environment.GetEnvironmentVariable("SYSTEM_LANGUAGE"), true, out l) ? l : SystemLanguage.English; }
+		}
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.NotReachable;
 		public static void OpenURL(string url) { Console.WriteLine("open url: " + url); }
 		public static void Quit() { Console.WriteLine("quit"); PlayerLoop.QuitRequested = true; }

@@ -85,7 +85,13 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text) { if (!eventPass) Drawn.Add("button \"" + text + "\" " + position); return released(position); }
 		public static void Label(Rect position, string text) { if (!eventPass) Drawn.Add("label \"" + text + "\" " + position); }
 		public static void Box(Rect position, string text) { if (!eventPass) Drawn.Add("box \"" + text + "\" " + position); }
-		public static void DrawTexture(Rect position, Texture image) { if (!eventPass) Drawn.Add("texture \"" + (image == null ? "" : image.name) + "\" " + position); }
+		/// <summary>A texture drawn under a turned GUI.matrix lists its turn in degrees (clockwise on screen).</summary>
+		public static void DrawTexture(Rect position, Texture image)
+		{
+			if (eventPass) return;
+			float turn = (float)System.Math.Atan2(matrix.m10, matrix.m00) * Mathf.Rad2Deg;
+			Drawn.Add("texture \"" + (image == null ? "" : image.name) + "\" " + position + (System.Math.Abs(turn) < 0.5f ? "" : " turned " + System.Math.Round(turn)));
+		}
 	}
 
 	public static class GUIUtility

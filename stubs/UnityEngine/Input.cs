@@ -26,8 +26,12 @@ namespace UnityEngine
 	{
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static bool pointerHeld, pointerDown, pointerUp;
+		/// <summary>A finger on the screen: it stays in the list until the end of the frame it lifts in.</summary>
+		class Finger { public int id; public Vector2 position; public bool began, moved, ended; }
+		static readonly List<Finger> fingers = new List<Finger>();
+		static bool pointerDown, pointerUp;
 		static Vector2 pointer;
+		static bool pointerHeld { get { return fingers.Exists(f => !f.ended); } }
 
 		public static Vector3 mousePosition { get { return new Vector3(pointer.x, pointer.y, 0f); } }
 		public static Vector3 acceleration { get; set; }
@@ -40,26 +44,48 @@ namespace UnityEngine
 		public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
 		public static float GetAxis(string axisName) { float v; return axes.TryGetValue(axisName, out v) ? v : 0f; }
 
-		/// <summary>Touch 0 follows the pointer: it lasts from the press to the frame of the release.</summary>
-		public static int touchCount { get { return pointerHeld || pointerUp ? 1 : 0; } }
+		/// <summary>Every finger that is down, and each lifted this frame, in the order they went down.</summary>
+		public static int touchCount { get { return fingers.Count; } }
 		public static Touch GetTouch(int index)
 		{
-			TouchPhase phase = pointerDown ? TouchPhase.Began : pointerUp ? TouchPhase.Ended : TouchPhase.Stationary;
-			return new Touch { fingerId = 0, position = pointer, phase = phase };
+			Finger f = fingers[index];
+			TouchPhase phase = f.ended ? TouchPhase.Ended : f.began ? TouchPhase.Began : f.moved ? TouchPhase.Moved : TouchPhase.Stationary;
+			return new Touch { fingerId = f.id, position = f.position, phase = phase };
 		}
-		public static Touch[] touches { get { return touchCount > 0 ? new[] { GetTouch(0) } : new Touch[0]; } }
+		public static Touch[] touches { get { Touch[] t = new Touch[touchCount]; for (int i = 0; i < t.Length; i++) t[i] = GetTouch(i); return t; } }
 
 		#region driver
-		public static void PointerDown(Vector2 at) { pointer = at; pointerHeld = true; pointerDown = true; }
-		public static void PointerUp() { pointerHeld = false; pointerUp = true; }
-		public static void PointerMove(Vector2 at) { pointer = at; }
+		/// <summary>Puts one more finger down; the mouse button goes down with the first.</summary>
+		public static void PointerDown(Vector2 at)
+		{
+			int id = 0;
+			while (fingers.Exists(f => f.id == id && !f.ended)) id++;
+			if (!pointerHeld) { pointer = at; pointerDown = true; }
+			fingers.Add(new Finger { id = id, position = at, began = true });
+		}
+		/// <summary>Lifts every finger, and the mouse button.</summary>
+		public static void PointerUp() { if (pointerHeld) pointerUp = true; foreach (Finger f in fingers) f.ended = true; }
+		/// <summary>Moves the last finger put down; the mouse follows the first finger that is down.</summary>
+		public static void PointerMove(Vector2 at)
+		{
+			Finger last = fingers.FindLast(f => !f.ended);
+			if (last == null) return;
+			last.moved |= last.position != at;
+			last.position = at;
+			if (last == fingers.Find(f => !f.ended)) pointer = at;
+		}
 		public static void KeyDown(KeyCode key) { held.Add(key); down.Add(key); }
 		public static void KeyUp(KeyCode key) { held.Remove(key); up.Add(key); }
 		public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
-		internal static bool PointerEdge { get { return pointerDown || pointerUp; } }
-		internal static void EndFrame() { down.Clear(); up.Clear(); pointerDown = pointerUp = false; }
-		internal static void Reset() { held.Clear(); EndFrame(); axes.Clear(); pointerHeld = false; pointer = Vector2.zero; acceleration = Vector3.zero; }
+		internal static bool PointerEdge { get { return fingers.Exists(f => f.began || f.ended); } }
+		internal static void EndFrame()
+		{
+			down.Clear(); up.Clear(); pointerDown = pointerUp = false;
+			fingers.RemoveAll(f => f.ended);
+			foreach (Finger f in fingers) f.began = f.moved = false;
+		}
+		internal static void Reset() { held.Clear(); fingers.Clear(); EndFrame(); axes.Clear(); pointer = Vector2.zero; acceleration = Vector3.zero; }
 		#endregion
 	}
 }

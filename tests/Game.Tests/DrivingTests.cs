@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 using Xunit;
 
@@ -103,6 +104,34 @@ namespace Game.Tests
 			Assert.Equal(422, gPlayer.Current.Credits);
 			Assert.Equal(422, gPlayer.Statistics.FrBestEarnings);
 			Assert.True(RunUntil("CC_Endless_Free", 10f));
+		}
+
+		[Theory]
+		[InlineData(1)]
+		[InlineData(2)]
+		public void ThrottleStaysHeldWhileTheArrowsOrTheWheelSteer(int steering)
+		{
+			Harness.FreshStore();
+			gSys.Info.Steering = steering;
+			PlayerLoop.Start("CC_Endless_Free");
+			Harness.Wait(2f);
+			Commands.Press("ButtonThrottle");
+			Harness.Wait(5f);
+			float speed = Number("Speed");
+			if (steering == 1) Commands.Execute("press ArrowLeft");
+			else
+			{
+				// a second finger grabs the wheel left of its centre and turns it clockwise
+				Vector2 c = Object.FindObjectOfType<MobileCarController>().Wheel.texCenter;
+				Commands.Execute(string.Format(CultureInfo.InvariantCulture, "press {0} {1}", c.x - 30f, c.y + 30f));
+				Commands.Execute(string.Format(CultureInfo.InvariantCulture, "move {0} {1}", c.x + 10f, c.y + 45f));
+				Commands.Execute(string.Format(CultureInfo.InvariantCulture, "move {0} {1}", c.x + 45f, c.y + 10f));
+			}
+			Harness.Wait(3f);
+			// the throttle's finger still pushes the car on while the other steers it, left or right
+			Assert.True(Number("Speed") > speed + 10f);
+			if (steering == 1) Assert.InRange(Car.eulerAngles.y, 180f, 350f);
+			else Assert.InRange(Car.eulerAngles.y, 10f, 180f);
 		}
 
 		[Fact]

@@ -49,6 +49,7 @@ namespace Game.Tests
 			StartRun();
 			Commands.Press("ButtonThrottle");
 			Harness.Wait(3f);
+			Commands.Execute("release");
 			Commands.Execute("key Escape");
 			Harness.Wait(1.5f);
 			Assert.Equal(0f, Time.timeScale);
@@ -74,6 +75,7 @@ namespace Game.Tests
 			StartRun();
 			Commands.Press("ButtonThrottle");
 			Harness.Wait(10f);
+			Commands.Execute("release");
 			Commands.Execute("key Escape");
 			Harness.Wait(1.5f);
 			string points = Harness.Text("Points");
@@ -132,6 +134,7 @@ namespace Game.Tests
 			Commands.Press("ButtonReverse");
 			Harness.Wait(1f);
 			Assert.Equal(CameraController.ViewModes.Reverse, View);
+			Commands.Execute("release");
 			Commands.Press("ButtonThrottle");
 			Harness.Wait(3f);
 			Assert.Equal(CameraController.ViewModes.Far, View);
