@@ -158,12 +158,6 @@ namespace Game.Tests
 			finally { System.Console.SetOut(console); }
 			Assert.Contains("TotalTimeDriven: 5", output.ToString());
 
-			// the interstitial sample shows its ad and waits out the delay before the next
-			Assert.Contains(GUI.Drawn, d => d.StartsWith("label \"Interstitial ready to show (non-personalized).\""));
-			Commands.Execute("tap 156 " + (Screen.height - 270));
-			Assert.Contains(GUI.Drawn, d => d.StartsWith("button \"Not ready (59sec)\""));
-			Assert.True(InterstitialManager.IsReady);
-
 			// the 24th mission's button: column 3, row 0
 			Commands.Execute("tap 486 " + (Screen.height - 96));
 			Assert.Equal(23, gMissionReg.ReadSlotIndex(0));
@@ -171,6 +165,19 @@ namespace Game.Tests
 			Assert.Equal(SkillNames.mHeavy, gSys.Cached.RelatedSkill);
 			Harness.Wait(0.1f);
 			Assert.Equal("Loader", Harness.Scene);
+		}
+
+		[Fact]
+		public void InterstitialSampleShowsItsAdAndWaitsOutTheDelay()
+		{
+			Harness.StartAt("Debug_Interstitial");
+			Harness.Wait(0.5f);
+			Assert.Contains(GUI.Drawn, d => d.StartsWith("label \"Interstitial ready to show (non-personalized).\""));
+			Commands.Execute("tap 125 " + (Screen.height - 270));
+			Assert.Contains(GUI.Drawn, d => d.StartsWith("button \"Not ready (59sec)\""));
+			Assert.True(InterstitialManager.IsReady);
+			Harness.Wait(0.1f);
+			Assert.Equal("Debug_Interstitial", Harness.Scene);
 		}
 
 		[Fact]
