@@ -107,8 +107,12 @@ public class CameraController : MonoBehaviour {
 
             if (releaseStatic)
             {
-                // cacheMode is written only on entering reverse, so releasing reverse restores
-                // whatever mode was active before.
+                // A released static shot gives back the mode it replaced.
+                if (ViewMode == ViewModes.Static)
+                    ViewMode = cacheMode;
+
+                // cacheMode is written on entering reverse or the static shot, so releasing either
+                // restores whatever mode was active before.
                 if (reverse && ViewMode != ViewModes.Reverse)
                 {
                     cacheMode = ViewMode;
@@ -123,7 +127,9 @@ public class CameraController : MonoBehaviour {
             else
             {
                 // Until releaseStatic is set again, Static is forced every frame and reverse
-                // switching is suspended.
+                // switching is suspended. Reverse already holds the mode to go back to.
+                if (ViewMode != ViewModes.Static && ViewMode != ViewModes.Reverse)
+                    cacheMode = ViewMode;
                 ViewMode = ViewModes.Static;
             }
 
@@ -237,6 +243,7 @@ public class CameraController : MonoBehaviour {
     }
 	
 	public void switchToStatic(Vector3 camPos, Vector3 targetPos, bool releaseByTime, float releaseTime){
+		bool drifting = !releaseStatic;
 		releaseStatic=false;
         storeRef = camPos;
         myTransform.position = storeRef;
@@ -245,7 +252,8 @@ public class CameraController : MonoBehaviour {
             useStaticTarget = true;
         else useStaticTarget = false;
         myTransform.LookAt(targetPos);
-        StartCoroutine(smoothRepositioning(storeRef));
+        // A drift still running from an earlier call goes on around the new storeRef.
+        if (!drifting) StartCoroutine(smoothRepositioning(storeRef));
         if(releaseByTime) StartCoroutine(staticTimer(releaseTime));
 	}
 
@@ -325,7 +333,7 @@ public class CameraController : MonoBehaviour {
         // This uses unscaled time, so the drift carries on when timeScale is 0. The position
         // factor grows only 0.001 per second, which makes the approach very slow, while the FOV
         // reaches genFov after 4 s.
-        while (Vector3.Distance(transform.position, storeVec) > 0.2f)
+        while (!releaseStatic && Vector3.Distance(transform.position, storeVec) > 0.2f)
         {
             transform.position = Vector3.Lerp(transform.position, storeVec, (Time.unscaledTime - offset) * 0.001f);
             GetComponent<Camera>().fieldOfView = Mathf.Lerp(lastFov, genFov, (Time.unscaledTime - offset) * 0.25f);
@@ -333,8 +341,10 @@ public class CameraController : MonoBehaviour {
         }
         yield return new WaitForEndOfFrame();
         // Each pass picks a new point around the original storeRef rather than around the last
-        // point, so the drift stays within 8 units of where the shot was placed.
-        StartCoroutine(smoothRepositioning(storeRef));
+        // point, so the drift stays within 8 units of where the shot was placed. It ends once
+        // the static shot is released.
+        if (!releaseStatic)
+            StartCoroutine(smoothRepositioning(storeRef));
     }
 
     private Vector3 randomVector3(Vector3 reference, float range)

@@ -136,8 +136,10 @@ public class CarSoundController : MonoBehaviour
 
 		On.Source.Play();
 		Idle.Source.Play();
-		Brake.Source.Play();
-		Skid.Source.Play();
+		if (Brake.enabled)
+			Brake.Source.Play();
+		if (Skid.enabled)
+			Skid.Source.Play();
 
 		if (Rolling.enabled)
 			Rolling.Source.Play();
@@ -167,7 +169,8 @@ public class CarSoundController : MonoBehaviour
 	{
 		// Brake noise needs both pedal and wheel speed. Example: brake 1 at average wheel speed 5
 		// gives 0.5 times Brake.Volume.
-		Brake.Source.volume = Mathf.Clamp01(carController.brake * Mathf.Abs(AverageWheelVelo()) * 0.1f) * Brake.Volume;
+		if (Brake.enabled)
+			Brake.Source.volume = Mathf.Clamp01(carController.brake * Mathf.Abs(AverageWheelVelo()) * 0.1f) * Brake.Volume;
 
 		// The brake hiss is armed only above 4.5 and disarmed when it fades out, so it plays once
 		// per hard stop.
@@ -434,7 +437,7 @@ public class CarSoundController : MonoBehaviour
 			// hit.
 			if (volumeFactor > 0.9f)
             {
-				if (!CrashFast.Source.isPlaying)
+				if (CrashFast.enabled && !CrashFast.Source.isPlaying)
 				{
 					CrashFast.Source.volume = Mathf.Clamp01(volumeFactor * CrashFast.Volume);
 					CrashFast.Source.Play();
@@ -448,7 +451,7 @@ public class CarSoundController : MonoBehaviour
 				}
             }
 
-			if (!CrashSlow.Source.isPlaying)
+			if (CrashSlow.enabled && !CrashSlow.Source.isPlaying)
 			{
 				CrashSlow.Source.volume = Mathf.Clamp01(volumeFactor * CrashSlow.Volume);
 				CrashSlow.Source.Play();
@@ -461,7 +464,7 @@ public class CarSoundController : MonoBehaviour
 				}
 			}
 
-			if (!Scrape.Source.isPlaying)
+			if (Scrape.enabled && !Scrape.Source.isPlaying)
 			{
 				Scrape.Source.volume = SetScrapeVolume(collInfo, 1f);
 				Scrape.Source.loop = false;
@@ -479,8 +482,11 @@ public class CarSoundController : MonoBehaviour
 
 	private void OnCollisionExit()
     {
-		Scrape.Source.volume = 0f;
-		Scrape.Source.loop = false;
+		if (Scrape.enabled)
+		{
+			Scrape.Source.volume = 0f;
+			Scrape.Source.loop = false;
+		}
 
 		if (!!Scrape.Pfx && Scrape.Pfx.isPlaying)
         {
@@ -492,6 +498,8 @@ public class CarSoundController : MonoBehaviour
     {
 		// While contact continues, the scrape volume is divided by 10 against 1 on first impact,
 		// and the source loops until exit.
+		if (!Scrape.enabled)
+			return;
 		Scrape.Source.volume = SetScrapeVolume(collInfo, 10f);
 		Scrape.Source.loop = true;
 		if (!Scrape.Source.isPlaying)

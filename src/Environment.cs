@@ -15,9 +15,12 @@ public class Environment : MonoBehaviour
 	void Start()
 	{
 		// Without a dome the component removes itself. Destroy takes effect after Start, so this
-		// Start still finishes.
+		// Start still finishes, and it is disabled so that Update does not run on the missing dome.
 		if (!Dome)
+		{
 			Destroy(this);
+			enabled = false;
+		}
 
 		reference = transform;
 		rot = Quaternion.identity;

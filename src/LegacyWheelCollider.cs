@@ -207,7 +207,8 @@ public class LegacyWheelCollider : MonoBehaviour
 	{
 		get 
 		{
-			return m_wheelAngularVelocity;
+			// Angular velocity is in degrees per second: 360 degrees a turn, 60 seconds a minute.
+			return m_wheelAngularVelocity / 6.0f;
 		}
 	}
 	

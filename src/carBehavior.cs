@@ -269,6 +269,8 @@ public class CarBehavior : MonoBehaviour {
         // The original particle values are captured once here. calculateExhaustFx offsets from
         // them every frame, so they must be read before any scaling happens.
         ExhaustFx.calculate = ExhaustFx.One != null;
+        if (!ExhaustFx.calculate)
+            return;
 
         ExhaustFx.oLife = ExhaustFx.One.startLifetime;
         ExhaustFx.oMax = ExhaustFx.One.maxParticles;
@@ -292,7 +294,7 @@ public class CarBehavior : MonoBehaviour {
         // debug / monitoring prod
         throttleConverted = carControl.throttle;
         brakeForceConverted = carControl.brake;
-        rpmConverted = soundControl.factorRpmAbs;
+        rpmConverted = soundControl != null ? soundControl.factorRpmAbs : 0f;
         torqueConverted = drivetrain.torque / drivetrain.maxTorque;
         gPlayer.ActorPosition3D = this.transform.position;
 

@@ -108,9 +108,10 @@ public class wsCarGlow : MonoBehaviour
 		}
 		else
 		{
-			// Auto-disabling modes start dark and let Disabling and the fade raise intensity once
-			// the camera is in range.
-			Intensity.current = Intensity.wanted = 0;
+			// Auto-disabling modes start dark and let Disabling and the fade raise intensity to
+			// initial once the camera is in range.
+			Intensity.current = 0;
+			Intensity.wanted = Intensity.initial;
 		}
 	}
 

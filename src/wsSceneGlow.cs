@@ -193,11 +193,12 @@ public class wsSceneGlow : MonoBehaviour{
 	
 	private void fadeIntensity(){
 		// Values are compared at two decimals so the lerp can stop rather than creep forever.
-		bool cancelFade 									= autoActiveState 
+		// A hidden glow (autoActiveState false) fades toward overrideAd, a shown one toward wanted.
+		bool cancelFade 									= !autoActiveState 
 															? Mathf.Round(Intensity.current * 100) / 100 == Mathf.Round(Intensity.overrideAd * 100) / 100
 															: Mathf.Round(Intensity.current * 100) / 100 == Mathf.Round(Intensity.wanted * 100) / 100;
 		if(!cancelFade){
-			Intensity.current 									= !autoActiveState
+			Intensity.current 									= autoActiveState
 																? Mathf.Lerp(Intensity.current, Intensity.wanted, 				 Time.deltaTime * Intensity.changeSpeed) 
 																: Mathf.Lerp(Intensity.current, Intensity.overrideAd,            Time.deltaTime * Intensity.changeSpeed);
 			

@@ -74,6 +74,7 @@ namespace Game.Tests
 			Harness.StartAt("Debug");
 			GameObject cam = make("cam", typeof(Camera));
 			cam.transform.position = new Vector3(0, 0, -10);
+			cam.transform.eulerAngles = new Vector3(0, 180, 0);
 			GameObject lit = make("lit");
 			LegacyLightmapElement element = lit.AddComponent<LegacyLightmapElement>();
 			element.Index = 3;
@@ -85,6 +86,14 @@ namespace Game.Tests
 			wsSceneGlow far = make("far", typeof(MeshRenderer)).AddComponent<wsSceneGlow>();
 			far.DisableType = wsSceneGlow.DisableTypeCollection.Instant;
 			far.visibilityRange = 5f;
+			// out of range, a fading glow fades out; a car glow seen head-on lights up
+			wsSceneGlow fading = make("fading", typeof(MeshRenderer)).AddComponent<wsSceneGlow>();
+			fading.DisableType = wsSceneGlow.DisableTypeCollection.Fade;
+			fading.Intensity.changeType = wsSceneGlow.IntensityParam.Type.Fade;
+			fading.Intensity.changeSpeed = 30f;
+			fading.visibilityRange = 5f;
+			wsCarGlow headlight = make("headlight", typeof(MeshRenderer)).AddComponent<wsCarGlow>();
+			headlight.AutoDisabling.DisableType = wsCarGlow.AutoDisablingParam.Type.Instant;
 			Harness.Wait(0.3f);
 
 			Assert.Equal(3, lit.GetComponent<MeshRenderer>().lightmapIndex);
@@ -93,6 +102,8 @@ namespace Game.Tests
 			Assert.Equal(new Color(0.5f, 0.25f, 0f, 0f), near.GetComponent<Renderer>().material.GetColor("_TintColor"));
 			Assert.True(near.GetComponent<Renderer>().enabled);
 			Assert.False(far.GetComponent<Renderer>().enabled);
+			Assert.False(fading.GetComponent<Renderer>().enabled);
+			Assert.True(headlight.GetComponent<Renderer>().enabled);
 		}
 
 		[Fact]

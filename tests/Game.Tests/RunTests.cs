@@ -139,6 +139,15 @@ namespace Game.Tests
 			Harness.Wait(3f);
 			Assert.Equal(CameraController.ViewModes.Far, View);
 
+			// a timed static shot gives the view back when it ends, and its drift ends with it
+			CameraController cam = Object.FindObjectOfType<CameraController>();
+			cam.switchToStatic(Car.position + new Vector3(2f, 6f, 2f), Vector3.zero, true, 1f);
+			Harness.Wait(0.5f);
+			Assert.Equal(CameraController.ViewModes.Static, View);
+			Harness.Wait(3.5f);
+			Assert.Equal(CameraController.ViewModes.Far, View);
+			Assert.Equal(35f, cam.GetComponent<Camera>().fieldOfView, 1);
+
 			Car.GetComponent<CarBehavior>().incomingDamage = 1000;
 			Harness.Wait(0.5f);
 			Assert.Equal(CameraController.ViewModes.Static, View);
