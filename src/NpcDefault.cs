@@ -152,9 +152,9 @@ public class NpcDefault : MonoBehaviour
         while (boostTime < timeMax)
         {
             boostTime += Time.deltaTime;
-            // The lerp factor reduces to boostTime, so it reaches 1, the original torque, after
-            // one second even when timeMax is longer.
-            myEngine.EngineStats.TorqueMultiplier = Mathf.Lerp(boostPower, origPower, timeMax - (timeMax - boostTime));
+            // The lerp factor is the share of the boost gone by, so the original torque is
+            // reached at timeMax.
+            myEngine.EngineStats.TorqueMultiplier = Mathf.Lerp(boostPower, origPower, boostTime / timeMax);
             yield return new WaitForEndOfFrame();
         }
         myEngine.EngineStats.TorqueMultiplier = origPower;
@@ -234,7 +234,7 @@ public class NpcDefault : MonoBehaviour
         float brakeVal = allowedSpeed - (allowedSpeed * Mathf.Clamp01(1 - (frontHitDistance / frontHitLength)));
 
         //BASED ON THE DEVIATION FROM THE WAYPOINT, FURTHER OVERCAST THE esTarget SPEED
-        float brakeVal2 = brakeVal * (Mathf.Clamp((1 - (roadAngle / 66)), .5f, 1));
+        float brakeVal2 = brakeVal * (Mathf.Clamp((1 - (Mathf.Abs(roadAngle) / 66)), .5f, 1));
         
         //FILTER TO ADD FROM OTHER FACTORS (WAITING FOR LIGHTS)
         targetSpeed = brakeVal2;
@@ -345,6 +345,9 @@ public class NpcDefault : MonoBehaviour
         else fHitDistMatrix[1] = frontHitLength;
 
         //CACHE MIDDLE HIT DISTANCE
+        // The car ahead is known only while the centre ray still hits it.
+        frontMan = null;
+        playerInFront = null;
         if (Physics.Raycast(ScanFC.Origin.position, ScanFC.Origin.forward, out ScanFC.Hit, frontHitLength, castAgainst))
         {
             if (ScanFC.Hit.rigidbody)

@@ -42,8 +42,8 @@ public class NpcFx : MonoBehaviour {
 			if ( e.Reverse && !reverse) {reverse=true;ReverseLights.enabled=reverse;}
 			else if ( e.Reverse == false && reverse) {reverse=false;ReverseLights.enabled=reverse;}
 		}
-		// A blink coroutine starts only when the mode changes; clearing blink first ends the
-		// running loop after its current 0.4 s wait.
+		// A blink coroutine starts only when the mode changes; the running loop ends after its
+		// current cycle, once it sees the mode it was started for has gone.
 		if ( BlinkMode != lastBlinkMode) {
 			blink = false;
 			switch ( BlinkMode ) {
@@ -78,7 +78,8 @@ public class NpcFx : MonoBehaviour {
 	/// </summary>
 	IEnumerator blinkProcess( Renderer element) {
 		bool hazard = (element == null) ? true : false;
-		while ( blink) {
+		BlinkModes mode = BlinkMode;
+		while ( blink && BlinkMode == mode) {
 			if ( hazard == false) {
 				element.enabled = true;
 				yield return new WaitForSeconds(.40f);

@@ -150,9 +150,9 @@ public class NpcPolice : MonoBehaviour {
 		Vector3 dirX = (Navi.me.position - Navi.player.position).normalized;
 		bool dirR =  (Vector3.Dot ( dirX, Navi.player.right) > 0) ? true : false;
 		bool dirF = Vector3.Dot ( dirX, Navi.player.forward) > 0;		
-		// The cars count as heading the same way when the signed angle difference is under 89
-		// degrees.
-		bool angleEqual =  Mathf.DeltaAngle ( Navi.me.rotation.eulerAngles.y, Navi.player.rotation.eulerAngles.y) < 89;
+		// The cars count as heading the same way when the angle between their headings is under
+		// 89 degrees, to either side.
+		bool angleEqual =  Mathf.Abs ( Mathf.DeltaAngle ( Navi.me.rotation.eulerAngles.y, Navi.player.rotation.eulerAngles.y)) < 89;
 		if ( ptmDist > 20) {
 			if ( !dirF) {
 				// The offset shrinks from 2.5 to 0.5 as the distance drops from 10 to 0; at 5
@@ -181,10 +181,10 @@ public class NpcPolice : MonoBehaviour {
 		
 		float dev =  deviationAngle ();
 		brakeBySpeed = Mathf.Clamp01 ( ( engine.Kmh - wantedSpeed) *.05f);
-		// Brake for the turn only when the angle is past full steering lock and speed is above 15
-		// km/h; at twice the lock angle this adds 0.2.
-		if ( dev > engine.maxSteerAngle && engine.Kmh > 15) {
-			brakeByAngle = Mathf.Clamp01 ( dev/engine.maxSteerAngle/10.0f);
+		// Brake for the turn, to either side, only when the angle is past full steering lock and
+		// speed is above 15 km/h; at twice the lock angle this adds 0.2.
+		if ( Mathf.Abs ( dev) > engine.maxSteerAngle && engine.Kmh > 15) {
+			brakeByAngle = Mathf.Clamp01 ( Mathf.Abs ( dev)/engine.maxSteerAngle/10.0f);
 		} else {
 			brakeByAngle = 0;
 		}
@@ -216,9 +216,9 @@ public class NpcPolice : MonoBehaviour {
 
 	private float overrideSteer() {
 		// Side hits closer than 3 units and front hits closer than 10 push the steering away from
-		// that side; front hits count half.
-		float fSteer = (1- (Mathf.Clamp01 ( Navi.hitSideRight.distance/3.0f)) + ((1- (Mathf.Clamp01 ( Navi.hitFrontRight.distance/10.0f)))*.5f) );
-		float sternSteer = ((1- (Mathf.Clamp01 ( Navi.hitSideLeft.distance/3.0f))+((1- (Mathf.Clamp01 ( Navi.hitFrontLeft.distance/10.0f)))*.5f) )*-1f);
+		// that side; front hits count half. A ray that missed reports distance 0 and pushes nothing.
+		float fSteer = ((Navi.hitSideRight.collider ? 1- (Mathf.Clamp01 ( Navi.hitSideRight.distance/3.0f)) : 0) + ((Navi.hitFrontRight.collider ? 1- (Mathf.Clamp01 ( Navi.hitFrontRight.distance/10.0f)) : 0)*.5f) );
+		float sternSteer = (((Navi.hitSideLeft.collider ? 1- (Mathf.Clamp01 ( Navi.hitSideLeft.distance/3.0f)) : 0)+((Navi.hitFrontLeft.collider ? 1- (Mathf.Clamp01 ( Navi.hitFrontLeft.distance/10.0f)) : 0)*.5f) )*-1f);
 
 		return (fSteer + sternSteer);
 	}
@@ -254,7 +254,12 @@ public class NpcPolice : MonoBehaviour {
 		if ( Physics.Raycast ( Navi.rayPointC.position, -Navi.rayPointC.up, out Navi.hitDown, 50) && Navi.hitDown.collider && Navi.hitDown.collider.transform.parent && Navi.hitDown.collider.transform.parent.GetComponent<TileProperties>()) {
 			currenTile = Navi.hitDown.collider.transform.parent.GetComponent<TileProperties>();
 			if ( currenTile) {
+				// The route starts at the tile's nearest waypoint that runs the car's way.
 				waypoint = null;
+				foreach ( NpcWaypoint point in currenTile.AllWaypoints) {
+					if ( Vector3.Angle ( point.transform.forward, Navi.me.forward) < 80 && (!waypoint || Vector3.Distance ( Navi.me.position, point.transform.position) < Vector3.Distance ( Navi.me.position, waypoint.transform.position))) waypoint = point;
+				}
+				if ( !waypoint) return;
 				Navi.target = waypoint.transform.position;
 				allowedSpeed = waypoint.KmhLimit;
 				switch ( waypoint.FxOrder ) {

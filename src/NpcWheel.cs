@@ -40,14 +40,14 @@ public class NpcWheel : MonoBehaviour {
 		} else {
 			Model.position = center - wColliderTransform.up * avgSuspensionDist * transform.localScale.y;
 		}
-		// The angle is reset after it grows large, which keeps the float from losing precision.
-		if ( fwdAngle > 360000) {
+		// The angle is reset after it grows large either way, which keeps the float from losing precision.
+		if ( Mathf.Abs ( fwdAngle) > 360000) {
 			fwdAngle = 0;
 		}
 		// Each rpm turns 6 degrees per second, and rpm is clamped to ±1500 so the spin speed stays
 		// within ±9000 degrees per second.
 		fwdAngle += Mathf.Clamp( wCollider.rpm, -1500, 1500) * 6 * Time.deltaTime;
-		Model.rotation = wColliderTransform.rotation * Quaternion.Euler ( fwdAngle, wCollider.steerAngle, wColliderTransform.rotation.z);
+		Model.rotation = wColliderTransform.rotation * Quaternion.Euler ( fwdAngle, wCollider.steerAngle, 0);
 	
 	}
 }

@@ -31,6 +31,8 @@ public class TileSpawnPoint : MonoBehaviour {
             Debug.LogError("UNABLE TO FIND 'AssociatedIndex' @ TileSpawnPoint.Start()");
             gSys.LoadInfo.Scene = "Menu_Main";
             SceneManager.LoadScene("Loader");
+            enabled = false;
+            return;
         }
 
         wtManager.staticPoints.Add(this);

@@ -18,10 +18,10 @@ public class TrafficLight : MonoBehaviour {
 	bool hasMultiple;
 	BoxCollider zone;
 	void Start(){
-		disableAllChips ();
 		// More than three chips in total switches every toggle to loop over the arrays; otherwise
 		// only index 0 of each colour is touched, so each array needs at least one entry.
 		hasMultiple = ((LightChipsRed.Length + LightChipsYellow.Length + LightChipsGreen.Length) > 3);
+		disableAllChips ();
 		
 		// Requires a child named "trigger" with a BoxCollider; without it Start throws and every
 		// later layer change fails.
@@ -92,12 +92,12 @@ public class TrafficLight : MonoBehaviour {
 	}
 	
 	IEnumerator yellowPhase(){			
-		// Blinks with a 1.5 s period until State leaves Free; the last toggle may still run once
-		// after the change.
+		// Blinks with a 1.5 s period until State leaves Free; yellow is not lit again once State
+		// has changed, since the next phase handles it.
 		while(State == States.Free){
 			toggleYellow(false);
 			yield return new WaitForSeconds(.75f);
-			toggleYellow(true);
+			if (State == States.Free) toggleYellow(true);
 			yield return new WaitForSeconds(.75f);
 		}
 	}

@@ -241,6 +241,23 @@ namespace Game.Tests
 			Assert.True(cop.transform.Find("sirenL").GetComponent<Renderer>().enabled);
 			Assert.True(cop.transform.Find("slow").GetComponent<AudioSource>().isPlaying);
 
+			// ahead and facing the player, turned either way, it heads for the player
+			cop.transform.position = new Vector3(0, 0, 90);
+			cop.transform.eulerAngles = new Vector3(0, 170, 0);
+			Harness.Wait(0.1f);
+			Assert.Equal(car.transform.position, cop.Navi.target);
+			// behind and turned away to either side, it brakes for the turn
+			NpcEngine engine = cop.GetComponent<NpcEngine>();
+			engine.EngineStats.SpeedAngle = new AnimationCurve(new Keyframe(0, 30), new Keyframe(200, 30));
+			foreach (float yaw in new[] { 90f, -90f })
+			{
+				cop.transform.position = new Vector3(0, 0, 10);
+				cop.transform.eulerAngles = new Vector3(0, yaw, 0);
+				cop.GetComponent<Rigidbody>().velocity = cop.transform.forward * 10f;
+				Harness.Wait(0.1f);
+				Assert.InRange(engine.Brake, 0.2f, 0.4f);
+			}
+
 			// the pursuer falls far behind and is gone; the violation clears within a second
 			drive(1000, 30);
 			Harness.Wait(0.1f);
@@ -292,6 +309,40 @@ namespace Game.Tests
 			Harness.Wait(3f);
 			Assert.Equal("G 2", shows(first));
 			Assert.Equal("R stop 11", shows(second));
+		}
+
+		[Fact]
+		public void LightLeavingItsYellowBlinkShowsOnlyItsNewColour()
+		{
+			empty();
+			TrafficLight stop = signal("stop"), go = signal("go");
+			// both blink yellow and are in the dark half when they change
+			Harness.Wait(0.1f);
+			stop.State = TrafficLight.States.Stop;
+			go.State = TrafficLight.States.Go;
+			Harness.Wait(2f);
+			Assert.Equal("R stop 11", shows(stop));
+			Assert.Equal("G 2", shows(go));
+		}
+
+		[Fact]
+		public void NpcBlinkerBlinksOnlyTheSideOfItsMode()
+		{
+			empty();
+			NpcFx fx = Object.Instantiate(npc("Npc")).GetComponent<NpcFx>();
+			fx.BlinkMode = NpcFx.BlinkModes.Left;
+			Harness.Wait(1f);
+			fx.BlinkMode = NpcFx.BlinkModes.Right;
+			Harness.Wait(1f);
+			bool left = false, right = false;
+			for (float t = 0f; t < 2f; t += PlayerLoop.FrameTime)
+			{
+				PlayerLoop.Frame();
+				left |= fx.BlinkerLeft.enabled;
+				right |= fx.BlinkerRight.enabled;
+			}
+			Assert.False(left);
+			Assert.True(right);
 		}
 
 		[Fact]
