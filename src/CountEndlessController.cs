@@ -155,7 +155,8 @@ public class CountEndlessController : MonoBehaviour
 		}
 		if (ButtonVAd)
 		{
-			if (!vaInit && finishCounting && Advertisement.isInitialized)
+			// The offer waits for cleanUp's balance field, so a double of the earnings is counted first.
+			if (!vaInit && finishCounting && newBalance && Advertisement.isInitialized)
 			{
 				// This shows only the bonus part: currentEarnings plus a rounded percentage, minus
 				// currentEarnings. For example 400 earnings at factor 27 gives +108.

@@ -106,14 +106,14 @@ public class GamePlayHandler : MonoBehaviour {
 		Instantiate(Resources.Load("UI/Global/fadeInFx"));
 		Resources.UnloadUnusedAssets();
 		//----------------------------------------------
-		var refSpot = GameObject.Find("_startPos").transform;
+		var refSpot = GameObject.Find("_startPos") ? GameObject.Find("_startPos").transform : null;
 		try {
 			Instantiate(
 			Resources.Load<GameObject>("Player/" + (LoadOverride.Length > 0 ? LoadOverride : gCarReg.CarsByName[gPlayer.Current.Car].loadingName)),
 			refSpot ? refSpot.position : startPoint,
 			refSpot ? refSpot.rotation : startRot);
 		} catch {
-			Debug.LogWarning("[GamePlayHandler]: <ArgumentExeption> catched! Unable to load '"+(LoadOverride.Length > 0 ? LoadOverride : gCarReg.CarsByName[gPlayer.Current.Car].loadingName)+"'.");
+			Debug.LogWarning("[GamePlayHandler]: <ArgumentExeption> catched! Unable to load '"+(LoadOverride.Length > 0 ? LoadOverride : gPlayer.Current.Car.ToString())+"'.");
 			gSys.LoadInfo.Scene = "Menu_Main";
 			SceneManager.LoadScene("Loader");
 			return;

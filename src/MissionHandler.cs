@@ -368,6 +368,7 @@ public class MissionHandler : MonoBehaviour
     IEnumerator buildOptionals()
     {
         var opt = Mission.Optional;
+        float rowOffset = 0.03f;
 
         // Waits one frame before building the optional fields.
         yield return new WaitForEndOfFrame();
@@ -387,16 +388,16 @@ public class MissionHandler : MonoBehaviour
 
             bool nextOptionalUsesExt;
 
-            // Row spacing comes from the previous optional's width: 0.135 per row if it used the
-            // wide field, else 0.12. With i = 2 after a wide one the row sits at -(0.03 + 0.135 *
-            // 2) = -0.30.
+            // Each row sits below the previous one by that one's height: 0.135 for the wide field,
+            // else 0.12. A wide field then two small ones sit at -0.03, -0.165 and -0.285.
             if (i > 0)
                 nextOptionalUsesExt = opt[i - 1].ColorCapable;
             else
                 nextOptionalUsesExt = opt[i].ColorCapable;
 
             newOptionalField.transform.parent = FieldOptional.Mover;
-            float newPosition = -(0.03f + (nextOptionalUsesExt ? 0.135f : 0.12f) * i);
+            if (i > 0) rowOffset += nextOptionalUsesExt ? 0.135f : 0.12f;
+            float newPosition = -rowOffset;
             newOptionalField.transform.localPosition = new Vector3(-0.5f, newPosition, 1f);
             FieldOptional.Container.Add(newOptionalField);
 

@@ -41,7 +41,7 @@ public class MultiplierFromOpposite : MonoBehaviour
             RaycastHit near;
 
             // ray-cast for sensing usable oncoming traffic
-            if (Physics.Raycast(gp.pTrans.position + (Vector3.up * 0.5f), Vector3.up, out near, 50f))
+            if (Physics.Raycast(gp.pTrans.position + (Vector3.up * 0.5f), gp.pTrans.forward, out near, 50f))
                 oppositeState = (near.collider && (Vector3.Angle(near.collider.transform.forward, gp.pTrans.forward) > 89f)) ? true : false;
             else
                 oppositeState = false;
@@ -94,7 +94,8 @@ public class MultiplierFromOpposite : MonoBehaviour
         {
             oppositeLevel -= 1;
             oppositeLevelEpRequired *= 0.5f;
-            oppositeLastLevelEp = oppositeLevelEpRequired * 0.5f;
+            // Level 0 starts at nothing.
+            oppositeLastLevelEp = oppositeLevel > 0 ? oppositeLevelEpRequired * 0.5f : 0f;
         }
 
         // Progress from 0 to 1 within the current level.
@@ -107,7 +108,7 @@ public class MultiplierFromOpposite : MonoBehaviour
             FinalMultiplier =  Mathf.Clamp((float)oppositeLevel * 0.25f, 0f, 1f);
 
             if (visualize)
-                vis.setSpeedLevel("Lv. " + (oppositeLevel < 3 ? oppositeLevel.ToString() : "max"), oppositeLevel < 4 ? oppositeLevelPercentage : 0f);
+                vis.setSpeedLevel("Lv. " + (oppositeLevel < 4 ? oppositeLevel.ToString() : "max"), oppositeLevel < 4 ? oppositeLevelPercentage : 0f);
         }
 
         else

@@ -61,7 +61,8 @@ public class MultiplierFromOvertake : MonoBehaviour
         {
             Level -= 1;
             experienceRequired *= 0.5f;
-            experienceRequiredLast = experienceRequired * 0.5f;
+            // Level 0 starts at nothing.
+            experienceRequiredLast = Level > 0 ? experienceRequired * 0.5f : 0f;
         }
 
         experienceAsPercentage = (experiencePointsTotal - experienceRequiredLast) / (experienceRequired - experienceRequiredLast);

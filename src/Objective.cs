@@ -289,6 +289,8 @@ public class Objective : MonoBehaviour {
             #endregion
             #region Conditions
             //Info: Trigger Checkpoint before! changing 'index'
+            // An objective that finished this frame has its verdict; the condition no longer runs.
+            if (!Freezed)
             switch (Condition) {
                 case ConditionTypes.BrakeForce:
                     conditionBrakeForce();
@@ -581,12 +583,12 @@ public class Objective : MonoBehaviour {
         if (Zones[index].Inside) {
             if (index < length) {
                 // Next timer/checkpoint
-                cTimeOffsetUpToDate = false;                
+                cTimeOffsetUpToDate = ZeroFirst = false;                
                 shootHint(index);
                 index++;
             } else {
                 // Last timer done
-                cTimeOffsetUpToDate = false;
+                cTimeOffsetUpToDate = ZeroFirst = false;
                 shootHint(index);
                 index = 0;
             }
@@ -959,7 +961,8 @@ public class Objective : MonoBehaviour {
     /// </summary>
     private void ClearVisuals () {
         try {
-            Destroy(borders[index]);
+            // A zone may have an icon and no border.
+            if (index < borders.Count) Destroy(borders[index]);
             Destroy(icons[index]);
         } catch (System.ArgumentOutOfRangeException) {
             Debug.LogWarning("[Objective]: 'ClearVisuals' <IndexOutOfRangeException> catched!");

@@ -205,6 +205,27 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void ChainTimerOfAPointsGoalGivesLaterLegsTheirZonesTime()
+		{
+			Prepare();
+			Play();
+			Level();
+			PlayerTriggerCheck gate = Zone("Gate", 10f, 4f), far = Zone("Far", 500f, 4f);
+			gate.TimeToPass = far.TimeToPass = 20f;
+			Mission((m, d) => {
+				d.Objectives = new[] { Goal(m, Objective.ObjectiveTypes.PointsDefault, gate, far) };
+				d.Objectives[0].Condition = Objective.ConditionTypes.ChainTime;
+				d.Objectives[0].ChainInitTime = 100f;
+			});
+			Harness.Wait(1.5f);
+			Assert.InRange(float.Parse(Field("Condition").Value.text.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture), 90f, 100f);
+			Commands.Press("ButtonThrottle");
+			Harness.Wait(3f);
+			// past the first checkpoint the clock runs from the next zone's 20 s
+			Assert.InRange(float.Parse(Field("Condition").Value.text.Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture), 10f, 20f);
+		}
+
+		[Fact]
 		public void WreckedCarFailsTheParkingMission()
 		{
 			Prepare();
