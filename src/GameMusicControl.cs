@@ -85,6 +85,8 @@ public class GameMusicControl : MonoBehaviour
 		
 		TryFailed.Source = newAudioSource(TryFailed);
 		ThrowMessage.Source = newAudioSource(ThrowMessage);
+		Hint.Source = newAudioSource(Hint);
+		Warning.Source = newAudioSource(Warning);
 		FuelWarning.Source = newAudioSource(FuelWarning);
 		VoiceWarning.Source = newAudioSource(VoiceWarning);
 		FatalCrash.Source = newAudioSource(FatalCrash);
@@ -132,7 +134,7 @@ public class GameMusicControl : MonoBehaviour
 		
 		while(fade <= 1f)
 		{
-			// Dips from 1 to 0.4 over half a second; the recovery starts at 0.2 and takes one
+			// Dips from 1 to 0.4 over half a second; the recovery rises from 0.4 and takes one
 			// second.
 			fade = (Time.time - tOff) * 2f;
 			masterMusicVolume = Mathf.Lerp(1f, 0.4f, fade);
@@ -146,7 +148,7 @@ public class GameMusicControl : MonoBehaviour
 		while(fade <= 1f)
 		{
 			fade = (Time.time - tOff);
-			masterMusicVolume = Mathf.Lerp(0.2f, 1f, fade);
+			masterMusicVolume = Mathf.Lerp(0.4f, 1f, fade);
 			yield return new WaitForEndOfFrame();
 		}
 		dampingRuns = false;

@@ -334,10 +334,9 @@ public class MainMenu : MonoBehaviour
         if(res == 11)
         {
             this.callSound("button");
-            // Switches 11 and 12 both flip Quality, and refreshSettings shows them as a pair, 11
-            // on when Quality is off.
-            var qs = gSys.Info.Quality;
-            gSys.Info.Quality = !qs;
+            // Switch 11 selects low quality and 12 high, and refreshSettings shows them as a pair,
+            // 11 on when Quality is off.
+            gSys.Info.Quality = false;
             this.refreshSettings();
             dialog.respond = 0;
         }
@@ -346,8 +345,7 @@ public class MainMenu : MonoBehaviour
         if(res == 12)
         {
             this.callSound("button");
-            var qs = gSys.Info.Quality;
-            gSys.Info.Quality = !qs;
+            gSys.Info.Quality = true;
             this.refreshSettings();
             dialog.respond = 0;
         }

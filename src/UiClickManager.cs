@@ -187,7 +187,8 @@ public class UiClickManager : MonoBehaviour
 			if (Input.GetMouseButtonUp (0))
 			{
 				releaseVec = new Vector2 (Input.mousePosition.x / sw, Input.mousePosition.y / sh);
-				heldDownTime = 0;
+				// The whole press is timed here, so that Update's tap test sees how long it was held.
+				timerWhileHeld ();
 			}
 
 			if (IsHeldDown)

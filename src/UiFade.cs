@@ -34,6 +34,7 @@ public class UiFade : MonoBehaviour
 		if (GetComponent<GUIText>() == null && GetComponent<GUITexture>() == null)
 		{
 			Destroy (this);
+			return;
 		}
 
 		// The lower clamp keeps the lerp division in shwubbleColor away from zero.

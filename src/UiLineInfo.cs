@@ -201,16 +201,16 @@ public class UiLineInfo : MonoBehaviour
 			GlowEffect.my.pixelInset = myRef.my.pixelInset;
 			GlowEffect.my.color = Color.clear;
 
-			// The animation is added only when both the positive and loop clips are set; the
-			// one-shot and loop methods check these flags only.
-			if (glowCanShot && glowCanLoop)
+			// The animation is added when the positive or the loop clip is set, with each clip
+			// that is set; the one-shot and loop methods check these flags.
+			if (glowCanShot || glowCanLoop)
 			{
 				GlowEffect.gameObject.AddComponent<Animation>();
 				
 				GlowEffect.GetComponent<Animation>().playAutomatically = false;
-				GlowEffect.GetComponent<Animation>().AddClip (GlowAnimPositive, GlowAnimPositive.name);
-				GlowEffect.GetComponent<Animation>().AddClip (GlowAnimNegative, GlowAnimNegative.name);
-				GlowEffect.GetComponent<Animation>().AddClip (GlowAnimLoop, GlowAnimLoop.name);
+				if (glowCanShot) GlowEffect.GetComponent<Animation>().AddClip (GlowAnimPositive, GlowAnimPositive.name);
+				if (GlowAnimNegative) GlowEffect.GetComponent<Animation>().AddClip (GlowAnimNegative, GlowAnimNegative.name);
+				if (glowCanLoop) GlowEffect.GetComponent<Animation>().AddClip (GlowAnimLoop, GlowAnimLoop.name);
 			}
 		}
 	}
@@ -251,7 +251,7 @@ public class UiLineInfo : MonoBehaviour
 
 	public void glowOnceNegative()
 	{
-		if (glowCanShot)
+		if (glowCanShot && GlowAnimNegative)
 			GlowEffect.GetComponent<Animation>().Play(GlowAnimNegative.name);
 	}
 

@@ -101,7 +101,9 @@ public class UniversalDialog : MonoBehaviour
 			
 		arrange();
 		
+		// Without the blend-in the dialog takes clicks at once.
 		if (Animate) StartCoroutine(blendIn(Reference.pixelInset));
+		else ready = true;
 	}
 
 

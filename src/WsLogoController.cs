@@ -43,7 +43,7 @@ public class WsLogoController : MonoBehaviour
 	{
 		if (!logoDone) {	
 			float slowLerp = Mathf.Lerp(0f, 1f, Time.time - tOffset);
-			float slowLerp2 = Mathf.Lerp(0f, 0.5f, Time.time - 0.5f);
+			float slowLerp2 = Mathf.Lerp(0f, 0.5f, Time.time - tOffset - 0.5f);
 			float lerp = Mathf.Clamp(slowLerp + gShort.RMS, 0f, 2f);
 			
 			Icon.pixelInset = new Rect(orig.x * lerp, orig.y * lerp, orig.width * lerp, orig.height * lerp);

@@ -77,6 +77,14 @@ namespace Game.Tests
 			Assert.Null(GameObject.Find("Credits_PurchaseInvalid(Clone)"));
 			Assert.False(gPlayer.IsCarOwned(CarName.GMK2));
 			Assert.Equal(3200, gPlayer.Current.Credits);
+
+			// a dialog without its blend-in takes clicks at once
+			Resources.Load<UniversalDialog>("UI/Dialogs/Credits_PurchaseInvalid").Animate = false;
+			Harness.Click("ButtonBuyCredits");
+			Harness.Wait(0.2f);
+			Harness.Click("ButtonClose");
+			Harness.Wait(0.2f);
+			Assert.Null(GameObject.Find("Credits_PurchaseInvalid(Clone)"));
 		}
 
 		[Fact]

@@ -135,6 +135,12 @@ namespace Game.Tests
 		public void ModeDialogClosesAndMenuTakesClicksAgain()
 		{
 			Harness.StartAt("Menu_Main");
+			// a long press is no click
+			Commands.Press("ButtonStart");
+			Harness.Wait(1f);
+			Commands.Execute("release");
+			Harness.Wait(0.2f);
+			Assert.Null(GameObject.Find("ModeDialog(Clone)"));
 			Harness.Click("ButtonStart");
 			Harness.Wait(1f);
 			Harness.Click("ButtonClose");
