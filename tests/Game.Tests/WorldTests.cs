@@ -241,7 +241,7 @@ namespace Game.Tests
 			Assert.True(cop.transform.Find("sirenL").GetComponent<Renderer>().enabled);
 			Assert.True(cop.transform.Find("slow").GetComponent<AudioSource>().isPlaying);
 
-			// ahead and facing the player, turned either way, it heads for the player
+			// ahead and facing the player, turned a little to its left, it heads for the player
 			cop.transform.position = new Vector3(0, 0, 90);
 			cop.transform.eulerAngles = new Vector3(0, 170, 0);
 			Harness.Wait(0.1f);
