@@ -42,6 +42,22 @@ namespace Game.Tests
 			Assert.True(glow.GetComponent<Animation>().IsPlaying("up"));
 			Harness.Wait(0.6f);
 			Assert.False(glow.GetComponent<Animation>().isPlaying);
+
+			// a glow given only some of its clips plays the ones it has
+			foreach (var (shot, loop) in new[] { (true, true), (false, true), (true, false) })
+			{
+				GameObject partGlow = make("partGlow", typeof(GUITexture)), part = make("part", typeof(GUITexture));
+				part.GetComponent<GUITexture>().texture = new Texture2D(200, 40);
+				UiLineInfo partInfo = part.AddComponent<UiLineInfo>();
+				partInfo.GlowEffect = partGlow.AddComponent<UiTextureBuilder>();
+				partInfo.GlowAnimPositive = shot ? info.GlowAnimPositive : null;
+				partInfo.GlowAnimLoop = loop ? info.GlowAnimLoop : null;
+				Harness.Wait(0.1f);
+				partInfo.glowOncePositive();
+				Assert.Equal(shot, partGlow.GetComponent<Animation>().IsPlaying("up"));
+				partInfo.glowLoop();
+				Assert.Equal(loop, partGlow.GetComponent<Animation>().IsPlaying("loop"));
+			}
 		}
 
 		[Fact]

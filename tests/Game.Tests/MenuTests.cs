@@ -53,6 +53,8 @@ namespace Game.Tests
 			Assert.True(music.mute);
 			Tap("GameMusicOff");
 			Tap("QualityHighOff");
+			// the quality switches are a pair: tapping the one that is on leaves it on
+			Tap("QualityHigh");
 			Tap("SteerWheelOff");
 			Assert.True(gSys.Info.GameMusic);
 			Assert.True(gSys.Info.Quality);

@@ -274,6 +274,44 @@ namespace Game.Tests
 		}
 
 		[Fact]
+		public void OptionalRowsStackBelowEachOtherByTheirHeights()
+		{
+			Prepare();
+			Play();
+			Level();
+			Mission((m, d) => {
+				d.Objectives = new[] { Goal(m, Objective.ObjectiveTypes.CollectOnce, Zone("Drop", 500f, 4f)) };
+				d.Optional = new[] { Option(m, Optionals.OptionalTypes.SpeedLimit), Option(m, Optionals.OptionalTypes.ReachSpeedLimit), Option(m, Optionals.OptionalTypes.HighspeedOnce) };
+			});
+			Harness.Wait(3f);
+			// a wide row is 0.135 high and a small one 0.12
+			Assert.Equal(-0.03f, Field("Optional", 0).transform.localPosition.y, 3);
+			Assert.Equal(-0.165f, Field("Optional", 1).transform.localPosition.y, 3);
+			Assert.Equal(-0.285f, Field("Optional", 2).transform.localPosition.y, 3);
+		}
+
+		[Fact]
+		public void PassingTheGateFastEnoughIsDoneAndTakesItsIcon()
+		{
+			Prepare();
+			Play();
+			Level();
+			PlayerTriggerCheck gate = Zone("Gate", 40f, 4f);
+			Mission((m, d) => {
+				d.Objectives = new[] { Goal(m, Objective.ObjectiveTypes.Accelerate, gate) };
+				d.Objectives[0].TargetSpeed = 0.2f;
+			});
+			Harness.Wait(1f);
+			// this goal gives its gate the mission's icon and no border
+			Assert.NotNull(gate.transform.Find("icon_pizza(Clone)"));
+			Assert.DoesNotContain(gate.GetComponentsInChildren<Transform>(), child => child.name.StartsWith("border"));
+			Commands.Press("ButtonThrottle");
+			for (float t = 0f; t < 10f && Field("Objective").Value.text != "DONE"; t += PlayerLoop.FrameTime) PlayerLoop.Frame();
+			Assert.Equal("DONE", Field("Objective").Value.text);
+			Assert.Null(gate.transform.Find("icon_pizza(Clone)"));
+		}
+
+		[Fact]
 		public void CountScreenPaysRewardOptionalsBonusCarAndSkillsAndMarksTheSlotDone()
 		{
 			Prepare();

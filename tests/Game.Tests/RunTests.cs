@@ -192,6 +192,34 @@ namespace Game.Tests
 				AudioSource mix = Object.FindObjectsOfType<AudioSource>().FirstOrDefault(a => a.name == "city_mix(Clone)");
 				Assert.Equal(on == 1, mix != null && mix.isPlaying && mix.volume > 0f);
 			}
+			// a dip takes the playing mix down to 0.4 of its volume, and it comes back up from there
+			AudioSource playing = Object.FindObjectsOfType<AudioSource>().First(a => a.name == "city_mix(Clone)");
+			float full = playing.volume, lowest = full;
+			Object.FindObjectOfType<GameMusicControl>().dampVolumeNow(0.1f);
+			for (float t = 0f; t < 2f; t += PlayerLoop.FrameTime)
+			{
+				PlayerLoop.Frame();
+				lowest = Mathf.Min(lowest, playing.volume);
+			}
+			Assert.InRange(lowest / full, 0.39f, 0.45f);
+			Assert.Equal(full, playing.volume, 3);
+		}
+
+		[Fact]
+		public void SpeedLevelFallsBackToLevelZeroWithItsShareOfTheFirstLevelShown()
+		{
+			StartRun();
+			Commands.Press("ButtonThrottle");
+			Harness.Wait(6f);
+			Assert.NotEqual("Lv. 0", Harness.Text("LevelSpeed"));
+			// coasting loses points until the first level is left
+			Commands.Execute("release");
+			for (float t = 0f; t < 60f && Harness.Text("LevelSpeed") != "Lv. 0"; t += PlayerLoop.FrameTime) PlayerLoop.Frame();
+			Assert.Equal("Lv. 0", Harness.Text("LevelSpeed"));
+			// level 0 runs from nothing to 250 points, so under 125 the bar still shows their share
+			Harness.Wait(10f);
+			Pointometer meter = Object.FindObjectOfType<Pointometer>();
+			Assert.InRange(meter.BarSpeed.pixelInset.width / meter.PointBase.pixelInset.width, 0.1f, 0.5f);
 		}
 	}
 }

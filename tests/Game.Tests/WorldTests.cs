@@ -312,10 +312,15 @@ namespace Game.Tests
 		}
 
 		[Fact]
-		public void LightLeavingItsYellowBlinkShowsOnlyItsNewColour()
+		public void LightShowsOnlyTheColourOfItsStateAfterItsYellowBlinkAndWhenOff()
 		{
 			empty();
-			TrafficLight stop = signal("stop"), go = signal("go");
+			TrafficLight stop = signal("stop"), go = signal("go"), off = signal("off");
+			// a light with two chips a colour that starts off has every chip dark
+			off.State = TrafficLight.States.Off;
+			off.LightChipsRed = new[] { off.LightChipsRed[0], lamp("red2", off.transform) };
+			off.LightChipsYellow = new[] { off.LightChipsYellow[0], lamp("yellow2", off.transform) };
+			off.LightChipsGreen = new[] { off.LightChipsGreen[0], lamp("green2", off.transform) };
 			// both blink yellow and are in the dark half when they change
 			Harness.Wait(0.1f);
 			stop.State = TrafficLight.States.Stop;
@@ -323,6 +328,7 @@ namespace Game.Tests
 			Harness.Wait(2f);
 			Assert.Equal("R stop 11", shows(stop));
 			Assert.Equal("G 2", shows(go));
+			Assert.DoesNotContain(off.GetComponentsInChildren<Renderer>(), chip => chip.enabled);
 		}
 
 		[Fact]
