@@ -394,7 +394,7 @@ public class LegacyWheelCollider : MonoBehaviour
 	  }
 	}
 	
-	public void Enpower(float motor, float brake, float steer)
+	public void Empower(float motor, float brake, float steer)
 	{
 	  // Only front wheels take motor torque and steering. Braking splits 35% front and 65% rear,
 	  // so brake 1000 gives 350 and 650. Rear wheels keep whatever motor and steer values they

@@ -140,12 +140,10 @@ public class MobileCarController : CarController
 			Object.Destroy(steerArrowRight.gameObject);
 			break;
 		case MobileSteeringMethod.Arrows:
-			if ((bool)Object.FindObjectOfType<GamePlayHandler>() && Object.FindObjectOfType<GamePlayHandler>().GameType == GamePlayHandler.GameTypes.Mission)
+			if (Object.FindObjectOfType<GamePlayHandler>() && Object.FindObjectOfType<GamePlayHandler>().GameType == GamePlayHandler.GameTypes.Mission)
 			{
-				GUITexture leftArrow = steerArrowLeft;
 				// In missions the arrows are dimmed but stay active.
-				Color color = (steerArrowRight.color = new Color(0.5f, 0.5f, 0.5f, 0.2f));
-				leftArrow.color = color;
+				steerArrowLeft.color = steerArrowRight.color = new Color(0.5f, 0.5f, 0.5f, 0.2f);
 			}
 			break;
 		case MobileSteeringMethod.Wheel:
@@ -175,9 +173,9 @@ public class MobileCarController : CarController
 				// steering strength drops with speed. Example: x = 0.25 gives 0.125; at 100 km/h
 				// the strength is 3.45 - 2 = 1.45, so steer ≈ 0.18. From 125 km/h the reduction
 				// caps at 2.5, leaving a strength of 0.95.
-				float num = ((x < -0.025f) ? Mathf.Clamp(x, -1f, -0.025f) : ((!(x > 0.025f)) ? 0f : Mathf.Clamp(x, 0.025f, 1f)));
-				float num2 = ((num < 0f) ? (0f - Mathf.Pow(0f - num, 1.5f)) : Mathf.Pow(num, 1.5f));
-				steerInput = num2 * (tiltSteerStrength - Mathf.Clamp(cb.kmh / 50f, 0f, 2.5f));
+				float tilt = (x < -0.025f) ? Mathf.Clamp(x, -1f, -0.025f) : ((x > 0.025f) ? Mathf.Clamp(x, 0.025f, 1f) : 0f);
+				float curved = (tilt < 0f) ? -Mathf.Pow(-tilt, 1.5f) : Mathf.Pow(tilt, 1.5f);
+				steerInput = curved * (tiltSteerStrength - Mathf.Clamp(cb.kmh / 50f, 0f, 2.5f));
 			}
 			else
 			{
@@ -207,8 +205,8 @@ public class MobileCarController : CarController
 		throttleInput = 0f;
 		brakeInput = 0f;
 		handbrakeInput = 0f;
-		bool flag = false;
-		bool flag2 = false;
+		bool shiftUp = false;
+		bool shiftDown = false;
 		int touchCount = Input.touchCount;
 		for (int i = 0; i < touchCount; i++)
 		{
@@ -223,11 +221,11 @@ public class MobileCarController : CarController
 				}
 				else if (drivetrain.gear < 2)
 				{
-					flag = true;
+					shiftUp = true;
 				}
 				else
 				{
-					throttleInput = 1f * cb.overrideThrottle;
+					throttleInput = cb.overrideThrottle;
 				}
 			}
 			if (brakeAsSlider)
@@ -252,11 +250,11 @@ public class MobileCarController : CarController
 				}
 				else if (drivetrain.gear != 0 && drivetrain.velo < 2f)
 				{
-					flag2 = true;
+					shiftDown = true;
 				}
 				else if (drivetrain.gear == 0)
 				{
-					throttleInput = 1f * cb.overrideThrottle;
+					throttleInput = cb.overrideThrottle;
 				}
 			}
 			switch (SteeringMethod)
@@ -286,29 +284,29 @@ public class MobileCarController : CarController
 				// until it lifts.
 				if (Wheel.held && touch.fingerId == Wheel.touchId)
 				{
-					float num3 = Vector2.Angle(Vector2.up, touch.position - Wheel.texCenter);
+					float touchAngle = Vector2.Angle(Vector2.up, touch.position - Wheel.texCenter);
 					// Within 20 px of the centre the angle swings wildly, so those moves are
 					// ignored. tempAngle is still updated so the next move starts from here.
 					if (Vector2.Distance(touch.position, Wheel.texCenter) > 20f)
 					{
 						if (touch.position.x > Wheel.texCenter.x)
 						{
-							Wheel.angle -= num3 - Wheel.tempAngle;
+							Wheel.angle -= touchAngle - Wheel.tempAngle;
 						}
 						else
 						{
-							Wheel.angle += num3 - Wheel.tempAngle;
+							Wheel.angle += touchAngle - Wheel.tempAngle;
 						}
 					}
 					if (Wheel.angle > Wheel.maximumAngle)
 					{
 						Wheel.angle = Wheel.maximumAngle;
 					}
-					else if (Wheel.angle < 0f - Wheel.maximumAngle)
+					else if (Wheel.angle < -Wheel.maximumAngle)
 					{
-						Wheel.angle = 0f - Wheel.maximumAngle;
+						Wheel.angle = -Wheel.maximumAngle;
 					}
-					Wheel.tempAngle = num3;
+					Wheel.tempAngle = touchAngle;
 				}
 				// Releasing clears held, which lets deturnWheel return the wheel to centre.
 				if (touch.phase == TouchPhase.Ended && touch.fingerId == Wheel.touchId)
@@ -321,7 +319,7 @@ public class MobileCarController : CarController
 			// Blinkers and the camera view react on release, so a held finger triggers them once.
 			if (touch.phase == TouchPhase.Ended)
 			{
-				Vector2 position = new Vector2(touch.position.x, (float)Screen.height - touch.position.y);
+				Vector2 position = new Vector2(touch.position.x, Screen.height - touch.position.y);
 				if (blinkHazardRect.Contains(position))
 				{
 					cb.SetBlinkMode(BlinkerModes.Hazard);
@@ -358,11 +356,11 @@ public class MobileCarController : CarController
 		}
 		targetGear = drivetrain.gear;
 		// If throttle and reverse both request a shift, they cancel and the gear stays.
-		if (flag && !flag2)
+		if (shiftUp && !shiftDown)
 		{
 			targetGear++;
 		}
-		else if (flag2 && !flag)
+		else if (shiftDown && !shiftUp)
 		{
 			targetGear--;
 		}
@@ -373,13 +371,13 @@ public class MobileCarController : CarController
 		yield return new WaitForSeconds(1f);
 		// localPosition.y is a fraction of screen height. The slider spans half its pixel height
 		// above and below that point.
-		float num = Screen.height * brakeSlider.transform.localPosition.y;
+		float sliderCentre = Screen.height * brakeSlider.transform.localPosition.y;
 		brakeSliderRange = new Range
 		{
-			Min = num - brakeSlider.pixelInset.height * 0.5f,
-			Max = num + brakeSlider.pixelInset.height * 0.5f
+			Min = sliderCentre - brakeSlider.pixelInset.height * 0.5f,
+			Max = sliderCentre + brakeSlider.pixelInset.height * 0.5f
 		};
-		if ((bool)cb.tacho)
+		if (cb.tacho)
 		{
 			blinkHazardRect = cb.tacho.hazardRect;
 			blinkLeftRect = cb.tacho.leftRect;
@@ -395,7 +393,7 @@ public class MobileCarController : CarController
 		{
 			return;
 		}
-		if ((bool)throttleButton)
+		if (throttleButton)
 		{
 			if (show)
 			{
@@ -406,12 +404,11 @@ public class MobileCarController : CarController
 				throttleButton.GetComponent<UiFade>().FadeOut();
 			}
 		}
-		if ((bool)brakeButton)
+		if (brakeButton)
 		{
 			// Only one of the brake button and the brake slider is ever shown, chosen by
 			// brakeAsSlider.
-			bool flag = ((!brakeAsSlider) ? show : false);
-			if (flag)
+			if (!brakeAsSlider && show)
 			{
 				brakeButton.GetComponent<UiFade>().FadeIn();
 			}
@@ -420,10 +417,9 @@ public class MobileCarController : CarController
 				brakeButton.GetComponent<UiFade>().FadeOut();
 			}
 		}
-		if ((bool)brakeSlider)
+		if (brakeSlider)
 		{
-			bool flag2 = ((brakeAsSlider && show) ? true : false);
-			if (flag2)
+			if (brakeAsSlider && show)
 			{
 				brakeSlider.GetComponent<UiFade>().FadeIn();
 			}
@@ -432,7 +428,7 @@ public class MobileCarController : CarController
 				brakeSlider.GetComponent<UiFade>().FadeOut();
 			}
 		}
-		if ((bool)reverseButton)
+		if (reverseButton)
 		{
 			if (show)
 			{
@@ -443,7 +439,7 @@ public class MobileCarController : CarController
 				reverseButton.GetComponent<UiFade>().FadeOut();
 			}
 		}
-		if ((bool)steerArrowLeft)
+		if (steerArrowLeft)
 		{
 			if (show)
 			{
@@ -454,7 +450,7 @@ public class MobileCarController : CarController
 				steerArrowLeft.GetComponent<UiFade>().FadeOut();
 			}
 		}
-		if ((bool)steerArrowRight)
+		if (steerArrowRight)
 		{
 			if (show)
 			{
@@ -465,7 +461,7 @@ public class MobileCarController : CarController
 				steerArrowRight.GetComponent<UiFade>().FadeOut();
 			}
 		}
-		if ((bool)camMode)
+		if (camMode)
 		{
 			if (show)
 			{
@@ -485,31 +481,31 @@ public class MobileCarController : CarController
 
 	private void hideControlsImmediate()
 	{
-		if ((bool)throttleButton)
+		if (throttleButton)
 		{
 			throttleButton.enabled = false;
 		}
-		if ((bool)brakeButton)
+		if (brakeButton)
 		{
 			brakeButton.enabled = false;
 		}
-		if ((bool)brakeSlider)
+		if (brakeSlider)
 		{
 			brakeSlider.enabled = false;
 		}
-		if ((bool)reverseButton)
+		if (reverseButton)
 		{
 			reverseButton.enabled = false;
 		}
-		if ((bool)steerArrowLeft)
+		if (steerArrowLeft)
 		{
 			steerArrowLeft.enabled = false;
 		}
-		if ((bool)steerArrowRight)
+		if (steerArrowRight)
 		{
 			steerArrowRight.enabled = false;
 		}
-		if ((bool)camMode)
+		if (camMode)
 		{
 			camMode.enabled = false;
 		}
@@ -530,7 +526,7 @@ public class MobileCarController : CarController
 		{
 			// Slider mode is entered only when a slider exists. Going back to the button uses both
 			// brake controls.
-			if ((bool)brakeSlider)
+			if (brakeSlider)
 			{
 				brakeSlider.GetComponent<UiFade>().FadeIn();
 				brakeButton.GetComponent<UiFade>().FadeOut();
@@ -549,26 +545,26 @@ public class MobileCarController : CarController
 	{
 		float size;
 		Vector2 cornerOffset;
-		// flag is fixed true, so the wheel is always placed in the left corner.
-		bool flag = true;
-		Wheel.texture = ((!(bool)Object.FindObjectOfType<GamePlayHandler>() || Object.FindObjectOfType<GamePlayHandler>().GameType != GamePlayHandler.GameTypes.Mission) ? Resources.Load<Texture2D>("UI/Controls/steer_wheel") : Resources.Load<Texture2D>("UI/Controls/steer_wheel_opac"));
+		// leftCorner is fixed true, so the wheel is always placed in the left corner.
+		bool leftCorner = true;
+		Wheel.texture = (!Object.FindObjectOfType<GamePlayHandler>() || Object.FindObjectOfType<GamePlayHandler>().GameType != GamePlayHandler.GameTypes.Mission) ? Resources.Load<Texture2D>("UI/Controls/steer_wheel") : Resources.Load<Texture2D>("UI/Controls/steer_wheel_opac");
 		switch (gSys.Info.SizeMode)
 		{
 		case ScreenSizes.LD:
 			size = 210f;
-			cornerOffset = ((!flag) ? new Vector2(Screen.width - size - 25f, 25f) : new Vector2(25f, 25f));
+			cornerOffset = leftCorner ? new Vector2(25f, 25f) : new Vector2(Screen.width - size - 25f, 25f);
 			break;
 		case ScreenSizes.MD:
 			size = 270f;
-			cornerOffset = ((!flag) ? new Vector2(Screen.width - size - 40f, 40f) : new Vector2(40f, 40f));
+			cornerOffset = leftCorner ? new Vector2(40f, 40f) : new Vector2(Screen.width - size - 40f, 40f);
 			break;
 		case ScreenSizes.HD:
 			size = 450f;
-			cornerOffset = ((!flag) ? new Vector2(Screen.width - size - 54f, 54f) : new Vector2(54f, 54f));
+			cornerOffset = leftCorner ? new Vector2(54f, 54f) : new Vector2(Screen.width - size - 54f, 54f);
 			break;
 		default:
 			size = 210f;
-			cornerOffset = ((!flag) ? new Vector2(Screen.width - size - 25f, 25f) : new Vector2(25f, 25f));
+			cornerOffset = leftCorner ? new Vector2(25f, 25f) : new Vector2(Screen.width - size - 25f, 25f);
 			break;
 		}
 		Wheel.size = size;
@@ -576,13 +572,13 @@ public class MobileCarController : CarController
 		Wheel.held = false;
 		// placement is in GUI coordinates and texCenter in touch coordinates. Example: height
 		// 1080, size 210, offset 25 gives placement y = 845 and texCenter (130, 130).
-		Wheel.placement = new Rect(Wheel.cornerOffset.x, (float)Screen.height - Wheel.size - Wheel.cornerOffset.y, Wheel.size, Wheel.size);
-		Wheel.texCenter = new Vector2(Wheel.placement.x + Wheel.placement.width * 0.5f, (float)Screen.height - Wheel.placement.y - Wheel.placement.height * 0.5f);
+		Wheel.placement = new Rect(Wheel.cornerOffset.x, Screen.height - Wheel.size - Wheel.cornerOffset.y, Wheel.size, Wheel.size);
+		Wheel.texCenter = new Vector2(Wheel.placement.x + Wheel.placement.width * 0.5f, Screen.height - Wheel.placement.y - Wheel.placement.height * 0.5f);
 		Wheel.angle = 0f;
-		float num = Wheel.size * 1.4f;
+		float touchSize = Wheel.size * 1.4f;
 		// The touch area is 1.4 times the wheel size and centred on it (294 px for a 210 px
 		// wheel).
-		Wheel.touchArea = new Rect(Wheel.placement.center.x - num * 0.5f, Wheel.placement.center.y - num * 0.5f, num, num);
+		Wheel.touchArea = new Rect(Wheel.placement.center.x - touchSize * 0.5f, Wheel.placement.center.y - touchSize * 0.5f, touchSize, touchSize);
 		Wheel.draw = true;
 	}
 
@@ -590,21 +586,21 @@ public class MobileCarController : CarController
 	{
 		if (!Wheel.held && !Mathf.Approximately(0f, Wheel.angle))
 		{
-			float num = Wheel.freeSpeed * Time.deltaTime;
+			float step = Wheel.freeSpeed * Time.deltaTime;
 			// Snaps to zero when a step would overshoot. Example: 500 deg/s at 0.02 s is 10
 			// degrees per frame.
-			if (Mathf.Abs(num) > Mathf.Abs(Wheel.angle))
+			if (Mathf.Abs(step) > Mathf.Abs(Wheel.angle))
 			{
 				Wheel.angle = 0f;
 				return;
 			}
 			if (Wheel.angle > 0f)
 			{
-				Wheel.angle -= num;
+				Wheel.angle -= step;
 			}
 			else
 			{
-				Wheel.angle += num;
+				Wheel.angle += step;
 			}
 		}
 	}
@@ -613,11 +609,9 @@ public class MobileCarController : CarController
 	{
 		// Reduces to -angle / maximumAngle, giving -1..1. Example: maximumAngle 500 and angle 250
 		// give -0.5. The sign flips because a positive wheel angle is a counter-clockwise turn.
-		float num = 0f - Wheel.maximumAngle - Wheel.maximumAngle;
-		float num2 = -2f;
-		float num3 = num2 / num;
-		float num4 = (0f - Wheel.angle) * num3;
-		Wheel.convertedAngle = num4;
+		float range = -Wheel.maximumAngle - Wheel.maximumAngle;
+		float scale = -2f / range;
+		Wheel.convertedAngle = -Wheel.angle * scale;
 	}
 
 	private void OnGUI()
@@ -627,7 +621,7 @@ public class MobileCarController : CarController
 			Matrix4x4 matrix = GUI.matrix;
 			// Rotation is negated for GUI space. The saved matrix is restored so later GUI drawing
 			// is not rotated.
-			GUIUtility.RotateAroundPivot(0f - Wheel.angle, Wheel.placement.center + Wheel.deltaPivot);
+			GUIUtility.RotateAroundPivot(-Wheel.angle, Wheel.placement.center + Wheel.deltaPivot);
 			GUI.DrawTexture(Wheel.placement, Wheel.texture);
 			GUI.matrix = matrix;
 		}

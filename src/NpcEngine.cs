@@ -65,7 +65,7 @@ public class NpcEngine : MonoBehaviour
         }
 
         //SET VALUES
-        foreach (LegacyWheelCollider wheel in AllWheels) wheel.Enpower(currentPower, currentBrake, maxSteerAngle * Mathf.Clamp(currentSteer, -1, 1));
+        foreach (LegacyWheelCollider wheel in AllWheels) wheel.Empower(currentPower, currentBrake, maxSteerAngle * Mathf.Clamp(currentSteer, -1, 1));
     }
 
     void antiRollBarCalc()

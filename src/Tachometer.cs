@@ -15,7 +15,7 @@ public class Tachometer : MonoBehaviour
 	public GUIText Life;
 	public GUIText Fuel;
 
-	[HideInInspector] public Vector2 temp;
+	[HideInInspector] public Vector2 screenFraction;
 	[HideInInspector] public Rect leftRect;
 	[HideInInspector] public Rect rightRect;
 	[HideInInspector] public Rect hazardRect;
@@ -125,6 +125,6 @@ public class Tachometer : MonoBehaviour
 
 	private void findPosition(Transform element)
     {
-		element.localPosition = new Vector3(TachoBase.pixelInset.width * (temp.x / Screen.width), TachoBase.pixelInset.height * (temp.y / Screen.height), 1f);
+		element.localPosition = new Vector3(TachoBase.pixelInset.width * (screenFraction.x / Screen.width), TachoBase.pixelInset.height * (screenFraction.y / Screen.height), 1f);
     }
 }

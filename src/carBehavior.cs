@@ -543,7 +543,7 @@ public class CarBehavior : MonoBehaviour {
                 // the speed loss from the hit is known.
                 StartCoroutine(calculateDamage(collInfo.relativeVelocity.magnitude * 0.5f, collInfo.contacts[0].point));
                 // A 0.75 s immunity stops one crash from registering as several hits.
-                StartCoroutine(grandImmunity(0.75f));
+                StartCoroutine(grantImmunity(0.75f));
             }
             // incomingDamage can still hold a value from an earlier hit here, because the new one
             // lands only after the coroutine's 0.05 s wait.
@@ -683,7 +683,7 @@ public class CarBehavior : MonoBehaviour {
         blinkLeft = blinkRight = blinking = false;
     }
     
-    IEnumerator grandImmunity(float duration)
+    IEnumerator grantImmunity(float duration)
     {
         immun = true;
         yield return new WaitForSeconds(duration); 

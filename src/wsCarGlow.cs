@@ -157,7 +157,7 @@ public class wsCarGlow : MonoBehaviour
 
 				if (Zoom.enable)
 				{
-					zoomCalcuation ();
+					zoomCalculation ();
 				}
 			}
 			Align ();
@@ -258,7 +258,7 @@ public class wsCarGlow : MonoBehaviour
 		}
 	}
 
-	void zoomCalcuation ()
+	void zoomCalculation ()
 	{
 		observerDist = Vector3.Distance (flare.transform.position, observer.position);
 		observerDistClamped = Mathf.Clamp (observerDist, Zoom.minDist, Zoom.maxDist);

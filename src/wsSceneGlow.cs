@@ -160,7 +160,7 @@ public class wsSceneGlow : MonoBehaviour{
 				Align();
 				Disabling();
 				ApplyIntensity();
-				if(Zoom.enable) zoomCalcuation();
+				if(Zoom.enable) zoomCalculation();
 			}
 			
 			// Distance is measured after Disabling, so the raycast and range check use the
@@ -185,10 +185,10 @@ public class wsSceneGlow : MonoBehaviour{
 	/// Alpha is zero and brightness comes from scaled RGB, e.g. intensity 0.5 halves each channel.
 	/// </summary>
 	private void ApplyIntensity(){
-		Color facedCol 										= new Color(color.r * Intensity.current, 
+		Color fadedCol 										= new Color(color.r * Intensity.current, 
 																		color.g * Intensity.current, 
 																		color.b * Intensity.current, 0);
-		material.SetColor("_TintColor", 					facedCol);
+		material.SetColor("_TintColor", 					fadedCol);
 	}
 	
 	private void fadeIntensity(){
@@ -249,7 +249,7 @@ public class wsSceneGlow : MonoBehaviour{
 		}
 	}
 	
-	private void zoomCalcuation(){
+	private void zoomCalculation(){
 		// Clamping keeps the zoom factor inside minZoom..maxZoom.
 		observerDistClamped 						= Mathf.Clamp(observerDist, Zoom.minDist, Zoom.maxDist);
 		staticZoomFac 								= getZoomFactor();
