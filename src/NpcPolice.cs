@@ -49,7 +49,7 @@ public class NpcPolice : MonoBehaviour {
 	private NpcEngine engine;
 	private NpcFx fx;
 	private NpcPoliceFx fxExtra;
-	private TileProperties currenTile;
+	private TileProperties currentTile;
 	private NpcWaypoint waypoint;
 	private WorldPoliceControl policeControl;
 	
@@ -252,11 +252,11 @@ public class NpcPolice : MonoBehaviour {
 
 	private void setWaypoint() {
 		if ( Physics.Raycast ( Navi.rayPointC.position, -Navi.rayPointC.up, out Navi.hitDown, 50) && Navi.hitDown.collider && Navi.hitDown.collider.transform.parent && Navi.hitDown.collider.transform.parent.GetComponent<TileProperties>()) {
-			currenTile = Navi.hitDown.collider.transform.parent.GetComponent<TileProperties>();
-			if ( currenTile) {
+			currentTile = Navi.hitDown.collider.transform.parent.GetComponent<TileProperties>();
+			if ( currentTile) {
 				// The route starts at the tile's nearest waypoint that runs the car's way.
 				waypoint = null;
-				foreach ( NpcWaypoint point in currenTile.AllWaypoints) {
+				foreach ( NpcWaypoint point in currentTile.AllWaypoints) {
 					if ( Vector3.Angle ( point.transform.forward, Navi.me.forward) < 80 && (!waypoint || Vector3.Distance ( Navi.me.position, point.transform.position) < Vector3.Distance ( Navi.me.position, waypoint.transform.position))) waypoint = point;
 				}
 				if ( !waypoint) return;
@@ -277,7 +277,7 @@ public class NpcPolice : MonoBehaviour {
 				}
 			}
 		} else {
-			print (currenTile);
+			print (currentTile);
 		}
 	}
 

@@ -5,20 +5,20 @@ public class WorldParkControl : MonoBehaviour {
 
 	public int Actives;
 	public GameObject[] availableCars;
-	[HideInInspector] public bool spawingInProgress;	
+	[HideInInspector] public bool spawningInProgress;	
 	Transform player;
 
 	TileProperties requestingTile;
 
 	
 	/// <summary>
-	/// ignoreProgess clears the busy flag so a request goes through even while another spawn is
+	/// ignoreProgress clears the busy flag so a request goes through even while another spawn is
 	/// pending; null requesters and empty point lists are ignored.
 	/// </summary>
-	public void requestParkingCar(TileProperties requester, Transform[] points,bool left,bool intersection,bool ignoreProgess){	
-		if(ignoreProgess) spawingInProgress = false;
-		if(!spawingInProgress && requester != null && points.Length > 0){
-			spawingInProgress = true;
+	public void requestParkingCar(TileProperties requester, Transform[] points,bool left,bool intersection,bool ignoreProgress){	
+		if(ignoreProgress) spawningInProgress = false;
+		if(!spawningInProgress && requester != null && points.Length > 0){
+			spawningInProgress = true;
 			StartCoroutine(spawner(points,requester,left,intersection));
 		}
 	}
@@ -44,7 +44,7 @@ public class WorldParkControl : MonoBehaviour {
 		}
 		yield return new WaitForEndOfFrame();
 		// Cleared one frame later so only one parked car can spawn per frame.
-		spawingInProgress = false;
+		spawningInProgress = false;
 	}
 	/// <summary>
 	/// spawn position check

@@ -41,16 +41,16 @@ public class WorldTileManager : MonoBehaviour {
 	
 	void Awake(){
 		// setup lightmap slots		
-		LightmapData[] temp = new LightmapData[LightMapSlot.Length];
+		LightmapData[] lightmaps = new LightmapData[LightMapSlot.Length];
 		// Every slot starts with the empty lightmap so lightmap indices baked on tiles stay valid
 		// before anything loads.
-		for(int i = 0, j = temp.Length; i < j; i++)
-			temp[i] = new LightmapData{
+		for(int i = 0, j = lightmaps.Length; i < j; i++)
+			lightmaps[i] = new LightmapData{
 				lightmapColor = emptyLm,				
 				lightmapDir = null,
 				shadowMask = null
 			};			
-		LightmapSettings.lightmaps = temp;
+		LightmapSettings.lightmaps = lightmaps;
 		
 		// load layout references for runtime sources
 		if(!AsStatic){

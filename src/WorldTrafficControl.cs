@@ -16,7 +16,7 @@ public class WorldTrafficControl : MonoBehaviour {
 	}
 	public CarParam[] availableCars;
 	[HideInInspector]public bool requestReady;
-	bool spawingInProgress;
+	bool spawningInProgress;
 	bool filtering;	
 	Range defaultRange = new Range {Min = 0,Max = 1};
 	float lastDir;
@@ -38,13 +38,13 @@ public class WorldTrafficControl : MonoBehaviour {
 		// Allowed traffic scales with lanes: 2 lanes × 3 = 6; the result is clamped to 4..14.
 		allowedCars =  Mathf.Clamp(gp.tileLanes * LaneToCountMultiplier, minCarCount,maxCarCount) ;
 		
-		requestReady = (activeNpcs < allowedCars && !spawingInProgress);
+		requestReady = (activeNpcs < allowedCars && !spawningInProgress);
 	}
 	
 	public void requestCarSpawn (Vector3 point,Quaternion direction,Vector3 fwd){
 		requests ++;
 		// Only one spawn at a time; requests still get counted while one is busy.
-		if(spawingInProgress) return;
+		if(spawningInProgress) return;
 		
 		// opposite lanes should always differ in y angles
 		if(!laneDirectionOk(direction.eulerAngles.y))return;
@@ -69,7 +69,7 @@ public class WorldTrafficControl : MonoBehaviour {
 		}
 		if(spawn){
 				// fetch a reasonable position and create
-				spawingInProgress = true;
+				spawningInProgress = true;
 				lastDir = direction.eulerAngles.y;
 				StartCoroutine(spawnCar(point, direction, fwd));
 		}
@@ -93,7 +93,7 @@ public class WorldTrafficControl : MonoBehaviour {
 		yield return new WaitForSeconds(0.3f);
 		
 		if(areaOk(point,fwd)) Instantiate(car,point + Vector3.up * .5f, direction);
-		spawingInProgress = false;	
+		spawningInProgress = false;	
 	}
 	
 	bool areaOk(Vector3 pos,Vector3 forward){
