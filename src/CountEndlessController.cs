@@ -175,7 +175,7 @@ public class CountEndlessController : MonoBehaviour
 			// is granted once, even though vaRespond stays Finished.
 			if (!vaGet && vaRespond == ShowResult.Finished)
 			{
-				vaRewaring();
+				vaRewarding();
 				vaGet = true;
 				Destroy(ButtonVAd.gameObject);
 				Destroy(vaInfo.gameObject);
@@ -361,8 +361,7 @@ public class CountEndlessController : MonoBehaviour
 		{
 			// This phase lasts 0.25 s. The streaks grow from zero size to full size.
 			t2 = (Time.time - t2Offset) * 4;
-			float val = t2;
-			ProccStreaks.pixelInset = new Rect(storeStreak.x * val, storeStreak.y * val, storeStreak.width * val, storeStreak.height * val);
+			ProccStreaks.pixelInset = new Rect(storeStreak.x * t2, storeStreak.y * t2, storeStreak.width * t2, storeStreak.height * t2);
 			ProccStreaks.color = Color.Lerp(Color.black, new Color(0.5f, 0.5f, 0.5f, 0.5f), t2);
 			yield return new WaitForEndOfFrame();
 		}
@@ -377,7 +376,7 @@ public class CountEndlessController : MonoBehaviour
 		// is set.
 		targetEarnings = currentEarnings * 2;
 	}
-	void vaRewaring()
+	void vaRewarding()
 	{
 		finishCounting = false;
 		offsetTime = Time.time;

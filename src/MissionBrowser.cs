@@ -99,7 +99,7 @@ public class MissionBrowser : MonoBehaviour
 	private void Start()
 	{
 		cm = GetComponent<UiClickManager>();
-		SeatField.text = gSys.Info.formattedSeatInfo(Mathf.RoundToInt((float)SeatField.fontSize * 0.85f));
+		SeatField.text = gSys.Info.formattedSeatInfo(Mathf.RoundToInt(SeatField.fontSize * 0.85f));
 		SeatCar = gPlayer.Current.Car;
 		SeatCat = gPlayer.Current.Category;
 		// Fresh generation saves every slot through buildSingleMission. Otherwise the saved slots
@@ -133,13 +133,13 @@ public class MissionBrowser : MonoBehaviour
 		}
 		// Row pitch is the texture height plus 2 pixels, as a fraction of screen height. At 100 px
 		// on a 1080 px screen that is about 0.0944.
-		scrollElementSpace = ((float)ScrollList[0].gameObject.GetComponentInChildren<GUITexture>().pixelInset.height + 2f) / (float)Screen.height;
+		scrollElementSpace = (ScrollList[0].gameObject.GetComponentInChildren<GUITexture>().pixelInset.height + 2f) / Screen.height;
 		// The list can scroll through the rows past the first four. With 12 rows and a pitch of
 		// 0.1, the range is 0.4 to 1.2.
 		scrollListRange = new Range
 		{
 			Min = scrollElementSpace * 4f,
-			Max = scrollElementSpace * 4f + scrollElementSpace * Mathf.Max(0f, (float)ScrollList.Count - 4f)
+			Max = scrollElementSpace * 4f + scrollElementSpace * Mathf.Max(0f, ScrollList.Count - 4f)
 		};
 		targetMoney = gPlayer.Current.Credits;
 		moneyCountOffset = Time.time;
@@ -152,7 +152,7 @@ public class MissionBrowser : MonoBehaviour
 		scrollingList();
 		// While a dialog exists, only its response is handled. Back, garage and Escape are
 		// ignored.
-		if ((bool)dialog)
+		if (dialog)
 		{
 			if (dialog.respond == 1)
 			{
@@ -190,7 +190,7 @@ public class MissionBrowser : MonoBehaviour
 		}
 		else
 		{
-			if ((bool)cm.Clicked && ButtonBack.HitTest(cm.releasePixel))
+			if (cm.Clicked && ButtonBack.HitTest(cm.releasePixel))
 			{
 				callSound("button");
 				gSys.LoadInfo.Caption = (gSys.Info.SysLang == "German") ? "HAUPTMENÜ" : "MAIN MENU";
@@ -198,7 +198,7 @@ public class MissionBrowser : MonoBehaviour
 				gSys.LoadInfo.Scene = "Menu_Main";
 				SceneManager.LoadScene("Loader");
 			}
-			if ((bool)cm.Clicked && ButtonGarage.HitTest(cm.releasePixel))
+			if (cm.Clicked && ButtonGarage.HitTest(cm.releasePixel))
 			{
 				callSound("button");
 				gSys.LoadInfo.Caption = "GARAGE";
@@ -219,22 +219,22 @@ public class MissionBrowser : MonoBehaviour
 		{
 			// Fields is iterated even during a dialog, so the !dialog check keeps a second dialog
 			// from opening from a click behind it.
-			if ((bool)cm.Clicked && !dialog && field.ClickArea.HitTest(cm.releasePixel))
+			if (cm.Clicked && !dialog && field.ClickArea.HitTest(cm.releasePixel))
 			{
 				callSound("popup");
-				int num = gMissionReg.ReadSlotIndex(field.Slot);
+				int missionIndex = gMissionReg.ReadSlotIndex(field.Slot);
 				targetSlot = field.Slot;
 				targetRarity = gMissionReg.ReadSlotRarity(field.Slot);
-				targetMission = gMissionReg.Missions[num];
+				targetMission = gMissionReg.Missions[missionIndex];
 				bonusCarName = gMissionReg.ReadSlotBonusCar(field.Slot);
 				relatedSkill = gSkillReg.getMissionRelatedSkill(targetMission.Type);
-				bool flag = SeatCar == bonusCarName;
+				bool seatedIsBonus = SeatCar == bonusCarName;
 				// A wrong category always leads to the garage dialog. With the right category, the
 				// dialog type only tells whether the seated car is the bonus car.
-				bool flag2 = SeatCat == gMissionReg.ReadSlotCategory(field.Slot);
-				if (flag2)
+				bool categoryMatches = SeatCat == gMissionReg.ReadSlotCategory(field.Slot);
+				if (categoryMatches)
 				{
-					if (flag)
+					if (seatedIsBonus)
 					{
 						callDialog(SeatCar, MissionBrowserDialog.Types.BonusMatch, CarCategory.Common);
 					}
@@ -261,11 +261,11 @@ public class MissionBrowser : MonoBehaviour
 
 	private void scrollingList()
 	{
-		int num = 0;
+		int row = 0;
 		foreach (Transform scroll in ScrollList)
 		{
-			scroll.position = new Vector3(0.5f, scrollListAnchor - scrollElementSpace * (float)num, 0f);
-			num++;
+			scroll.position = new Vector3(0.5f, scrollListAnchor - scrollElementSpace * row, 0f);
+			row++;
 		}
 	}
 
@@ -290,12 +290,12 @@ public class MissionBrowser : MonoBehaviour
 				// picked again.
 				if (gMissionReg.ReadSlotDoneState(i) == 0)
 				{
-					int num = gMissionReg.ReadSlotIndex(i);
+					int missionIndex = gMissionReg.ReadSlotIndex(i);
 					CarCategory cat = gMissionReg.ReadSlotCategory(i);
 					CarName car = gMissionReg.ReadSlotBonusCar(i);
 					int rarity = gMissionReg.ReadSlotRarity(i);
-					MissionProperties missionProperties = gMissionReg.Missions[num];
-					MissionBrowserField  missionBrowserField = Object.Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
+					MissionProperties missionProperties = gMissionReg.Missions[missionIndex];
+					MissionBrowserField missionBrowserField = Object.Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
 					setupMissionField(missionBrowserField, i, missionProperties.Type, cat, car, rarity, missionProperties.RewardOptional, missionProperties.RewardMain);
 					ScrollList.Add(missionBrowserField.transform);
 					Fields.Add(missionBrowserField);
@@ -317,14 +317,14 @@ public class MissionBrowser : MonoBehaviour
 	private void buildSingleMission(int atSlot)
 	{
 		// Slots 0 to 3 are the first four rows, the ones visible before scrolling.
-		bool flag = requiresCapableCheck && atSlot <= 3;
+		bool playable = requiresCapableCheck && atSlot <= 3;
 		CarCategory cat;
 		CarName car;
 		int rarity = 0;
 		int randomMissionIndex;
 		MissionProperties randomMission;
-		MissionBrowserField  missionBrowserField = Object.Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
-		if (flag)
+		MissionBrowserField missionBrowserField = Object.Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
+		if (playable)
 		{
 			// If no owned car category fits any mission, capableMissions is empty and this
 			// indexing throws.
@@ -337,19 +337,19 @@ public class MissionBrowser : MonoBehaviour
 			randomMissionIndex = Random.Range(0, gMissionReg.Missions.Count);
 			randomMission = gMissionReg.Missions[randomMissionIndex];
 		}
-		bool flag2 = false;
-		bool flag3 = false;
+		bool rare = false;
+		bool epic = false;
 		if (randomMission.RarAble)
 		{
 			// Both draws are inclusive integer ranges. Rare covers 201 of 1001 values, about 20 %.
 			// Epic covers 201 of 10001 values, about 2 %, and overrides rare.
-			float num = Random.Range(0, 1001);
-			flag2 = num >= 100f && num <= 300f;
-			float num2 = Random.Range(0, 10001);
-			flag3 = num2 >= 2400f && num2 <= 2600f;
-			rarity = (flag3 ? 2 : (flag2 ? 1 : 0));
+			float rareDraw = Random.Range(0, 1001);
+			rare = rareDraw >= 100f && rareDraw <= 300f;
+			float epicDraw = Random.Range(0, 10001);
+			epic = epicDraw >= 2400f && epicDraw <= 2600f;
+			rarity = epic ? 2 : (rare ? 1 : 0);
 		}
-		if (flag)
+		if (playable)
 		{
 			cat = pMissionData.forceCat;
 		}
@@ -421,11 +421,11 @@ public class MissionBrowser : MonoBehaviour
 	{
 		MenuAudioControl menuAudioControl = null;
 		// Sound is optional. Without a MenuAudioControl in the scene, nothing plays.
-		if ((bool)FindObjectOfType<MenuAudioControl>())
+		if (FindObjectOfType<MenuAudioControl>())
 		{
 			menuAudioControl = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
 		}
-		if ((bool)menuAudioControl)
+		if (menuAudioControl)
 		{
 			if (type == "button")
 			{

@@ -69,7 +69,7 @@ public class MissionBrowserDialog : MonoBehaviour
 
 	private void Start()
 	{
-		if ((bool)FindObjectOfType<UiClickManager>())
+		if (FindObjectOfType<UiClickManager>())
 		{
 			cm = FindObjectOfType<UiClickManager>().GetComponent<UiClickManager>();
 		}
@@ -88,8 +88,8 @@ public class MissionBrowserDialog : MonoBehaviour
 			if (button.HitTest(cm.releasePixel))
 			{
 				// The single action button is Play or Garage, depending on the type chosen in
-				// prepair.
-				respond = ((Type == Types.CategoryMismatch) ? 3 : 2);
+				// prepare.
+				respond = (Type == Types.CategoryMismatch) ? 3 : 2;
 			}
 			if (Cancel.HitTest(cm.releasePixel))
 			{
@@ -109,8 +109,8 @@ public class MissionBrowserDialog : MonoBehaviour
 		// A category mismatch names the required category. The other types name a car.
 		hintCaption.text = ((type == Types.CategoryMismatch) ? cat.ToString().ToUpper() : carsName.ToUpper());
 		Type = type;
-		// prepair must come first, since arrange positions the button and reason it selects.
-		prepair();
+		// prepare must come first, since arrange positions the button and reason it selects.
+		prepare();
 		arrange();
 	}
 
@@ -127,7 +127,7 @@ public class MissionBrowserDialog : MonoBehaviour
 		while (lerp < 1f)
 		{
 			lerp = (Time.time - timeStamp) * 2f;
-			Frame.pixelInset = new Rect(reflect.x, Mathf.Lerp(0f - reflect.y, reflect.y, lerp), reflect.width, Mathf.Lerp(0f, reflect.height, lerp));
+			Frame.pixelInset = new Rect(reflect.x, Mathf.Lerp(-reflect.y, reflect.y, lerp), reflect.width, Mathf.Lerp(0f, reflect.height, lerp));
 			yield return new WaitForEndOfFrame();
 		}
 		ready = true;
@@ -141,27 +141,27 @@ public class MissionBrowserDialog : MonoBehaviour
 	{
 		int width = Screen.width;
 		int height = Screen.height;
-		float num = Frame.pixelInset.width;
-		float num2 = Frame.pixelInset.height;
-		button.transform.localPosition = new Vector3(num * 0.26f / (float)width, num2 * -0.375f / (float)height, 12f);
-		Cancel.transform.localPosition = new Vector3(num * -0.26f / (float)width, num2 * -0.375f / (float)height, 12f);
-		Caption.transform.localPosition = new Vector3(num * 0f / (float)width, num2 * 0.41f / (float)height, 12f);
-		Vector3 localPosition = new Vector3(num * 0f / (float)width, num2 * 0.22f / (float)height, 12f);
-		// Hints that prepair destroyed are null and skipped.
-		if ((bool)HintCar)
+		float frameWidth = Frame.pixelInset.width;
+		float frameHeight = Frame.pixelInset.height;
+		button.transform.localPosition = new Vector3(frameWidth * 0.26f / width, frameHeight * -0.375f / height, 12f);
+		Cancel.transform.localPosition = new Vector3(frameWidth * -0.26f / width, frameHeight * -0.375f / height, 12f);
+		Caption.transform.localPosition = new Vector3(0f, frameHeight * 0.41f / height, 12f);
+		Vector3 hintPosition = new Vector3(0f, frameHeight * 0.22f / height, 12f);
+		// Hints that prepare destroyed are null and skipped.
+		if (HintCar)
 		{
-			HintCar.transform.localPosition = localPosition;
+			HintCar.transform.localPosition = hintPosition;
 		}
-		if ((bool)HintCarBonus)
+		if (HintCarBonus)
 		{
-			HintCarBonus.transform.localPosition = localPosition;
+			HintCarBonus.transform.localPosition = hintPosition;
 		}
-		if ((bool)HintCategory)
+		if (HintCategory)
 		{
-			HintCategory.transform.localPosition = localPosition;
+			HintCategory.transform.localPosition = hintPosition;
 		}
-		hintCaption.transform.localPosition = new Vector3(num * 0f / (float)width, num2 * 0.12f / (float)height, 12f);
-		reason.transform.localPosition = new Vector3(num * 0f / (float)width, num2 * -0.1f / (float)height, 12f);
+		hintCaption.transform.localPosition = new Vector3(0f, frameHeight * 0.12f / height, 12f);
+		reason.transform.localPosition = new Vector3(0f, frameHeight * -0.1f / height, 12f);
 		StartCoroutine(blendIn(Frame.pixelInset));
 	}
 
@@ -169,9 +169,9 @@ public class MissionBrowserDialog : MonoBehaviour
 	/// Keeps one button, hint, line and reason for the type and destroys the rest. The Lines and
 	/// Reasons arrays must hold at least three entries each, ordered to match these indices.
 	/// </summary>
-	private void prepair()
+	private void prepare()
 	{
-		bool flag = gSys.Info.SysLang == "German";
+		bool german = gSys.Info.SysLang == "German";
 		switch (Type)
 		{
 		case Types.BonusMatch:
@@ -183,31 +183,31 @@ public class MissionBrowserDialog : MonoBehaviour
 			Destroy(HintCategory.gameObject);
 			HintCategory = null;
 			button = Play;
-			for (int j = 0; j < Lines.Length; j++)
+			for (int i = 0; i < Lines.Length; i++)
 			{
-				if (j != 1)
+				if (i != 1)
 				{
-					Destroy(Lines[j].gameObject);
-					Lines[j] = null;
+					Destroy(Lines[i].gameObject);
+					Lines[i] = null;
 				}
 				else
 				{
-					line = Lines[j];
+					line = Lines[i];
 				}
 			}
-			for (int k = 0; k < Reasons.Length; k++)
+			for (int i = 0; i < Reasons.Length; i++)
 			{
-				if (k != 0)
+				if (i != 0)
 				{
-					Destroy(Reasons[k].gameObject);
-					Reasons[k] = null;
+					Destroy(Reasons[i].gameObject);
+					Reasons[i] = null;
 				}
 				else
 				{
-					reason = Reasons[k];
+					reason = Reasons[i];
 				}
 			}
-			Caption.text = (flag ? "Möchten Sie die Mission starten?" : "Do you want to start the mission?");
+			Caption.text = german ? CaptionPlayDE : CaptionPlayEN;
 			break;
 		}
 		case Types.BonusMismatch:
@@ -219,31 +219,31 @@ public class MissionBrowserDialog : MonoBehaviour
 			Destroy(HintCategory.gameObject);
 			HintCategory = null;
 			button = Play;
-			for (int l = 0; l < Lines.Length; l++)
+			for (int i = 0; i < Lines.Length; i++)
 			{
-				if (l != 2)
+				if (i != 2)
 				{
-					Destroy(Lines[l].gameObject);
-					Lines[l] = null;
+					Destroy(Lines[i].gameObject);
+					Lines[i] = null;
 				}
 				else
 				{
-					line = Lines[l];
+					line = Lines[i];
 				}
 			}
-			for (int m = 0; m < Reasons.Length; m++)
+			for (int i = 0; i < Reasons.Length; i++)
 			{
-				if (m != 1)
+				if (i != 1)
 				{
-					Destroy(Reasons[m].gameObject);
-					Reasons[m] = null;
+					Destroy(Reasons[i].gameObject);
+					Reasons[i] = null;
 				}
 				else
 				{
-					reason = Reasons[m];
+					reason = Reasons[i];
 				}
 			}
-			Caption.text = (flag ? "Möchten Sie die Mission starten?" : "Do you want to start the mission?");
+			Caption.text = german ? CaptionPlayDE : CaptionPlayEN;
 			break;
 		}
 		case Types.CategoryMismatch:
@@ -267,19 +267,19 @@ public class MissionBrowserDialog : MonoBehaviour
 					line = Lines[i];
 				}
 			}
-			for (int n = 0; n < Reasons.Length; n++)
+			for (int i = 0; i < Reasons.Length; i++)
 			{
-				if (n != 2)
+				if (i != 2)
 				{
-					Destroy(Reasons[n].gameObject);
-					Reasons[n] = null;
+					Destroy(Reasons[i].gameObject);
+					Reasons[i] = null;
 				}
 				else
 				{
-					reason = Reasons[n];
+					reason = Reasons[i];
 				}
 			}
-			Caption.text = (flag ? "Mission nicht spielbar." : "You can not start this mission.");
+			Caption.text = german ? CaptionUnableDE : CaptionUnableEN;
 			break;
 		}
 		}

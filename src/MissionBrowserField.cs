@@ -37,19 +37,18 @@ public class MissionBrowserField : MonoBehaviour
 	{
 		int width = Screen.width;
 		int height = Screen.height;
-		float num = Field[0].pixelInset.width;
-		float num2 = Field[0].pixelInset.height;
-		GUITexture[] icon = Icon;
-		foreach (GUITexture gUITexture in icon)
+		float fieldWidth = Field[0].pixelInset.width;
+		float fieldHeight = Field[0].pixelInset.height;
+		foreach (GUITexture icon in Icon)
 		{
 			// Icons sit at the field's lower-left corner, half its size in each axis from the
 			// centre.
-			gUITexture.transform.localPosition = new Vector3(0f - num / 2f / (float)width, 0f - num2 / 2f / (float)height, 2f);
+			icon.transform.localPosition = new Vector3(-fieldWidth / 2f / width, -fieldHeight / 2f / height, 2f);
 		}
-		Description.transform.localPosition = new Vector3(0f - num * 0.31f / (float)width, num2 * 0.24f / (float)height, 2f);
-		BonusCar.transform.localPosition = new Vector3(0f - num * 0.182f / (float)width, 0f - num2 * 0.38f / (float)height, 2f);
-		BonusReward.transform.localPosition = new Vector3(num * 0.129f / (float)width, 0f - num2 * 0.38f / (float)height, 2f);
-		Reward.transform.localPosition = new Vector3(num * 0.355f / (float)width, 0f - num2 * 0.38f / (float)height, 2f);
+		Description.transform.localPosition = new Vector3(-fieldWidth * 0.31f / width, fieldHeight * 0.24f / height, 2f);
+		BonusCar.transform.localPosition = new Vector3(-fieldWidth * 0.182f / width, -fieldHeight * 0.38f / height, 2f);
+		BonusReward.transform.localPosition = new Vector3(fieldWidth * 0.129f / width, -fieldHeight * 0.38f / height, 2f);
+		Reward.transform.localPosition = new Vector3(fieldWidth * 0.355f / width, -fieldHeight * 0.38f / height, 2f);
 	}
 
 	public void SetDescription(string msg)
@@ -64,12 +63,12 @@ public class MissionBrowserField : MonoBehaviour
 
 	public void SetBonusRewards(int[] rewards)
 	{
-		int num = 0;
-		foreach (int num2 in rewards)
+		int total = 0;
+		foreach (int reward in rewards)
 		{
-			num += num2;
+			total += reward;
 		}
-		BonusReward.text = formatNumber(num);
+		BonusReward.text = formatNumber(total);
 	}
 
 	/// <summary>
@@ -82,34 +81,30 @@ public class MissionBrowserField : MonoBehaviour
 
 	public void SetupField(CarCategory category, MissionDisplayTypes type, int rarity)
 	{
-		int num = 0;
-		int num2 = 0;
-		int num3 = 0;
+		int fieldIndex = 0;
 		switch (category)
 		{
 		case CarCategory.Common:
-			num = 0;
+			fieldIndex = 0;
 			break;
 		case CarCategory.Muscle:
-			num = 1;
+			fieldIndex = 1;
 			break;
 		case CarCategory.Wide:
-			num = 2;
+			fieldIndex = 2;
 			break;
 		case CarCategory.Sport:
-			num = 3;
+			fieldIndex = 3;
 			break;
 		case CarCategory.Luxury:
-			num = 4;
+			fieldIndex = 4;
 			break;
 		case CarCategory.Cargo:
-			num = 5;
+			fieldIndex = 5;
 			break;
 		}
 		// The icon index is the enum value, so the Icon order must follow MissionDisplayTypes.
-		num2 = (int)type;
-		num3 = rarity;
-		StartCoroutine(delayedCleanUp(num, num2, num3));
+		StartCoroutine(delayedCleanUp(fieldIndex, (int)type, rarity));
 	}
 
 	private IEnumerator delayedCleanUp(int fieldIndex, int iconIndex, int tagIndex)
@@ -152,17 +147,17 @@ public class MissionBrowserField : MonoBehaviour
 
 	private string formatNumber(int number)
 	{
-		float num = number;
-		string text = string.Empty;
-		string text2 = string.Empty;
+		float value = number;
+		string suffix = string.Empty;
+		string format = string.Empty;
 		// From 100000 the value is shown in thousands with two decimals, so 123456 becomes
 		// "123.46k". Below that it shows ungrouped, for example "99999".
-		if (num >= 100000f)
+		if (value >= 100000f)
 		{
-			num /= 1000f;
-			text = "k";
-			text2 = "N2";
+			value /= 1000f;
+			suffix = "k";
+			format = "N2";
 		}
-		return num.ToString(text2).Replace(",", ".") + text;
+		return value.ToString(format).Replace(",", ".") + suffix;
 	}
 }

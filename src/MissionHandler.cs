@@ -148,7 +148,7 @@ public class MissionHandler : MonoBehaviour
 
         // --------------
 
-        if (currentObjective && currentObjective.Zones.Length > 0 && !currentObjective.seperateZones)
+        if (currentObjective && currentObjective.Zones.Length > 0 && !currentObjective.separateZones)
             nearCheck();
     }
 

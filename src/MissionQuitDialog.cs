@@ -37,7 +37,7 @@ public class MissionQuitDialog : MonoBehaviour
 
 	private void Start()
 	{
-		if ((bool)FindObjectOfType<UiClickManager>())
+		if (FindObjectOfType<UiClickManager>())
 		{
 			cm = FindObjectOfType<UiClickManager>().GetComponent<UiClickManager>();
 		}
@@ -46,7 +46,7 @@ public class MissionQuitDialog : MonoBehaviour
 			Debug.LogError("[MissionBrowserDialog]: <UiClickManager> not found. Make sure this component is available anywhere.");
 			Destroy(gameObject);
 		}
-		Caption.text = ((gSys.Info.SysLang == "German") ? "Möchten Sie die Mission beenden?" : "Do you want to quit the mission?");
+		Caption.text = (gSys.Info.SysLang == "German") ? CaptionDE : CaptionEN;
 		// Ready as soon as it is arranged. There is no blend-in here.
 		arrange();
 	}
@@ -78,12 +78,12 @@ public class MissionQuitDialog : MonoBehaviour
 	{
 		int width = Screen.width;
 		int height = Screen.height;
-		float num = Frame.pixelInset.width;
-		float num2 = Frame.pixelInset.height;
-		Quit.transform.localPosition = new Vector3(num * 0.26f / (float)width, num2 * -0.375f / (float)height, 12f);
-		Cancel.transform.localPosition = new Vector3(num * -0.26f / (float)width, num2 * -0.375f / (float)height, 12f);
-		Caption.transform.localPosition = new Vector3(num * 0f / (float)width, num2 * 0.41f / (float)height, 12f);
-		Hint.transform.localPosition = new Vector3(num * 0f / (float)width, num2 * 0.07f / (float)height, 12f);
+		float frameWidth = Frame.pixelInset.width;
+		float frameHeight = Frame.pixelInset.height;
+		Quit.transform.localPosition = new Vector3(frameWidth * 0.26f / width, frameHeight * -0.375f / height, 12f);
+		Cancel.transform.localPosition = new Vector3(frameWidth * -0.26f / width, frameHeight * -0.375f / height, 12f);
+		Caption.transform.localPosition = new Vector3(0f, frameHeight * 0.41f / height, 12f);
+		Hint.transform.localPosition = new Vector3(0f, frameHeight * 0.07f / height, 12f);
 		ready = true;
 	}
 }

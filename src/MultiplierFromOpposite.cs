@@ -105,7 +105,7 @@ public class MultiplierFromOpposite : MonoBehaviour
         if (freeMode)
         {
             // Free mode caps the multiplier at 1, reached at level 4.
-            FinalMultiplier =  Mathf.Clamp((float)oppositeLevel * 0.25f, 0f, 1f);
+            FinalMultiplier =  Mathf.Clamp(oppositeLevel * 0.25f, 0f, 1f);
 
             if (visualize)
                 vis.setSpeedLevel("Lv. " + (oppositeLevel < 4 ? oppositeLevel.ToString() : "max"), oppositeLevel < 4 ? oppositeLevelPercentage : 0f);
@@ -113,7 +113,7 @@ public class MultiplierFromOpposite : MonoBehaviour
 
         else
         {
-            FinalMultiplier = (float)oppositeLevel * 0.5f;
+            FinalMultiplier = oppositeLevel * 0.5f;
 
             if (visualize)
                 vis.setOppositeLevel("Lv. " + (oppositeLevel < 10 ? oppositeLevel.ToString() : "max"), oppositeLevelPercentage);

@@ -18,7 +18,7 @@ public class Objective : MonoBehaviour {
         IgnoreVisuals,
         Initialized;
     /// <summary>
-    /// Starts true so Update does nothing until prepair has run after initialize.
+    /// Starts true so Update does nothing until prepare has run after initialize.
     /// </summary>
     [HideInInspector]
     public bool
@@ -56,7 +56,7 @@ public class Objective : MonoBehaviour {
         subStepDone,
         unfreezing;
     public bool
-        seperateZones;
+        separateZones;
     [HideInInspector]
     public int
         index;
@@ -199,17 +199,17 @@ public class Objective : MonoBehaviour {
         initialize();
     }
     /// <summary>
-    /// The unfreezing flag keeps a second call from starting a second prepair coroutine.
+    /// The unfreezing flag keeps a second call from starting a second prepare coroutine.
     /// </summary>
     public void Unfreeze () {
         if (!unfreezing)
-            StartCoroutine(prepair());
+            StartCoroutine(prepare());
     }
     /// <summary>
     /// Waits for initialize to finish, because the timer factor, zones and visuals are set up
     /// there.
     /// </summary>
-    private IEnumerator prepair () {
+    private IEnumerator prepare () {
         unfreezing = true;
         // wait for initializations
         while (!Initialized)
@@ -222,7 +222,7 @@ public class Objective : MonoBehaviour {
             // countdown begins with ChainInitTime scaled by the car's time rating.
             cTimeAdd += ChainInitTime * timerFactor;
             //Provide the initial checkpoint
-            if (seperateZones) {
+            if (separateZones) {
                 HideAllVisuals();
                 UnhideVisual(0);
             }
@@ -296,13 +296,13 @@ public class Objective : MonoBehaviour {
                     conditionBrakeForce();
                     break;
                 case ConditionTypes.ChainTime:
-                    if (!seperateZones)
+                    if (!separateZones)
                         conditionChainTime();
                     else
                         conditionChainTimeSeperated();
                     break;
                 case ConditionTypes.ChainTimeAdd:
-                    if (!seperateZones)
+                    if (!separateZones)
                         conditionChainTimeAdd();
                     else
                         conditionChainTimeAddSeperated();
@@ -763,7 +763,7 @@ public class Objective : MonoBehaviour {
     #region Various
     /// <summary>
     /// Converts the inspector fractions into car-specific targets and adds the scoring components
-    /// each points goal needs. It must finish before prepair proceeds.
+    /// each points goal needs. It must finish before prepare proceeds.
     /// </summary>
     private void initialize () {
         GameObject
@@ -821,7 +821,7 @@ public class Objective : MonoBehaviour {
         }
         #endregion
         // Chain timers on points objectives run their zones independently of the goal.
-        seperateZones = ((Condition == ConditionTypes.ChainTime || Condition == ConditionTypes.ChainTimeAdd) &&
+        separateZones = ((Condition == ConditionTypes.ChainTime || Condition == ConditionTypes.ChainTimeAdd) &&
             (Type == ObjectiveTypes.PointsDefault || Type == ObjectiveTypes.PointsOpposite || Type == ObjectiveTypes.PointsOvertake));
         #region Length Variables
         length = Zones.Length - 1;

@@ -11,7 +11,7 @@ public class OnceBonusOvertake : MonoBehaviour
 {
 
 	[HideInInspector]
-	public System.Collections.Generic.List<int> overtakedCarsQueue = new System.Collections.Generic.List<int> ();
+	public System.Collections.Generic.List<int> overtakenCarsQueue = new System.Collections.Generic.List<int> ();
 	[HideInInspector]
 	public int QueuedPoints;
 
@@ -62,10 +62,10 @@ public class OnceBonusOvertake : MonoBehaviour
 
             if (passHitRange.InsideIncl(hit.distance) && hit.collider &&
                 hit.collider.transform.parent && hit.collider.transform.parent.GetComponent<NpcDefault>() &&
-                    !overtakedCarsQueue.Contains(hit.collider.transform.parent.GetComponent<NpcDefault>().uid))
+                    !overtakenCarsQueue.Contains(hit.collider.transform.parent.GetComponent<NpcDefault>().uid))
             {
 
-                overtakedCarsQueue.Add(hit.collider.transform.parent.GetComponent<NpcDefault>().uid);
+                overtakenCarsQueue.Add(hit.collider.transform.parent.GetComponent<NpcDefault>().uid);
 
                 // Closeness bonus from 0 at 1.4 to 1.3 at 0.1. Example: 100 kmh, hit at 0.4 gives
                 // r = 25, kmhF = 25 + 25 * 1.0 = 50.
@@ -140,13 +140,13 @@ public class OnceBonusOvertake : MonoBehaviour
 			// stored, letting a car be rewarded again later.
 			yield return new WaitForSeconds (12f);
 
-            int length = overtakedCarsQueue.Count;
+            int length = overtakenCarsQueue.Count;
 
 			if (length > 0) {
                 if (length > 20)
-                    overtakedCarsQueue.RemoveRange(0, 10);
+                    overtakenCarsQueue.RemoveRange(0, 10);
 				else
-				    overtakedCarsQueue.RemoveAt (0);
+				    overtakenCarsQueue.RemoveAt (0);
 			}
 		}
 	}

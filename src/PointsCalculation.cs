@@ -19,7 +19,7 @@ public class PointsCalculation : MonoBehaviour
     private MultiplierFromSpeed mulSpeed;
     private MultiplierFromLanes mulLanes;
     private MultiplierFromOpposite mulOpposite;
-    private MultiplierFromOvertake mulOverake;
+    private MultiplierFromOvertake mulOvertake;
     private OnceBonusOvertake onceOvertake;
     private OnceBonusDistance onceDistance;
     private OnceBonusTime onceTime;
@@ -55,7 +55,7 @@ public class PointsCalculation : MonoBehaviour
 
         if (FindObjectOfType<MultiplierFromOvertake>())
         {
-            this.mulOverake = this.GetComponent<MultiplierFromOvertake>();
+            this.mulOvertake = this.GetComponent<MultiplierFromOvertake>();
         }
 
         if (FindObjectOfType<OnceBonusOvertake>())
@@ -99,9 +99,9 @@ public class PointsCalculation : MonoBehaviour
             factorOpposite = this.mulOpposite.FinalMultiplier;
         }
 
-        if (this.mulOverake)
+        if (this.mulOvertake)
         {
-            factorOvertake = this.mulOverake.FinalMultiplier;
+            factorOvertake = this.mulOvertake.FinalMultiplier;
         }
 
         // Driving on the sidewalk zeroes both the multiplier and the distance points for that
@@ -115,11 +115,11 @@ public class PointsCalculation : MonoBehaviour
         if (this.onceOvertake && this.onceOvertake.QueuedPoints > 0)
         {
             this.pointsTotal += this.onceOvertake.QueuedPoints;
-            if (this.mulOverake)
+            if (this.mulOvertake)
             {
                 // The overtake bonus also feeds experience to the overtake multiplier before the
                 // queue is cleared.
-                this.mulOverake.InputExperience = this.onceOvertake.QueuedPoints;
+                this.mulOvertake.InputExperience = this.onceOvertake.QueuedPoints;
             }
             this.onceOvertake.QueuedPoints = 0;
         }
