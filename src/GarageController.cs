@@ -80,7 +80,7 @@ public class GarageController : MonoBehaviour {
 	/// <summary>
 	/// Counts car loads; assets are unloaded once it passes 6.
 	/// </summary>
-	private int 		unloadTreshold;
+	private int 		unloadThreshold;
 	private int 		purchasePrice;
 	
 	private int 		targetMoney;
@@ -98,7 +98,7 @@ public class GarageController : MonoBehaviour {
 	private string 		showCarPrice;
 	private string 		showCarFuel;
 	private string 		showCarLife;
-	private string 		showOnwed;
+	private string 		showOwned;
 	
 	private Transform 	my;
 	private GameObject 	loadedCar;
@@ -493,7 +493,7 @@ public class GarageController : MonoBehaviour {
 			Platform.rotation				= Quaternion.identity;
 			
 			// Optimize
-			unloadTreshold++;
+			unloadThreshold++;
 			
 			loadedGarageCar 				= car.GetComponent<GarageCar>();
 			
@@ -544,10 +544,10 @@ public class GarageController : MonoBehaviour {
 			
 			// Optimize Unload Unused Assets -------------------	
 			
-			if(unloadTreshold > 6)
+			if(unloadThreshold > 6)
 			{
 				Resources.UnloadUnusedAssets();
-				unloadTreshold = 0;
+				unloadThreshold = 0;
 				print("UNLOAD");
 			}
 			

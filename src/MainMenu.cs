@@ -462,9 +462,9 @@ public class MainMenu : MonoBehaviour
     {
         // find audio control script
         MenuAudioControl man = null;
-        if ((bool)FindObjectOfType<MenuAudioControl>())
+        if (FindObjectOfType<MenuAudioControl>())
             man = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
-        if ((bool)man)
+        if (man)
         {
             if(type == "button")
                 man.sfxButton();
@@ -478,7 +478,7 @@ public class MainMenu : MonoBehaviour
     {
         // find audio control script
         MenuAudioControl man = null;
-        if ((bool)FindObjectOfType<MenuAudioControl>())
+        if (FindObjectOfType<MenuAudioControl>())
         {
             man = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
             man.muteMusic(state);

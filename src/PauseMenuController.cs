@@ -38,7 +38,7 @@ public class PauseMenuController : MonoBehaviour
     private Vector3 posExitIn;
     private Vector3 posExitOut;
     private Vector3 posHeadlineIn = new Vector3(0.5f, 0.85f, 6.0f);
-    private Vector3 posHealineOut = new Vector3(1.5f, 0.85f, 6.0f);
+    private Vector3 posHeadlineOut = new Vector3(1.5f, 0.85f, 6.0f);
     private Vector3 posCaptionIn = new Vector3(0.5f, 0.85f, 7.0f);
     private Vector3 posCaptionOut = new Vector3(1.5f, 0.85f, 7.0f);
 
@@ -96,7 +96,7 @@ public class PauseMenuController : MonoBehaviour
                 break;
         }
 
-        this.Headline.transform.position = this.posHealineOut;
+        this.Headline.transform.position = this.posHeadlineOut;
         this.caption.transform.position = this.posCaptionOut;
 
         // Audio is muted at once, but the time scale drops to zero only 0.15 seconds later, after
@@ -138,7 +138,7 @@ public class PauseMenuController : MonoBehaviour
     /// </summary>
     void OnGUI()
     {
-        this.functionallity();
+        this.functionality();
         this.positioner(this.sendIn);
 
         // Answer 1 from the quit dialog only lets the dialog close; answer 2 saves the mission
@@ -167,7 +167,7 @@ public class PauseMenuController : MonoBehaviour
     /// <summary>
     /// Clicks are ignored until the slide-in animation has finished.
     /// </summary>
-    private void functionallity()
+    private void functionality()
     {
         if (this.interfaceDone)
         {
@@ -232,7 +232,7 @@ public class PauseMenuController : MonoBehaviour
 
             if (shootIn)
             {
-                this.Headline.transform.position = Vector3.Lerp(this.posHealineOut, this.posHeadlineIn, unscaled * 4f);
+                this.Headline.transform.position = Vector3.Lerp(this.posHeadlineOut, this.posHeadlineIn, unscaled * 4f);
                 this.caption.transform.position = Vector3.Lerp(this.posCaptionOut, this.posCaptionIn, (unscaled - 0.15f) * 3f);
                 this.Overlay.color = Color.Lerp(new Color(0.5f, 0.5f, 0.5f, 0.0f), new Color(0.5f, 0.5f, 0.5f, 0.5f), unscaled * 2f);
 
@@ -253,7 +253,7 @@ public class PauseMenuController : MonoBehaviour
             }
             else
             {
-                this.Headline.transform.position = Vector3.Lerp(this.posHeadlineIn, this.posHealineOut, unscaled * 4f);
+                this.Headline.transform.position = Vector3.Lerp(this.posHeadlineIn, this.posHeadlineOut, unscaled * 4f);
                 this.caption.transform.position = Vector3.Lerp(this.posCaptionIn, this.posCaptionOut, (unscaled - 0.15f) * 3f);
                 this.Overlay.color = Color.Lerp(new Color(0.5f, 0.5f, 0.5f, 0.5f), new Color(0.5f, 0.5f, 0.5f, 0.0f), (unscaled - 0.4f) * 3f);
 

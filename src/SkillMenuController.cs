@@ -58,7 +58,7 @@ public class SkillMenuController : MonoBehaviour {
 					int playerMoney = gPlayer.Current.Credits;
 					// When credits fall short, the invalid dialog is shown with the missing amount
 					// instead of the price, e.g. cost 500 and 320 held shows "180 Credits".
-					bool validDialog = costValue <= playerMoney ? true : false;
+					bool validDialog = costValue <= playerMoney;
 
 					string skillName = gSys.Info.SysLang == "German" ? gSkillReg.Skills[sf.SkillName].shownNameDE : gSkillReg.Skills[sf.SkillName].shownNameEN;
 					string path = validDialog ? "UI/Dialogs/Credits_Purchase" : "UI/Dialogs/Credits_PurchaseInvalid";
@@ -140,19 +140,19 @@ public class SkillMenuController : MonoBehaviour {
 
 		int count = gSkillReg.Skills.Count;
 		for(int i = 0; i < count; i++) {
-			SkillField temp = Instantiate (Resources.Load<SkillField>("UI/Skill/SkillBrowserField"));
+			SkillField field = Instantiate (Resources.Load<SkillField>("UI/Skill/SkillBrowserField"));
 
 			// Skills are loaded by casting the index to SkillNames, so registry order must match
 			// the enum order.
 			SkillNames sn = (SkillNames)i;
-			bool showPercentageValue = sn != SkillNames.PrAgent ? true : false;
-			temp.SkillIsPercentage = showPercentageValue;
+			bool showPercentageValue = sn != SkillNames.PrAgent;
+			field.SkillIsPercentage = showPercentageValue;
 			
-			temp.SetupField(sn, gPlayer.Current.SkillLevel(sn));
-			temp.name = (i + 1) + "_" + gSkillReg.Skills[sn].shownNameEN;
+			field.SetupField(sn, gPlayer.Current.SkillLevel(sn));
+			field.name = (i + 1) + "_" + gSkillReg.Skills[sn].shownNameEN;
 			
-			ClickableList.Add(temp);
-			ScrollListElements.Add (temp.transform);
+			ClickableList.Add(field);
+			ScrollListElements.Add (field.transform);
 		}
 		
 		// insert empty element at tail

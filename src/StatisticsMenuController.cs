@@ -67,49 +67,49 @@ public class StatisticsMenuController : MonoBehaviour {
 	}
 
 	private void buildList() {
-		bool germanLang = gSys.Info.SysLang == "German" ? true : false;
+		bool germanLang = gSys.Info.SysLang == "German";
 		#region records elements
 		// includes the caption header
 		ScrollList.Add (Instantiate (Resources.Load<Transform>("UI/Statistics/caption_records")));
 		// best score
-		StatisticField temp1 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
-		temp1.setInfo (germanLang ? "höchster Punktestand": "best score", gPlayer.Statistics.BestScore.ToString ());
-		ScrollList.Add (temp1.transform);
+		StatisticField bestScore = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
+		bestScore.setInfo (germanLang ? "höchster Punktestand": "best score", gPlayer.Statistics.BestScore.ToString ());
+		ScrollList.Add (bestScore.transform);
 		// longest tries
-		StatisticField temp2 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
-		System.TimeSpan temp2_ts = System.TimeSpan.FromSeconds (gPlayer.Statistics.BestTime);
-		temp2.setInfo (germanLang ? "längster Versuch" : "longest run", formattedHMS (temp2_ts));
-		ScrollList.Add (temp2.transform);
+		StatisticField bestTime = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
+		System.TimeSpan bestTimeSpan = System.TimeSpan.FromSeconds (gPlayer.Statistics.BestTime);
+		bestTime.setInfo (germanLang ? "längster Versuch" : "longest run", formattedHMS (bestTimeSpan));
+		ScrollList.Add (bestTime.transform);
 		// longest distance
-		StatisticField temp3 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
-		temp3.setInfo (germanLang ? "längste Strecke" : "longest distance", formattedDist(gPlayer.Statistics.BestDistance));
-		ScrollList.Add (temp3.transform);
+		StatisticField bestDistance = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
+		bestDistance.setInfo (germanLang ? "längste Strecke" : "longest distance", formattedDist(gPlayer.Statistics.BestDistance));
+		ScrollList.Add (bestDistance.transform);
 		// highest earnings
-		StatisticField temp4 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
-		temp4.setInfo (germanLang ? "höchste Einnahmen" : "highest earnings", gPlayer.Statistics.BestEarnings + " Credits");
-		ScrollList.Add (temp4.transform);
+		StatisticField bestEarnings = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_record"));
+		bestEarnings.setInfo (germanLang ? "höchste Einnahmen" : "highest earnings", gPlayer.Statistics.BestEarnings + " Credits");
+		ScrollList.Add (bestEarnings.transform);
 		#endregion
 		
 		#region free ride elements
 		// includes the caption header
 		ScrollList.Add (Instantiate (Resources.Load<Transform>("UI/Statistics/caption_freeRide")));
 		// best score
-		StatisticField temp5 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
-		temp5.setInfo (germanLang ? "höchster Punktestand" : "best score", gPlayer.Statistics.FrBestScore.ToString ());
-		ScrollList.Add (temp5.transform);
+		StatisticField frBestScore = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
+		frBestScore.setInfo (germanLang ? "höchster Punktestand" : "best score", gPlayer.Statistics.FrBestScore.ToString ());
+		ScrollList.Add (frBestScore.transform);
 		// longest tries
-		StatisticField temp6 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
-		System.TimeSpan temp6_ts = System.TimeSpan.FromSeconds (gPlayer.Statistics.FrBestTime);
-		temp6.setInfo (germanLang ? "längster Versuch" : "longest run", formattedHMS (temp6_ts));
-		ScrollList.Add (temp6.transform);
+		StatisticField frBestTime = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
+		System.TimeSpan frBestTimeSpan = System.TimeSpan.FromSeconds (gPlayer.Statistics.FrBestTime);
+		frBestTime.setInfo (germanLang ? "längster Versuch" : "longest run", formattedHMS (frBestTimeSpan));
+		ScrollList.Add (frBestTime.transform);
 		// longest distance
-		StatisticField temp7 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
-		temp7.setInfo (germanLang ? "längste Strecke" : "longest distance", formattedDist(gPlayer.Statistics.FrBestDistance));
-		ScrollList.Add (temp7.transform);
+		StatisticField frBestDistance = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
+		frBestDistance.setInfo (germanLang ? "längste Strecke" : "longest distance", formattedDist(gPlayer.Statistics.FrBestDistance));
+		ScrollList.Add (frBestDistance.transform);
 		// highest earnings
-		StatisticField temp8 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
-		temp8.setInfo (germanLang ? "höchste Einnahmen" : "highest earnings", gPlayer.Statistics.FrBestEarnings + " Credits");
-		ScrollList.Add (temp8.transform);
+		StatisticField frBestEarnings = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_freeRide"));
+		frBestEarnings.setInfo (germanLang ? "höchste Einnahmen" : "highest earnings", gPlayer.Statistics.FrBestEarnings + " Credits");
+		ScrollList.Add (frBestEarnings.transform);
 
 		#endregion
 		
@@ -117,34 +117,34 @@ public class StatisticsMenuController : MonoBehaviour {
 		// includes the caption header
 		ScrollList.Add (Instantiate (Resources.Load<Transform>("UI/Statistics/caption_general")));
 		// total drive time
-		StatisticField temp9 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
-		System.TimeSpan temp9_ts = System.TimeSpan.FromSeconds (gPlayer.Statistics.TotalTimeDriven);
-		temp9.setInfo (germanLang ? "gesamte Fahrzeit" : "total driving time", formattedHMS (temp9_ts));
-		ScrollList.Add (temp9.transform);
+		StatisticField totalTime = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
+		System.TimeSpan totalTimeSpan = System.TimeSpan.FromSeconds (gPlayer.Statistics.TotalTimeDriven);
+		totalTime.setInfo (germanLang ? "gesamte Fahrzeit" : "total driving time", formattedHMS (totalTimeSpan));
+		ScrollList.Add (totalTime.transform);
 		// total driving distance
-		StatisticField temp10 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
-		temp10.setInfo (germanLang ? "insgesamt zurückgelegt" : "total distance covered", formattedDist(gPlayer.Statistics.TotalDistanceDriven));
-		ScrollList.Add (temp10.transform);
+		StatisticField totalDistance = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
+		totalDistance.setInfo (germanLang ? "insgesamt zurückgelegt" : "total distance covered", formattedDist(gPlayer.Statistics.TotalDistanceDriven));
+		ScrollList.Add (totalDistance.transform);
 		// total tries
-		StatisticField temp11 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
-		temp11.setInfo (germanLang ? "Endlos-Modus gespielt" : "Endless mode played", gPlayer.Statistics.TotalTries.ToString () + "x");
-		ScrollList.Add (temp11.transform);
+		StatisticField totalTries = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
+		totalTries.setInfo (germanLang ? "Endlos-Modus gespielt" : "Endless mode played", gPlayer.Statistics.TotalTries.ToString () + "x");
+		ScrollList.Add (totalTries.transform);
 		// total missions completed
-		StatisticField temp12 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
-		temp12.setInfo (germanLang ? "absolvierte Missionen" : "missions completed", gPlayer.Statistics.TotalMissionsDone.ToString());
-		ScrollList.Add (temp12.transform);
+		StatisticField missionsDone = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
+		missionsDone.setInfo (germanLang ? "absolvierte Missionen" : "missions completed", gPlayer.Statistics.TotalMissionsDone.ToString());
+		ScrollList.Add (missionsDone.transform);
 		// total score
-		StatisticField temp13 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
-		temp13.setInfo (germanLang ? "gesammelte Punkte" : "total score", gPlayer.Statistics.TotalScore.ToString ("n0").Replace(",", "."));
-		ScrollList.Add (temp13.transform);
+		StatisticField totalScore = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
+		totalScore.setInfo (germanLang ? "gesammelte Punkte" : "total score", gPlayer.Statistics.TotalScore.ToString ("n0").Replace(",", "."));
+		ScrollList.Add (totalScore.transform);
 		// total earnings for the entire life of the profile
-		StatisticField temp14 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
-		temp14.setInfo (germanLang ? "verdient (Endlos-Modus)" : "earnings (endless mode)", gPlayer.Statistics.TotalEarnings.ToString ("n0").Replace (",", ".") + " Credits");
-		ScrollList.Add (temp14.transform);
+		StatisticField totalEarnings = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
+		totalEarnings.setInfo (germanLang ? "verdient (Endlos-Modus)" : "earnings (endless mode)", gPlayer.Statistics.TotalEarnings.ToString ("n0").Replace (",", ".") + " Credits");
+		ScrollList.Add (totalEarnings.transform);
 		// total mission credits earned
-		StatisticField temp15 = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
-		temp15.setInfo (germanLang ? "verdient (Missionen)" : "earnings (missions)", gPlayer.Statistics.TotalMissionEarnings.ToString ("n0").Replace(",",".") + " Credits");
-		ScrollList.Add (temp15.transform);
+		StatisticField missionEarnings = Instantiate (Resources.Load<StatisticField>("UI/Statistics/field_general"));
+		missionEarnings.setInfo (germanLang ? "verdient (Missionen)" : "earnings (missions)", gPlayer.Statistics.TotalMissionEarnings.ToString ("n0").Replace(",",".") + " Credits");
+		ScrollList.Add (missionEarnings.transform);
 		
 		// empty list footer
 		ScrollList.Add (Instantiate (Resources.Load<Transform>("UI/Statistics/field_empty")));
