@@ -313,7 +313,7 @@ public class GamePlayHandler : MonoBehaviour {
 		// LifePool is clamped at 0 after the warning check, so a large hit still triggers the
 		// low-armor warning in the same frame.
 		pGet.LifePool = Mathf.Max(pGet.LifePool, 0);
-		lifeOk = pGet.LifePool > 0 ? true : false;
+		lifeOk = pGet.LifePool > 0;
 	}
 	//==================================================================================
 	private void	fuelConsumption () {
@@ -350,7 +350,7 @@ public class GamePlayHandler : MonoBehaviour {
 			fuelWarned = true;
 		}
 
-		fuelOk = fuelCurrent > 0 ? true : false;
+		fuelOk = fuelCurrent > 0;
 	}
 	//==================================================================================
 	private void	checkOnSidewalk () { 
@@ -362,7 +362,7 @@ public class GamePlayHandler : MonoBehaviour {
 			// The ray starts 0.5 above the car so that it is not already inside the ground it is
 			// meant to hit, and it reaches 10 down.
 			if (Physics.Raycast(pTrans.position + (Vector3.up * 0.5f), -Vector3.up, out hit, 10f ))
-				driveOnSidewalk = hit.collider && hit.collider.tag == "Sidewalk" ? true : false;
+				driveOnSidewalk = hit.collider && hit.collider.tag == "Sidewalk";
 			else
 				driveOnSidewalk = false;
 
@@ -464,7 +464,7 @@ public class GamePlayHandler : MonoBehaviour {
 		gSys.Cached.Points = gEncrypt.EncryptINT(resultingPoint);
 		gSys.Cached.Time = gEncrypt.EncryptINT(Mathf.CeilToInt(timeDriven));
 		gSys.Cached.Distance = gEncrypt.EncryptINT(Mathf.CeilToInt(RawDistanceCovered));
-		gSys.Cached.EndlessFR = GameType == GameTypes.EndlessFree ? true : false;
+		gSys.Cached.EndlessFR = GameType == GameTypes.EndlessFree;
 		// The time scale and volume are reset before the loader scene runs, because the death
 		// effect may have left time slowed.
 		Time.timeScale = 1;
@@ -484,7 +484,7 @@ public class GamePlayHandler : MonoBehaviour {
 		gSys.Cached.Points = gEncrypt.EncryptINT(resultingPoint);
 		gSys.Cached.Time = gEncrypt.EncryptINT(Mathf.CeilToInt(timeDriven));
 		gSys.Cached.Distance = gEncrypt.EncryptINT(Mathf.CeilToInt(RawDistanceCovered));
-		gSys.Cached.EndlessFR = GameType == GameTypes.EndlessFree ? true : false;
+		gSys.Cached.EndlessFR = GameType == GameTypes.EndlessFree;
 		Time.timeScale = 1;
 		AudioListener.volume = 0;
 

@@ -36,7 +36,7 @@ public class LegacyPerformanceCheck : MonoBehaviour {
 	   }
 	  }
 	  else if(!endRecord) {
-	   startRecord = ((velo2Kmh > 1.0f) ? true : false);
+	   startRecord = velo2Kmh > 1.0f;
 		if(startRecord) {
 		 Debug.Log("[PerformanceChart]: Start recording..");
 		 tOff = Time.time; 

@@ -491,7 +491,7 @@ public class MissionHandler : MonoBehaviour
     bool isInFront(Vector3 source, Transform dest)
     {
         // True when source lies within 90 degrees of dest's facing direction.
-        return Vector3.Dot((source - dest.position).normalized, dest.forward) > 0f ? true : false;
+        return Vector3.Dot((source - dest.position).normalized, dest.forward) > 0f;
     }
 
     IEnumerator shwubble(Transform element, Vector2 target, bool local)

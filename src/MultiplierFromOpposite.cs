@@ -42,7 +42,7 @@ public class MultiplierFromOpposite : MonoBehaviour
 
             // ray-cast for sensing usable oncoming traffic
             if (Physics.Raycast(gp.pTrans.position + (Vector3.up * 0.5f), gp.pTrans.forward, out near, 50f))
-                oppositeState = (near.collider && (Vector3.Angle(near.collider.transform.forward, gp.pTrans.forward) > 89f)) ? true : false;
+                oppositeState = near.collider && (Vector3.Angle(near.collider.transform.forward, gp.pTrans.forward) > 89f);
             else
                 oppositeState = false;
 

@@ -77,7 +77,7 @@ public class NpcFx : MonoBehaviour {
 	/// for 0.4 s and off for 0.4 s.
 	/// </summary>
 	IEnumerator blinkProcess( Renderer element) {
-		bool hazard = (element == null) ? true : false;
+		bool hazard = element == null;
 		BlinkModes mode = BlinkMode;
 		while ( blink && BlinkMode == mode) {
 			if ( hazard == false) {

@@ -32,7 +32,7 @@ public class NpcParker : MonoBehaviour {
 				Vector3 dirX = (me.position - player.position).normalized;
 				// A positive dot product means this car is ahead of the player's facing, so it is
 				// kept out to 250 units; on the other side it goes beyond 80.
-				bool behind = (Vector3.Dot ( dirX, player.forward) > 0) ? true : false;
+				bool behind = Vector3.Dot ( dirX, player.forward) > 0;
 				if ( (behind == true && ptmDist > 250) || (behind == false && ptmDist > 80) ) {
 					supervisor.Actives--;
 					Unlink();

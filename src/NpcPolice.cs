@@ -74,7 +74,7 @@ public class NpcPolice : MonoBehaviour {
 		if ( Task != TaskCollection.Manual ) {		
 			ptmDist = Vector3.Distance ( Navi.me.position, Navi.player.position);
 			Vector3 dirX = (Navi.me.position - Navi.player.position).normalized;
-			bool behind = (Vector3.Dot ( dirX, Navi.player.forward) > 0) ? true : false;
+			bool behind = Vector3.Dot ( dirX, Navi.player.forward) > 0;
 			// The despawn range is 250 units on one side of the player's facing and 140 on the
 			// other, and a car that falls below y -5 is also removed.
 			if ( (behind == true && ptmDist > 250) || (behind == false && ptmDist > 140) || StuckFailCheck() || transform.position.y < -5) {
@@ -148,7 +148,7 @@ public class NpcPolice : MonoBehaviour {
 	private void doPursuit () {
 		float kmh = policeControl.player.kmh;
 		Vector3 dirX = (Navi.me.position - Navi.player.position).normalized;
-		bool dirR =  (Vector3.Dot ( dirX, Navi.player.right) > 0) ? true : false;
+		bool dirR =  Vector3.Dot ( dirX, Navi.player.right) > 0;
 		bool dirF = Vector3.Dot ( dirX, Navi.player.forward) > 0;		
 		// The cars count as heading the same way when the angle between their headings is under
 		// 89 degrees, to either side.
@@ -239,7 +239,7 @@ public class NpcPolice : MonoBehaviour {
 		}
 		// Misses report a distance of 0, so only real hits are included in the average.
 		float sum = cnt > 0 ? (distF + distFL + distFR) / cnt : 0;
-		bool front = (Navi.hitFront.collider && Navi.hitFront.collider.tag == "Player") ? true : false;
+		bool front = Navi.hitFront.collider && Navi.hitFront.collider.tag == "Player";
 		// Reverse only when the average hit distance is under 6 units, speed is under 15 km/h and
 		// the front ray hit something other than the player.
 		if ( sum != 0 && sum < 6 && Navi.hitFront.collider && front == false && engine.Kmh < 15) { 

@@ -53,7 +53,7 @@ public class WsLogoController : MonoBehaviour
 			FxB.color = FxA.color = new Color(0.5f, 0.5f, 0.5f, lerp - 1);
 			TypeB.color = TypeA.color = new Color(0.5f, 0.5f, 0.5f, slowLerp2 - gShort.RMS * .75f);
 			
-			logoDone = Time.time - tOffset >= tTotal + 0.5f ? true : false;
+			logoDone = Time.time - tOffset >= tTotal + 0.5f;
 		} else 
 		if (logoDone && !startLegal) {
 			startLegal = true;
