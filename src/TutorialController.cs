@@ -329,7 +329,7 @@ public class TutorialController : MonoBehaviour
         this.Caption.transform.position = new Vector3(0.5f, 0.5f + Box.pixelInset.height * 0.455f / Screen.height, 22);
         GameObject Text = Instantiate(Resources.Load("UI/Tutorial/Prefabs/content")) as GameObject;
         this.Text = Text.GetComponent<GUIText>();
-        this.Text.text = gSys.Info.SysLang == "German" ? tutDataLib[id].TextDE : tutDataLib[id].TextEN; ;
+        this.Text.text = gSys.Info.SysLang == "German" ? tutDataLib[id].TextDE : tutDataLib[id].TextEN;
         // The text anchor is near the upper left of the box, 0.4225 of the width left and 0.338 of
         // the height up from the centre.
         this.Text.transform.position = new Vector3(0.5f - Box.pixelInset.width * 0.4225f / Screen.width, 0.5f + Box.pixelInset.height * 0.338f / Screen.height, 22);

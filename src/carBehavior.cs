@@ -384,7 +384,7 @@ public class CarBehavior : MonoBehaviour {
                 if (blinkLeft)
                 {
                     lightFx.sharedLeft.GetComponent<Renderer>().enabled = lightFx.blinkerLeft.GetComponent<Renderer>().enabled;
-                    lightFx.sharedRight.GetComponent<Renderer>().enabled = lightFx.brakeLights.GetComponent<Renderer>().enabled;;
+                    lightFx.sharedRight.GetComponent<Renderer>().enabled = lightFx.brakeLights.GetComponent<Renderer>().enabled;
                 }
                 else if (blinkRight)
                 {
