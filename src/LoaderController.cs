@@ -185,13 +185,13 @@ public class LoaderController : MonoBehaviour
         MenuAudioControl man = null;
         // Music for menu scenes (Picture 3 or lower) is created only when none survives from an
         // earlier scene; for Picture above 3 the surviving player is faded out and destroyed.
-        if ((bool)FindObjectOfType<MenuAudioControl>())
+        if (FindObjectOfType<MenuAudioControl>())
             man = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
 
         if (man == null && gSys.LoadInfo.Picture <= 3)
             Instantiate(Resources.Load("UI/Loader/audioMenu"));
 
-        if ((bool)man) {
+        if (man) {
             man.muteMusic(!gSys.Info.MenuMusic);
             if (gSys.LoadInfo.Picture > 3)
                 man.removeMusic();

@@ -9,7 +9,7 @@ public class TestVars : MonoBehaviour {
 	private float consumeRate;
 	private float fuelTotal;
 	private float fuelTime;
-	private float rpmConsumOffset;
+	private float rpmConsumeOffset;
 	#endregion
 	
 	#region Keyvar
@@ -81,8 +81,8 @@ public class TestVars : MonoBehaviour {
 		idleConsume 	= Time.unscaledTime * 0.0033f;	
 		consumeRate 	= rpm * 0.001f + torque * 0.01f;	
 		
-		if(Time.time - rpmConsumOffset > 0.1f) {
-			rpmConsumOffset = Time.time;
+		if(Time.time - rpmConsumeOffset > 0.1f) {
+			rpmConsumeOffset = Time.time;
 		}
 		
 		// Fuel is recomputed from the starting amount each frame rather than decremented, and

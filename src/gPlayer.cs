@@ -171,15 +171,15 @@ public static class gPlayer {
 	/// Kept in memory only and reset to the origin on each start; nothing here writes it to
 	/// PlayerPrefs.
 	/// </summary>
-	private static Vector3 actorPostion = new Vector3(0f, 0f, 0f);
-	private static Vector3 eyePostion = new Vector3(0f, 0f, 0f);
+	private static Vector3 actorPosition = new Vector3(0f, 0f, 0f);
+	private static Vector3 eyePosition = new Vector3(0f, 0f, 0f);
 
 	public static Vector3 ActorPosition3D {
 		get {
-			return actorPostion;
+			return actorPosition;
 		}
 		set {
-			actorPostion = value;
+			actorPosition = value;
 		}
 	}
 
@@ -189,14 +189,14 @@ public static class gPlayer {
 	/// Projects onto the ground plane: x stays x, z becomes y, height is dropped.
 	/// </summary>
 	public static Vector2 ActorPosition2D {
-		get { return new Vector2(actorPostion.x, actorPostion.z); }
+		get { return new Vector2(actorPosition.x, actorPosition.z); }
 	}
 
 
 
 	public static Vector3 EyePosition3D {
-		get { return eyePostion; }
-		set { eyePostion = value; }
+		get { return eyePosition; }
+		set { eyePosition = value; }
 	}
 
 
@@ -205,7 +205,7 @@ public static class gPlayer {
 	/// Same projection as ActorPosition2D, with z becoming y.
 	/// </summary>
 	public static Vector2 EyePosition2D {
-		get { return new Vector2(eyePostion.x, eyePostion.z); }
+		get { return new Vector2(eyePosition.x, eyePosition.z); }
 	}
 #endregion
 
