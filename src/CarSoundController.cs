@@ -101,7 +101,7 @@ public class CarSoundController : MonoBehaviour
 
 		// The spark effect is parented at the car's origin, and collisions later move it to the
 		// contact point.
-		GameObject scrape = (GameObject) Instantiate(Resources.Load<GameObject>("Effects/scrapeFx"));
+		GameObject scrape = Instantiate(Resources.Load<GameObject>("Effects/scrapeFx"));
 		scrape.transform.parent = transform;
 		scrape.transform.localPosition = Vector3.zero;
 		Scrape.Pfx = scrape.GetComponent<ParticleSystem>();
@@ -128,7 +128,7 @@ public class CarSoundController : MonoBehaviour
 		{
 			// The implicit bool test skips entries in allSources that were destroyed as unused
 			// slots.
-			if (!!item)
+			if (item)
 			{
 				item.mute = false;
 			}
@@ -263,52 +263,52 @@ public class CarSoundController : MonoBehaviour
 			case BlendTypes.TurboInjection:
 				// Pressure builds only from gear 2 upward at over half throttle, and bleeds off at
 				// 4 per second when throttle is released.
-				if (carController.accelKey && drivetrain.gear > 1 && gas > 0.5f && TurboCharge.preasure < 1f)
+				if (carController.accelKey && drivetrain.gear > 1 && gas > 0.5f && TurboCharge.pressure < 1f)
                 {
-					TurboCharge.preasure += Time.deltaTime * TurboCharge.PreasureLoadTime;
+					TurboCharge.pressure += Time.deltaTime * TurboCharge.PressureLoadTime;
                 }
                 else
                 {
 					if (!carController.accelKey || gas < 0.5f)
                     {
-						if (TurboCharge.preasure > 0f)
+						if (TurboCharge.pressure > 0f)
 						{
-							TurboCharge.preasure -= Time.deltaTime * 4f;
+							TurboCharge.pressure -= Time.deltaTime * 4f;
 						}
 					}
 				}
 
-				Blend.Source.volume = Mathf.Clamp01(Blend.Volume * TurboCharge.preasure);
+				Blend.Source.volume = Mathf.Clamp01(Blend.Volume * TurboCharge.pressure);
 				Blend.Source.pitch = Blend.Pitch.Evaluate01(factorRpmAbs);
 				break;
 			case BlendTypes.TurboCharged:
-				if (carController.accelKey && drivetrain.gear > 1 && gas > 0.5f && drivetrain.rpm > TurboCharge.EngageRpm && TurboCharge.preasure < 1f)
+				if (carController.accelKey && drivetrain.gear > 1 && gas > 0.5f && drivetrain.rpm > TurboCharge.EngageRpm && TurboCharge.pressure < 1f)
                 {
-					TurboCharge.preasure += Time.deltaTime * TurboCharge.PreasureLoadTime;
+					TurboCharge.pressure += Time.deltaTime * TurboCharge.PressureLoadTime;
 					// A pop-off is armed only after pressure passes 0.9. It fires once as pressure
 					// falls below 0.3, and then pressure resets to 0.
-					TurboCharge.canPop = TurboCharge.preasure > 0.9f;
+					TurboCharge.canPop = TurboCharge.pressure > 0.9f;
 				}
                 else
                 {
 					if (!carController.accelKey || gas < 0.5f)
                     {
-						if (TurboCharge.preasure > 0f)
+						if (TurboCharge.pressure > 0f)
 						{
-							if (TurboCharge.canPop && TurboCharge.preasure < 0.3f && !!TurboCharge.PopOff.Source)
+							if (TurboCharge.canPop && TurboCharge.pressure < 0.3f && TurboCharge.PopOff.Source)
                             {
 								TurboCharge.PopOff.Source.pitch = Random.Range(TurboCharge.PopOff.Pitch.Min, TurboCharge.PopOff.Pitch.Max);
 								TurboCharge.PopOff.Source.Play();
-								TurboCharge.preasure = 0f;
+								TurboCharge.pressure = 0f;
 								TurboCharge.canPop = false;
 							}
-							TurboCharge.preasure -= Time.deltaTime * 4f;
+							TurboCharge.pressure -= Time.deltaTime * 4f;
 						}
                     }
 				}
 				
-				Blend.Source.volume = TurboCharge.Volume.Evaluate01(TurboCharge.preasure);
-				Blend.Source.pitch = TurboCharge.Pitch.Evaluate01(TurboCharge.preasure);
+				Blend.Source.volume = TurboCharge.Volume.Evaluate01(TurboCharge.pressure);
+				Blend.Source.pitch = TurboCharge.Pitch.Evaluate01(TurboCharge.pressure);
 				break;
 		}
 	}
@@ -408,10 +408,10 @@ public class CarSoundController : MonoBehaviour
 	{
 		public Range Volume;
 		public Range Pitch;
-		[HideInInspector] public float preasure;
+		[HideInInspector] public float pressure;
 		[HideInInspector] public bool canPop;
 		public float EngageRpm = 4000f;
-		public float PreasureLoadTime = 1f;
+		public float PressureLoadTime = 1f;
 		public CarAudioRanged PopOff;
 	}
 	[System.Serializable]
@@ -442,7 +442,7 @@ public class CarSoundController : MonoBehaviour
 					CrashFast.Source.volume = Mathf.Clamp01(volumeFactor * CrashFast.Volume);
 					CrashFast.Source.Play();
 
-					if (!!CrashFast.Pfx && !CrashFast.Pfx.isPlaying)
+					if (CrashFast.Pfx && !CrashFast.Pfx.isPlaying)
 					{
 						CrashFast.Pfx.transform.position = collInfo.contacts[0].point;
 						CrashFast.Pfx.transform.rotation = Quaternion.LookRotation(collInfo.contacts[0].normal);
@@ -456,7 +456,7 @@ public class CarSoundController : MonoBehaviour
 				CrashSlow.Source.volume = Mathf.Clamp01(volumeFactor * CrashSlow.Volume);
 				CrashSlow.Source.Play();
 
-				if (!!CrashSlow.Pfx && !CrashSlow.Pfx.isPlaying)
+				if (CrashSlow.Pfx && !CrashSlow.Pfx.isPlaying)
 				{
 					CrashSlow.Pfx.transform.position = collInfo.contacts[0].point;
 					CrashSlow.Pfx.transform.rotation = Quaternion.LookRotation(collInfo.contacts[0].normal);
@@ -471,7 +471,7 @@ public class CarSoundController : MonoBehaviour
 				Scrape.Source.Play();
 
 				// Sparks appear only above 10 km/h.
-				if (!!Scrape.Pfx && !Scrape.Pfx.isPlaying && carBehavior.kmh > 10f)
+				if (Scrape.Pfx && !Scrape.Pfx.isPlaying && carBehavior.kmh > 10f)
                 {
 					Scrape.Pfx.transform.position = collInfo.contacts[0].point;
 					Scrape.Pfx.Play(true);
@@ -488,7 +488,7 @@ public class CarSoundController : MonoBehaviour
 			Scrape.Source.loop = false;
 		}
 
-		if (!!Scrape.Pfx && Scrape.Pfx.isPlaying)
+		if (Scrape.Pfx && Scrape.Pfx.isPlaying)
         {
 			Scrape.Pfx.Stop();
         }
@@ -508,7 +508,7 @@ public class CarSoundController : MonoBehaviour
 
 	private float SetScrapeVolume(Collision collInfo, float factor)
     {
-		var tmp = collInfo.relativeVelocity.magnitude / factor;
+		var speed = collInfo.relativeVelocity.magnitude / factor;
 		var dot = 0f;
 		if (collInfo.contacts.Length > 0)
 		{
@@ -517,7 +517,7 @@ public class CarSoundController : MonoBehaviour
 			dot = 1f - Mathf.Abs(Vector3.Dot(collInfo.contacts[0].normal, collInfo.relativeVelocity.normalized));
 		}
 
-		return Mathf.Clamp01(tmp * dot * Scrape.Volume);
+		return Mathf.Clamp01(speed * dot * Scrape.Volume);
 	}
 	private void setupAudioNode(CarAudioSimple simple, CarAudioRanged ranged, CarAudioCurved curved, bool mute)
 	{
@@ -533,11 +533,11 @@ public class CarSoundController : MonoBehaviour
             }
             else
             {
-				if (!!simple.Source)
+				if (simple.Source)
                 {
 					Destroy(simple.Source);
 				}
-				if (!!simple.Clip)
+				if (simple.Clip)
                 {
 					simple.Clip = null;
 				}
@@ -556,11 +556,11 @@ public class CarSoundController : MonoBehaviour
 			}
 			else
 			{
-				if (!!ranged.Source)
+				if (ranged.Source)
 				{
 					Destroy(ranged.Source);
 				}
-				if (!!ranged.Clip)
+				if (ranged.Clip)
 				{
 					ranged.Clip = null;
 				}
@@ -578,11 +578,11 @@ public class CarSoundController : MonoBehaviour
 			}
 			else
 			{
-				if (!!curved.Source)
+				if (curved.Source)
                 {
 					Destroy(curved.Source);
 				}
-				if (!!curved.Clip)
+				if (curved.Clip)
 				{
 					curved.Clip = null;
 				}
