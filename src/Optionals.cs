@@ -27,7 +27,7 @@ public class Optionals : MonoBehaviour
 
 	bool timeOffsetUpToDate;
 	float timeOffset, timeCache;
-	float violanceTresholdTime;
+	float violationThresholdTime;
 	public float cleanValue;
 	[HideInInspector]
 	public string message, unit, cleanMessage;
@@ -45,7 +45,7 @@ public class Optionals : MonoBehaviour
 
 	void Awake ()
 	{
-        string title, desc, umt, clum;
+        string textEN, textDE, unitEN, unitDE;
 		// Rewrites HighspeedSpeed from a fraction to an absolute kmh, e.g. 0.8 of a 250 limit
 		// gives 200; Awake must run only once per instance.
 		float speed = Mathf.Ceil (gCarReg.CarsByName [gPlayer.Current.Car].KmhLimit * HighspeedSpeed);
@@ -58,104 +58,104 @@ public class Optionals : MonoBehaviour
                 // Uses "m " when seconds follow and "min" otherwise, e.g. 90s gives "1m 30s", 60s
                 // gives "1min".
                 string m = t.Minutes > 0 ? t.Minutes.ToString() + (s.Length > 1 ? "m " : "min") : string.Empty;
-                title = "Finish the mission within \n" + m + s + ".";
-                desc = "Absolviere die Mission in-\nnerhalb von " + m + s + ".";
-                umt = "sec";
-                clum = "s";
+                textEN = "Finish the mission within \n" + m + s + ".";
+                textDE = "Absolviere die Mission in-\nnerhalb von " + m + s + ".";
+                unitEN = "sec";
+                unitDE = "s";
                 // Violateable goals start as successful and are flipped to false when violated.
                 Success = ColorCapable = Violateable = true;
                 break;
             case OptionalTypes.SpeedLimit:
-                title = "Do not drive faster than \n" + SpeedLimit + " kmh.";
-                desc = "Fahre nicht schneller als \n" + SpeedLimit + " Kmh.";
-                umt = "sec";
-                clum = "s";
+                textEN = "Do not drive faster than \n" + SpeedLimit + " kmh.";
+                textDE = "Fahre nicht schneller als \n" + SpeedLimit + " Kmh.";
+                unitEN = "sec";
+                unitDE = "s";
                 Success = ColorCapable = Violateable = true;
                 break;
             case OptionalTypes.ReachSpeedLimit:
-                title = "Reach and keep driving at \n" + SpeedLimit + " kmh.";
-                desc = "Erreiche und halte für kurze \nZeit " + SpeedLimit + " kmh.";
-                umt = string.Empty;
-                clum = string.Empty;
+                textEN = "Reach and keep driving at \n" + SpeedLimit + " kmh.";
+                textDE = "Erreiche und halte für kurze \nZeit " + SpeedLimit + " kmh.";
+                unitEN = string.Empty;
+                unitDE = string.Empty;
                 ColorCapable = false;
                 Violateable = false;
                 break;
             case OptionalTypes.LifeLimit:
-                title = "Don't take more than " + MaxLifeLost + "\n damage.";
-                desc = "Vermeide mehr als " + MaxLifeLost + "\n Schadenspunkte.";
-                umt = string.Empty;
-                clum = string.Empty;
+                textEN = "Don't take more than " + MaxLifeLost + "\n damage.";
+                textDE = "Vermeide mehr als " + MaxLifeLost + "\n Schadenspunkte.";
+                unitEN = string.Empty;
+                unitDE = string.Empty;
                 Success = ColorCapable = Violateable = true;
                 break;
             case OptionalTypes.LifePerfect:
-                title = "Do not take any damage.";
-                desc = "Vermeide jeglichen Schaden.";
-                umt = string.Empty;
-                clum = string.Empty;
+                textEN = "Do not take any damage.";
+                textDE = "Vermeide jeglichen Schaden.";
+                unitEN = string.Empty;
+                unitDE = string.Empty;
                 Success = Violateable = true;
                 ColorCapable = false;
                 break;
             case OptionalTypes.HighspeedOnce:
-                title = "Reach the car's speed\nmaximum.";
-                desc = "Erreiche die Maximalge-\nschwindigkeit deines Autos.";
-                umt = string.Empty;
-                clum = string.Empty;
+                textEN = "Reach the car's speed\nmaximum.";
+                textDE = "Erreiche die Maximalge-\nschwindigkeit deines Autos.";
+                unitEN = string.Empty;
+                unitDE = string.Empty;
                 ColorCapable = false;
                 Violateable = false;
                 break;
             case OptionalTypes.HighspeedByDistance:
                 string th = HighspeedDistance >= 1000 ? (HighspeedDistance / 1000).ToString("N1") + "km" :
                     HighspeedDistance.ToString() + "m";
-                title = "Drive faster than " + HighspeedSpeed + " kmh\nfor " + th + ".";
-                desc = "Fahre über " + th + " schneller\nals " + HighspeedSpeed + " kmh.";
-                umt = "m";
-                clum = "m";
+                textEN = "Drive faster than " + HighspeedSpeed + " kmh\nfor " + th + ".";
+                textDE = "Fahre über " + th + " schneller\nals " + HighspeedSpeed + " kmh.";
+                unitEN = "m";
+                unitDE = "m";
                 ColorCapable = true;
                 Violateable = false;
                 break;
             case OptionalTypes.HighspeedByTime:
-                title = "Drive " + HighspeedTime + "sec faster\nthan " + HighspeedSpeed + " kmh.";
-                desc = "Fahre insgesamt " + HighspeedTime + "s\nschneller als " + HighspeedSpeed + " kmh.";
-                umt = "sec";
-                clum = "s";
+                textEN = "Drive " + HighspeedTime + "sec faster\nthan " + HighspeedSpeed + " kmh.";
+                textDE = "Fahre insgesamt " + HighspeedTime + "s\nschneller als " + HighspeedSpeed + " kmh.";
+                unitEN = "sec";
+                unitDE = "s";
                 ColorCapable = true;
                 Violateable = false;
                 break;
             case OptionalTypes.NotOpposite:
-                title = "Do not touch the opposite\nlane.";
-                desc = "Fahre nicht auf die\nGegenspur.";
-                umt = string.Empty;
-                clum = string.Empty;
+                textEN = "Do not touch the opposite\nlane.";
+                textDE = "Fahre nicht auf die\nGegenspur.";
+                unitEN = string.Empty;
+                unitDE = string.Empty;
                 Success = Violateable = true;
                 ColorCapable = true;
                 break;
             case OptionalTypes.OppositeByDistance:
-                title = "Drive for " + OppositeDistance + "m on the\nopposite lane.";
-                desc = "Fahre über " + OppositeDistance + "m auf\nder Gegenspur.";
-                umt = "m";
-                clum = "m";
+                textEN = "Drive for " + OppositeDistance + "m on the\nopposite lane.";
+                textDE = "Fahre über " + OppositeDistance + "m auf\nder Gegenspur.";
+                unitEN = "m";
+                unitDE = "m";
                 ColorCapable = true;
                 Violateable = false;
                 break;
             case OptionalTypes.OppositeByTime:
-                title = "Drive " + OppositeTime + "sec on the\nopposite lane.";
-                desc = "Fahre insgesamt " + OppositeTime + "s auf\nder Gegenspur.";
-                umt = "sec";
-                clum = "s";
+                textEN = "Drive " + OppositeTime + "sec on the\nopposite lane.";
+                textDE = "Fahre insgesamt " + OppositeTime + "s auf\nder Gegenspur.";
+                unitEN = "sec";
+                unitDE = "s";
                 ColorCapable = true;
                 Violateable = false;
                 break;
             default:
-                title = "Condition text mismatch.";
-                desc = "Ungültige Bedingung.";
-                umt = string.Empty;
-                clum = string.Empty;
+                textEN = "Condition text mismatch.";
+                textDE = "Ungültige Bedingung.";
+                unitEN = string.Empty;
+                unitDE = string.Empty;
                 ColorCapable = Violateable = false;
                 break;
 		}
 
-        message = gSys.Info.SysLang == "German" ? desc : title;
-        unit = gSys.Info.SysLang == "German" ? clum : umt;
+        message = gSys.Info.SysLang == "German" ? textDE : textEN;
+        unit = gSys.Info.SysLang == "German" ? unitDE : unitEN;
 
 	}
 
@@ -261,7 +261,7 @@ public class Optionals : MonoBehaviour
 			} else {
 				// Not reset when speed drops back under the limit, so the last overspeed duration
 				// persists.
-				violanceTresholdTime = Time.time - timeOffset;
+				violationThresholdTime = Time.time - timeOffset;
 			}
 
 		} else {
@@ -273,7 +273,7 @@ public class Optionals : MonoBehaviour
         cleanValue = cVal;
         cleanMessage = cVal < 0.3f ? "SPEED OK" : cVal < 0.6f ? "MIND THE LIMIT" : "SLOW DOWN";
 
-		if (violanceTresholdTime > 3) {
+		if (violationThresholdTime > 3) {
 			Success = false;
             cleanMessage = gSys.Info.SysLang == "German" ? "FEHLGESCHLAGEN" : "FAILED";
 			Violated = Freezed = true;
@@ -418,12 +418,12 @@ public class Optionals : MonoBehaviour
 
 		// More than 1.5 seconds continuously on the opposite lane fails; the timer resets once
 		// back.
-		if (violanceTresholdTime > 1.5f) {
+		if (violationThresholdTime > 1.5f) {
 			Success = false;
 			Violated = Freezed = true;
 		}
 
-		cleanValue = violanceTresholdTime / 1.5f;
+		cleanValue = violationThresholdTime / 1.5f;
 
 		cleanMessage = cleanValue > 0.3f ? gSys.Info.SysLang == "German" ? "ACHTUNG" : "CAUTION" : "OK";
 
@@ -444,7 +444,7 @@ public class Optionals : MonoBehaviour
 	{
 
 		oppositeCheck();
-		valueCache += violanceTresholdTime > 0f ? gp.distThisFrame : 0f;
+		valueCache += violationThresholdTime > 0f ? gp.distThisFrame : 0f;
         cleanMessage = (OppositeDistance - valueCache).ToString("N0") + " m";
 		
 		if (valueCache >= OppositeDistance) {
@@ -465,7 +465,7 @@ public class Optionals : MonoBehaviour
 
 		oppositeCheck();
 		float rawTime = Time.time - timeOffset;
-		valueCache += violanceTresholdTime > 0f ? rawTime - timeCache : 0f;
+		valueCache += violationThresholdTime > 0f ? rawTime - timeCache : 0f;
 		timeCache = rawTime;
         cleanMessage = (OppositeTime - valueCache).ToString("N1") + " sec";
 		
@@ -500,12 +500,12 @@ public class Optionals : MonoBehaviour
 		// A hit tagged DirCheckKept or no hit resets the timer, and only positive hits accumulate.
 		if (hit.collider && hit.collider.tag != "DirCheckKept") {
 			if (doesHit) {
-				violanceTresholdTime += Time.deltaTime;
+				violationThresholdTime += Time.deltaTime;
 			} else {
-				violanceTresholdTime = 0f;
+				violationThresholdTime = 0f;
 			}
 		} else {
-			violanceTresholdTime = 0f;
+			violationThresholdTime = 0f;
 		}
 
 	}
