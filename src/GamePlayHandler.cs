@@ -85,7 +85,7 @@ public class GamePlayHandler : MonoBehaviour {
 	private float						fuelCurrent;					// Aktuelles Benzin
 	//==================================================================================
 	private float						fuelIdleConsume;				// verbrauchtes Benzin pro Zeit
-	private float						fuelActiveConsum;				// verbrauchtes Benzin zusätzlich pro Zeit
+	private float						fuelActiveConsume;				// verbrauchtes Benzin zusätzlich pro Zeit
 	private float						fuelConsumeTrigger;				// Auslöser Benzinverbrauch
 	private float						fuelTOff;						// Zeitpunkt des Aufrufs
 	//==================================================================================
@@ -330,7 +330,7 @@ public class GamePlayHandler : MonoBehaviour {
 
 			// Example with rpm 0.5, torque 0.5 and 100 km/h: (0.225 + 0.275 + 0.4) * 0.012 =
 			// 0.0108 per sample. The speed term only counts above 60 km/h.
-			fuelActiveConsum += 
+			fuelActiveConsume += 
 			(
 			(pGet.rpmConverted * 0.45f) +
 			(pGet.torqueConverted * 0.55f) + Mathf.Max((pGet.kmh - 60) * 0.01f, 0)
@@ -340,7 +340,7 @@ public class GamePlayHandler : MonoBehaviour {
 			
 		// Fuel is derived from the starting pool each frame rather than decremented, and it is
 		// clamped so it never goes negative.
-		fuelCurrent = Mathf.Max(fuelTotal - fuelIdleConsume - fuelActiveConsum , 0);
+		fuelCurrent = Mathf.Max(fuelTotal - fuelIdleConsume - fuelActiveConsume , 0);
 
 		// The low-fuel warning fires once per run, when fewer than 1 unit is left.
 		if ((!fuelWarned) && (fuelCurrent < 1)) {

@@ -147,18 +147,18 @@ public class UniversalDialog : MonoBehaviour
 
 	void arrange()
 	{
-		int T = Screen.width, R = Screen.height;
-		float x = Reference.pixelInset.width, y = Reference.pixelInset.height;
-		float z = Reference.transform.localPosition.z + 2;
+		int width = Screen.width, height = Screen.height;
+		float frameWidth = Reference.pixelInset.width, frameHeight = Reference.pixelInset.height;
+		float depth = Reference.transform.localPosition.z + 2;
 		
 		foreach (UiGraphicData I in GraphicElements) {	
-			I.Graphic.transform.localPosition = new Vector3(x * I.LocalPlacement.x / T, y * I.LocalPlacement.y / R, z);
+			I.Graphic.transform.localPosition = new Vector3(frameWidth * I.LocalPlacement.x / width, frameHeight * I.LocalPlacement.y / height, depth);
 			
-			if (I.SwitchGraphic) I.SwitchGraphic.transform.localPosition = new Vector3(x * I.LocalPlacement.x / T, y * I.LocalPlacement.y / R, z);
+			if (I.SwitchGraphic) I.SwitchGraphic.transform.localPosition = new Vector3(frameWidth * I.LocalPlacement.x / width, frameHeight * I.LocalPlacement.y / height, depth);
 		}		
 		
 		foreach (UiTextData I in TextElements) {
-			I.Text.transform.localPosition = new Vector3(x * I.LocalPlacement.x / T, y * I.LocalPlacement.y / R, z);
+			I.Text.transform.localPosition = new Vector3(frameWidth * I.LocalPlacement.x / width, frameHeight * I.LocalPlacement.y / height, depth);
 		}
 	}	
 
