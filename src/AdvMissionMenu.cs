@@ -2,17 +2,17 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public class AdvMissionMenu : MonoBehaviour {
-	bool hd;int w,h,l;
+	bool hd;int w,h,missionCount;
 	void Start () {
 		hd = (gSys.Info.SizeMode == ScreenSizes.HD);
 		// Both size modes use factor 1, so buttons are always 120×32.
 		w = Mathf.RoundToInt(120 * ((hd) ? 1 : 1));
 		h = Mathf.RoundToInt(32 * ((hd) ? 1 : 1));
-		l = gMissionReg.Missions.Count;
+		missionCount = gMissionReg.Missions.Count;
 	}
 	
 	void OnGUI(){				
-		for(int i = 0;i < l; i ++){
+		for(int i = 0;i < missionCount; i ++){
 			// Buttons run in columns of 8 with position i+1: i=6 gives column 0 row 7, i=7 gives
 			// column 1 row 0.
 			float xOffset = 132 * Mathf.FloorToInt((i + 1)/8f);
@@ -51,6 +51,6 @@ public class AdvMissionMenu : MonoBehaviour {
 		case MissionDisplayTypes.Training:return SkillNames.mTraining;
 		}
 		// Types without a case map to the raw value 100.
-		return (SkillNames)(100);
+		return (SkillNames)100;
 	}
 }
