@@ -58,7 +58,7 @@ public class SkillMenuController : MonoBehaviour {
 					int playerMoney = gPlayer.Current.Credits;
 					// When credits fall short, the invalid dialog is shown with the missing amount
 					// instead of the price, e.g. cost 500 and 320 held shows "180 Credits".
-					bool validDialog = costValue <= playerMoney;
+					bool validDialog = costValue <= playerMoney ? true : false;
 
 					string skillName = gSys.Info.SysLang == "German" ? gSkillReg.Skills[sf.SkillName].shownNameDE : gSkillReg.Skills[sf.SkillName].shownNameEN;
 					string path = validDialog ? "UI/Dialogs/Credits_Purchase" : "UI/Dialogs/Credits_PurchaseInvalid";
