@@ -349,9 +349,9 @@ public class CameraController : MonoBehaviour {
 
     private Vector3 randomVector3(Vector3 reference, float range)
     {
-        Vector3 rv3 = Random.insideUnitSphere;
+        Vector3 randomPoint = Random.insideUnitSphere;
         // Y is dropped, so points spread only horizontally, at a radius of up to range.
-        Vector3 store = new Vector3(rv3.x, 0, rv3.z) * range;
+        Vector3 store = new Vector3(randomPoint.x, 0, randomPoint.z) * range;
         return reference + store;
     }
 

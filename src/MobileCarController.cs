@@ -107,7 +107,7 @@ public class MobileCarController : CarController
 		Max = 1f
 	};
 
-	public Range brakeSliderRange = default(Range);
+	public Range brakeSliderRange;
 
 	private int inputType;
 

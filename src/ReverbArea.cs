@@ -13,7 +13,7 @@ public class ReverbArea : MonoBehaviour {
 	
 	void Start () 
     {
-        gp = FindObjectOfType<GamePlayHandler>().GetComponent<GamePlayHandler>();
+        gp = FindObjectOfType<GamePlayHandler>();
 	}
 	
 	

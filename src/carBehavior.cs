@@ -185,7 +185,7 @@ public class CarBehavior : MonoBehaviour {
     {
         // values setup
         drivetrain = this.GetComponent<Drivetrain>();
-        body = this.transform.Find("Body").transform;
+        body = this.transform.Find("Body");
         soundControl = this.GetComponent<CarSoundController>() != null ? this.GetComponent<CarSoundController>() : null;
         axles = this.GetComponent<Axles>();
         cam = GameObject.Find("cam").GetComponent<CameraController>();
