@@ -10,8 +10,8 @@ public class ForceParkingNpc : MonoBehaviour
 	
 	void Start()
 	{
-		gp = FindObjectOfType<GamePlayHandler>().GetComponent<GamePlayHandler>();
-		wpc = FindObjectOfType<WorldParkControl>().GetComponent<WorldParkControl>();
+		gp = FindObjectOfType<GamePlayHandler>();
+		wpc = FindObjectOfType<WorldParkControl>();
 		my = transform;
 	}
 	

@@ -234,10 +234,10 @@ public class NpcDefault : MonoBehaviour
         float brakeVal = allowedSpeed - (allowedSpeed * Mathf.Clamp01(1 - (frontHitDistance / frontHitLength)));
 
         //BASED ON THE DEVIATION FROM THE WAYPOINT, FURTHER OVERCAST THE esTarget SPEED
-        float brakeVal2 = brakeVal * (Mathf.Clamp((1 - (Mathf.Abs(roadAngle) / 66)), .5f, 1));
+        float turnBrakeVal = brakeVal * (Mathf.Clamp((1 - (Mathf.Abs(roadAngle) / 66)), .5f, 1));
         
         //FILTER TO ADD FROM OTHER FACTORS (WAITING FOR LIGHTS)
-        targetSpeed = brakeVal2;
+        targetSpeed = turnBrakeVal;
         
         //WAIT FOR ENGAGE TRIGGER
         //Npcs and Player in front will delay the current vehicle.
@@ -364,7 +364,7 @@ public class NpcDefault : MonoBehaviour
                 if (!playerInFront) playerInFront = null;
 
                 //DELAY FEATURE
-                if (frontMan) { frontManWaitForLight = frontMan ? frontMan.iWaitForLight : false; }
+                if (frontMan) { frontManWaitForLight = frontMan.iWaitForLight; }
             }
             else if (ScanFC.Hit.collider.tag == "Stopper" && ScanFC.Hit.collider.transform.parent.GetComponent<TrafficLight>().stop)
             {

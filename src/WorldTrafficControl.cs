@@ -27,8 +27,8 @@ public class WorldTrafficControl : MonoBehaviour {
 	
 	public int requests;
 	void Start () {	
-		gp = FindObjectOfType<GamePlayHandler>().GetComponent<GamePlayHandler>();
-		cam = FindObjectOfType<Camera>().GetComponent<Camera>();
+		gp = FindObjectOfType<GamePlayHandler>();
+		cam = FindObjectOfType<Camera>();
 		
 		// dev-helper object
 		if(GameObject.Find("spawnPos")) posCheck = GameObject.Find("spawnPos").transform;
