@@ -445,16 +445,16 @@ public class CountEndlessController : MonoBehaviour
 		float y = (PosFields[0].pixelInset.height + 1f) / hF;
 
 		float newPos = 0.75f;
-		int gip = PosFields.Count;
+		int fieldCount = PosFields.Count;
 
-		for(int i = 0, j = gip; i < j; i++)
+		for(int i = 0, j = fieldCount; i < j; i++)
 		{
 			if(i > 0)
 				newPos -= y;
 			PosFields[i].transform.position = new Vector3(0.5f, newPos, 0.0f);
 			PosTexts[i].transform.position = new Vector3(0.5f + x, newPos + y * 0.1f, 1.0f);
 		}
-		Vector3 target = PosTexts[gip-1].transform.position;
+		Vector3 target = PosTexts[fieldCount-1].transform.position;
 		countingFx.transform.position = new Vector3(target.x - x * 0.1f, target.y - y * 0.1f, target.z + 1f);
 	}
 	void callBalanceInfo()

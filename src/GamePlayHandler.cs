@@ -120,7 +120,7 @@ public class GamePlayHandler : MonoBehaviour {
 		}
 		//----------------------------------------------
 		GameObject.FindGameObjectWithTag("Player").name = "Player";
-		pTrans = GameObject.FindGameObjectWithTag("Player").transform.Find("Car").transform;
+		pTrans = GameObject.FindGameObjectWithTag("Player").transform.Find("Car");
 		pGet = pTrans.GetComponent<CarBehavior>();
 		//----------------------------------------------
 		if (GameType == GameTypes.Endless)
@@ -147,7 +147,7 @@ public class GamePlayHandler : MonoBehaviour {
 		fuelTotal = fuelCurrent = pGet.FuelPool;
 
 		gmc = FindObjectOfType<GameMusicControl>();
-		Tacho = FindObjectOfType<Tachometer>().GetComponent<Tachometer>();
+		Tacho = FindObjectOfType<Tachometer>();
 
 		revb = FindObjectOfType<Camera>().GetComponent<AudioReverbFilter>();
 	}
@@ -574,8 +574,8 @@ public class GamePlayHandler : MonoBehaviour {
 		pGet.died = true;
 		gmc.dampVolumeNow(3f);
 
-		var cam		= FindObjectOfType<CameraController>().GetComponent<CameraController>();
-		var env		= FindObjectOfType<Environment>().GetComponent<Environment>();
+		var cam		= FindObjectOfType<CameraController>();
+		var env		= FindObjectOfType<Environment>();
 
 		env.reference= cam.transform;
 		// The camera is placed below the surface, at y = -4, when the car is deeper than -3, so

@@ -360,8 +360,8 @@ public class MissionBrowser : MonoBehaviour
 		}
 		// The bonus car is always picked from the slot's category, so matching the bonus car
 		// implies matching the category.
-		List<CarName> list = gCarReg.CarsByCategory[cat];
-		car = list[Random.Range(0, list.Count)];
+		List<CarName> carsOfCategory = gCarReg.CarsByCategory[cat];
+		car = carsOfCategory[Random.Range(0, carsOfCategory.Count)];
 		setupMissionField(missionBrowserField, atSlot, randomMission.Type, cat, car, rarity, randomMission.RewardOptional, randomMission.RewardMain);
 		// The slot is saved before it is shown, so a later loadMissionList restores the same
 		// mission, category, car and rarity.
@@ -381,27 +381,27 @@ public class MissionBrowser : MonoBehaviour
 	private void scanCapableMissions()
 	{
 		// Distinct categories of owned cars.
-		List<CarCategory> list = new List<CarCategory>();
+		List<CarCategory> ownedCategories = new List<CarCategory>();
 		foreach (CarName key in gCarReg.CarsByName.Keys)
 		{
-			if (gPlayer.IsCarOwned(key) && !list.Contains(gCarReg.CarsByName[key].Category))
+			if (gPlayer.IsCarOwned(key) && !ownedCategories.Contains(gCarReg.CarsByName[key].Category))
 			{
-				list.Add(gCarReg.CarsByName[key].Category);
+				ownedCategories.Add(gCarReg.CarsByName[key].Category);
 			}
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < ownedCategories.Count; i++)
 		{
 			for (int j = 0; j < gMissionReg.Missions.Count; j++)
 			{
 				// One entry is added per category and mission pair, so a mission allowed for
 				// several owned categories gets more weight in the random pick.
-				List<CarCategory> list2 = new List<CarCategory>();
-				list2.AddRange(gMissionReg.GetAllowedCategories(gMissionReg.Missions[j].Type));
-				if (list2.Contains(list[i]))
+				List<CarCategory> allowedCategories = new List<CarCategory>();
+				allowedCategories.AddRange(gMissionReg.GetAllowedCategories(gMissionReg.Missions[j].Type));
+				if (allowedCategories.Contains(ownedCategories[i]))
 				{
 					capableMissions.Add(gMissionReg.Missions[j]);
 					capableMissionsIndex.Add(j);
-					capableMissionsCat.Add(list[i]);
+					capableMissionsCat.Add(ownedCategories[i]);
 				}
 			}
 		}
@@ -423,7 +423,7 @@ public class MissionBrowser : MonoBehaviour
 		// Sound is optional. Without a MenuAudioControl in the scene, nothing plays.
 		if (FindObjectOfType<MenuAudioControl>())
 		{
-			menuAudioControl = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
+			menuAudioControl = FindObjectOfType<MenuAudioControl>();
 		}
 		if (menuAudioControl)
 		{

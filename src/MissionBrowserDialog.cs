@@ -71,7 +71,7 @@ public class MissionBrowserDialog : MonoBehaviour
 	{
 		if (FindObjectOfType<UiClickManager>())
 		{
-			cm = FindObjectOfType<UiClickManager>().GetComponent<UiClickManager>();
+			cm = FindObjectOfType<UiClickManager>();
 		}
 		else
 		{
@@ -120,7 +120,7 @@ public class MissionBrowserDialog : MonoBehaviour
 	/// </summary>
 	private IEnumerator blendIn(Rect reflect)
 	{
-		Frame.pixelInset = default(Rect);
+		Frame.pixelInset = new Rect();
 		yield return new WaitForSeconds(0.5f);
 		float timeStamp = Time.time;
 		float lerp = 0f;

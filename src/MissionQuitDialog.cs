@@ -39,7 +39,7 @@ public class MissionQuitDialog : MonoBehaviour
 	{
 		if (FindObjectOfType<UiClickManager>())
 		{
-			cm = FindObjectOfType<UiClickManager>().GetComponent<UiClickManager>();
+			cm = FindObjectOfType<UiClickManager>();
 		}
 		else
 		{

@@ -27,7 +27,7 @@ public class MultiplierFromOpposite : MonoBehaviour
         freeMode = gp.GameType == GamePlayHandler.GameTypes.EndlessFree;
 
         if (FindObjectOfType<Pointometer>())
-            vis = FindObjectOfType<Pointometer>().GetComponent<Pointometer>();
+            vis = FindObjectOfType<Pointometer>();
 
         visualize = vis != null;
     }

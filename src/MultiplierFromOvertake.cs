@@ -22,7 +22,7 @@ public class MultiplierFromOvertake : MonoBehaviour
         timeOffset = Time.time;
 
         if (FindObjectOfType<Pointometer>())
-            vis = FindObjectOfType<Pointometer>().GetComponent<Pointometer>();
+            vis = FindObjectOfType<Pointometer>();
 
         visualize = vis != null;
 	}

@@ -21,7 +21,7 @@ public class MultiplierFromSpeed : MonoBehaviour
         gp = GetComponent<GamePlayHandler>();
 
         if (FindObjectOfType<Pointometer>())
-            vis = FindObjectOfType<Pointometer>().GetComponent<Pointometer>();
+            vis = FindObjectOfType<Pointometer>();
 
         visualize = vis != null;
     }

@@ -14,7 +14,7 @@ public class OnceBonusDistance : MonoBehaviour
 	/// </summary>
 	[HideInInspector]
 	public int QueuedPoints;
-	bool dbOne, bdTwo, dbThree, dbFour, dbFive, dbSix, dbSeven;
+	bool dbOne, dbTwo, dbThree, dbFour, dbFive, dbSix, dbSeven;
 	bool freeMode;
 	GamePlayHandler gp;
 
@@ -42,8 +42,8 @@ public class OnceBonusDistance : MonoBehaviour
 
 			// If distance jumps past several thresholds in one frame, all fire in order and only
 			// the last value survives in QueuedPoints.
-			if (!bdTwo && gp.RawDistanceCovered > 3000) {
-				bdTwo = true;
+			if (!dbTwo && gp.RawDistanceCovered > 3000) {
+				dbTwo = true;
 				QueuedPoints = 1250;
 				gp.throwOutMessage ("+1.250" + (gSys.Info.SysLang == "German" ? " Distanz" : " Distance") + " Bonus", true, false);
 			}
@@ -84,8 +84,8 @@ public class OnceBonusDistance : MonoBehaviour
 				gp.throwOutMessage ("+500" + (gSys.Info.SysLang == "German" ? " Distanz" : " Distance") + " Bonus", true, false);
 			}
 
-			if (!bdTwo && gp.RawDistanceCovered > 1500) {
-				bdTwo = true;
+			if (!dbTwo && gp.RawDistanceCovered > 1500) {
+				dbTwo = true;
 				QueuedPoints = 1250;
 				gp.throwOutMessage ("+1.250" + (gSys.Info.SysLang == "German" ? " Distanz" : " Distance") + " Bonus", true, false);
 			}

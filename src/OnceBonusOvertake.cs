@@ -28,7 +28,7 @@ public class OnceBonusOvertake : MonoBehaviour
 	void Start ()
 	{
 
-		gp = FindObjectOfType<GamePlayHandler> ().GetComponent<GamePlayHandler> ();
+		gp = FindObjectOfType<GamePlayHandler> ();
 		freeMode = gp.GameType == GamePlayHandler.GameTypes.EndlessFree;
 		skillPower = gPlayer.Current.SkillLevel (SkillNames.LuckyOvertake);
         pRayFL = gp.pGet.forcePoints[2];

@@ -31,7 +31,7 @@ public class PointsCalculation : MonoBehaviour
 
         if (FindObjectOfType<Pointometer>())
         {
-            this.vis = FindObjectOfType<Pointometer>().GetComponent<Pointometer>();
+            this.vis = FindObjectOfType<Pointometer>();
         }
 
         this.visualize = this.vis != null;
