@@ -56,7 +56,7 @@ public class GameMusicControl : MonoBehaviour
 	
 	void Start()
 	{
-		gp = FindObjectOfType<GamePlayHandler>().GetComponent<GamePlayHandler>();
+		gp = FindObjectOfType<GamePlayHandler>();
 		MusicBed = Instantiate(Resources.Load<AudioSource>("Music/" + BaseNode.LoadName)) as AudioSource;
 		MusicBed.loop = true;
 		MusicBed.volume = BaseNode.VolumeMax;

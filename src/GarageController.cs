@@ -623,7 +623,7 @@ public class GarageController : MonoBehaviour {
 			
 			// Sounds are skipped when no MenuAudioControl exists in the scene.
 			if(FindObjectOfType<MenuAudioControl>())
-				menuAudio = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
+				menuAudio = FindObjectOfType<MenuAudioControl>();
 			
 			if(menuAudio)
 			{

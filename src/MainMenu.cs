@@ -312,8 +312,7 @@ public class MainMenu : MonoBehaviour
         if(res == 9)
         {
             this.callSound("button");
-            var ts = gSys.Info.MenuMusic;
-            gSys.Info.MenuMusic = !ts;
+            gSys.Info.MenuMusic = !gSys.Info.MenuMusic;
             // Mutes when the music is now off, as the loader does.
             this.switchMusic(!gSys.Info.MenuMusic);
             this.refreshSettings();
@@ -324,8 +323,7 @@ public class MainMenu : MonoBehaviour
         if(res == 10)
         {
             this.callSound("button");
-            var gm = gSys.Info.GameMusic;
-            gSys.Info.GameMusic = !gm;
+            gSys.Info.GameMusic = !gSys.Info.GameMusic;
             this.refreshSettings();
             dialog.respond = 0;
         }
@@ -463,7 +461,7 @@ public class MainMenu : MonoBehaviour
         // find audio control script
         MenuAudioControl man = null;
         if (FindObjectOfType<MenuAudioControl>())
-            man = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
+            man = FindObjectOfType<MenuAudioControl>();
         if (man)
         {
             if(type == "button")
@@ -480,7 +478,7 @@ public class MainMenu : MonoBehaviour
         MenuAudioControl man = null;
         if (FindObjectOfType<MenuAudioControl>())
         {
-            man = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
+            man = FindObjectOfType<MenuAudioControl>();
             man.muteMusic(state);
         }
     }
@@ -514,16 +512,16 @@ public class MainMenu : MonoBehaviour
         if(on)
         {
             // get value
-            float ous = gSkillReg.GetPassiveSkillLevel(SkillNames.WorkBenefit) * gSkillReg.Skills[SkillNames.WorkBenefit].Factor;
-            ous += gSkillReg.GetSkillLevel(SkillNames.Bargainer) * gSkillReg.Skills[SkillNames.Bargainer].Factor;
-            ous += gSkillReg.GetPassiveSkillLevel(SkillNames.OwnersBenefit) * gSkillReg.Skills[SkillNames.OwnersBenefit].Factor;
+            float earningsBonus = gSkillReg.GetPassiveSkillLevel(SkillNames.WorkBenefit) * gSkillReg.Skills[SkillNames.WorkBenefit].Factor;
+            earningsBonus += gSkillReg.GetSkillLevel(SkillNames.Bargainer) * gSkillReg.Skills[SkillNames.Bargainer].Factor;
+            earningsBonus += gSkillReg.GetPassiveSkillLevel(SkillNames.OwnersBenefit) * gSkillReg.Skills[SkillNames.OwnersBenefit].Factor;
             
             // adjust text
             TipEarningsText.pixelOffset = new Vector2(0.0f, (gSys.Info.SizeMode == ScreenSizes.HD)	? -2.15f
                 : (gSys.Info.SizeMode == ScreenSizes.MD)	? -1.6f
                 : -1.0f);
-            TipEarningsText.text = (gSys.Info.SysLang == "German")	? "ADVANCED-MODUS GEWINN +" + Mathf.RoundToInt(ous) + "% (STEIGERE DEN GEWINN DURCH MISSIONEN)"
-                : "ADVANCED MODE EARNINGS +" + Mathf.RoundToInt(ous) + "% (COMPLETE MISSION TO GET MORE)";
+            TipEarningsText.text = (gSys.Info.SysLang == "German")	? "ADVANCED-MODUS GEWINN +" + Mathf.RoundToInt(earningsBonus) + "% (STEIGERE DEN GEWINN DURCH MISSIONEN)"
+                : "ADVANCED MODE EARNINGS +" + Mathf.RoundToInt(earningsBonus) + "% (COMPLETE MISSION TO GET MORE)";
             
             // display
             TipEarnings.GetComponent<UiFade>().FadeIn();

@@ -191,7 +191,7 @@ public class SkillMenuController : MonoBehaviour {
 		
 		// A missing MenuAudioControl just means no sound plays.
 		if (FindObjectOfType<MenuAudioControl> ()) {
-			mre = FindObjectOfType<MenuAudioControl> ().GetComponent<MenuAudioControl> ();
+			mre = FindObjectOfType<MenuAudioControl> ();
 		}
 		
 		if (mre) {

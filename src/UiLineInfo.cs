@@ -93,7 +93,7 @@ public class UiLineInfo : MonoBehaviour
 				size = cap == UiTextureBuilder.Capabilities.LowMedHigh ? SizeMD : SizeLD;
 				break;
 			case ScreenSizes.HD:
-				size = cap == default(UiTextureBuilder.Capabilities) ? SizeLD : SizeHD;
+				size = cap == UiTextureBuilder.Capabilities.Low ? SizeLD : SizeHD;
 				break;
 			default:
 				size = SizeLD;

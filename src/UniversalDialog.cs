@@ -93,7 +93,7 @@ public class UniversalDialog : MonoBehaviour
 	void Start () 
 	{
 		if (FindObjectOfType<UiClickManager>()) {
-			cm = FindObjectOfType<UiClickManager>().GetComponent<UiClickManager>();
+			cm = FindObjectOfType<UiClickManager>();
 		} else {
 			Debug.LogError("[UniversalDialog]: <UiClickManager> not found. Make sure this component is available anywhere.");
 			Destroy(this.gameObject);
