@@ -10,7 +10,7 @@ public class AdvInfo : MonoBehaviour
 	MissionHandler mh;
 	
 	void Start() {
-		gp = FindObjectOfType<GamePlayHandler>().GetComponent<GamePlayHandler>();		
+		gp = FindObjectOfType<GamePlayHandler>();		
 		mName = " <"+SceneManager.GetActiveScene().name+">";
 		BuildTextField();
 		// The timer starts 5 s after Start, so it reads -5.0 at first.

@@ -186,7 +186,7 @@ public class LoaderController : MonoBehaviour
         // Music for menu scenes (Picture 3 or lower) is created only when none survives from an
         // earlier scene; for Picture above 3 the surviving player is faded out and destroyed.
         if (FindObjectOfType<MenuAudioControl>())
-            man = FindObjectOfType<MenuAudioControl>().GetComponent<MenuAudioControl>();
+            man = FindObjectOfType<MenuAudioControl>();
 
         if (man == null && gSys.LoadInfo.Picture <= 3)
             Instantiate(Resources.Load("UI/Loader/audioMenu"));

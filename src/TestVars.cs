@@ -120,9 +120,7 @@ public class TestVars : MonoBehaviour {
 						Max = sumSign ? rndStart + lwrSum : rndStart
 						};
 		float rolledChance = Random.Range(0f, max);
-		bool final = result.InsideIncl(rolledChance);
-
-		return final;									//returns true/false if triggered
+		return result.InsideIncl(rolledChance);									//returns true/false if triggered
 	}
 	#endregion
 }

@@ -286,10 +286,10 @@ public static class gSys
 			public static ScreenSizes SizeMode {
 			 // The size class comes from width plus height. 1280x720 sums to 2000 and gives MD.
 			 // 2560x1440 sums to 4000 and gives HD. Sums of 1130 or less also fall back to LD.
-			 get { int De = (Screen.width+Screen.height);
-			   if(De > 1130 && De < 1880) { return ScreenSizes.LD; }
-			   if(De >= 1880 && De < 2650) { return ScreenSizes.MD; }
-			   if(De >= 2650) { return ScreenSizes.HD; }
+			 get { int sizeSum = (Screen.width+Screen.height);
+			   if(sizeSum > 1130 && sizeSum < 1880) { return ScreenSizes.LD; }
+			   if(sizeSum >= 1880 && sizeSum < 2650) { return ScreenSizes.MD; }
+			   if(sizeSum >= 2650) { return ScreenSizes.HD; }
 			   return ScreenSizes.LD; }
 			}
 			
