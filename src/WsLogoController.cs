@@ -43,7 +43,7 @@ public class WsLogoController : MonoBehaviour
 	{
 		if (!logoDone) {	
 			float slowLerp = Mathf.Lerp(0f, 1f, Time.time - tOffset);
-			float slowLerp2 = Mathf.Lerp(0f, 0.5f, Time.time - tOffset - 0.5f);
+			float typeLerp = Mathf.Lerp(0f, 0.5f, Time.time - tOffset - 0.5f);
 			float lerp = Mathf.Clamp(slowLerp + gShort.RMS, 0f, 2f);
 			
 			Icon.pixelInset = new Rect(orig.x * lerp, orig.y * lerp, orig.width * lerp, orig.height * lerp);
@@ -51,7 +51,7 @@ public class WsLogoController : MonoBehaviour
 			FxB.pixelInset = new Rect(origFxB.x, origFxB.y * (gShort.RMS * 4 + 0.5f), origFxB.width, origFxB.height * (gShort.RMS * 4 + 0.5f));				
 			Glow.color = Color.Lerp(GlowColA, GlowColB, lerp - 1);						
 			FxB.color = FxA.color = new Color(0.5f, 0.5f, 0.5f, lerp - 1);
-			TypeB.color = TypeA.color = new Color(0.5f, 0.5f, 0.5f, slowLerp2 - gShort.RMS * .75f);
+			TypeB.color = TypeA.color = new Color(0.5f, 0.5f, 0.5f, typeLerp - gShort.RMS * .75f);
 			
 			logoDone = Time.time - tOffset >= tTotal + 0.5f;
 		} else 
