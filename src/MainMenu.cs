@@ -386,12 +386,10 @@ public class MainMenu : MonoBehaviour
         if(name != string.Empty)
         {
             // reset materials
-            Texture m;
             DisplayCar.MatBody.mainTexture =
                 DisplayCar.MatWheel.mainTexture =
                     DisplayCar.MatShadow.mainTexture =
-                        DisplayCar.MatLight.mainTexture =
-                            m = null;
+                        DisplayCar.MatLight.mainTexture = null;
             
             // display car
             GameObject car = Instantiate(
@@ -445,10 +443,10 @@ public class MainMenu : MonoBehaviour
         while(!requestAlphaMap.isDone)
             yield return 0;
 
-        Texture m;
+        Texture alphaMap;
         DisplayCar.MatLight.mainTexture =
-            m = requestAlphaMap.asset as Texture;
-        DisplayCar.MatShadow.mainTexture = m;
+            alphaMap = requestAlphaMap.asset as Texture;
+        DisplayCar.MatShadow.mainTexture = alphaMap;
 
         // call indicator
         Destroy(loadIcon);
