@@ -374,10 +374,9 @@ public class CarBehavior : MonoBehaviour {
         {
             if (!blinking)
             {
-                Renderer rComponent = lightFx.sharedLeft.GetComponent<Renderer>();
                 bool bActive = lightFx.brakeLights.GetComponent<Renderer>().enabled;
                 lightFx.sharedRight.GetComponent<Renderer>().enabled = bActive;
-                rComponent.enabled = bActive;
+                lightFx.sharedLeft.GetComponent<Renderer>().enabled = bActive;
             }
             else if (lightFx.brakeLights.GetComponent<Renderer>().enabled && blinking)
             {
