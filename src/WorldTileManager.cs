@@ -132,12 +132,12 @@ public class WorldTileManager : MonoBehaviour {
 			// Releases unused slots by swapping in the empty lightmap before unloading the old
 			// texture, so the array never points at a freed asset.
 			if(i > 0 && LightMapSlot[i].alreadyLoaded && !LightMapSlot[i].isRequired){
-				Texture2D oldTbu = ld[i].lightmapColor;
+				Texture2D oldLightmap = ld[i].lightmapColor;
 				ld[i] = new LightmapData{
 					lightmapColor = emptyLm, lightmapDir = null,shadowMask = null
 				};
 				unloads ++;
-				Resources.UnloadAsset( oldTbu );
+				Resources.UnloadAsset( oldLightmap );
 			}				
 		}
 		// Reassigning the array applies the changes; editing the returned copy alone does nothing.
