@@ -161,10 +161,8 @@ public class CountEndlessController : MonoBehaviour
 				// This shows only the bonus part: currentEarnings plus a rounded percentage, minus
 				// currentEarnings. For example 400 earnings at factor 27 gives +108.
 				vaInfo.text += ((currentEarnings + Mathf.RoundToInt(currentEarnings * (vaRewFactor() * 0.01f)) - currentEarnings).ToString());			
-				UiFade f_WOB = ButtonVAd.GetComponent<UiFade>();
-				f_WOB.FadeIn();
-				UiFade f_info = vaInfo.GetComponent<UiFade>();
-				f_info.FadeIn();
+				ButtonVAd.GetComponent<UiFade>().FadeIn();
+				vaInfo.GetComponent<UiFade>().FadeIn();
 				vaInit = true;
 			}
 			if (ButtonVAd.HitTest(cm.releasePixel) && vaInit && Advertisement.IsReady())

@@ -77,7 +77,7 @@ public class Objective : MonoBehaviour {
         timerFactor;
     private PointsCalculation pc;
     private MultiplierFromOpposite op;
-    private OnceBonusOvertake ovb;
+    private OnceBonusOvertake overtakeBonus;
     public List<GameObject>
         borders,
         icons;
@@ -504,10 +504,10 @@ public class Objective : MonoBehaviour {
     /// </summary>
     private void objectivePointsOvertake () {
         int
-            atm = ovb.QueuedPoints;
-        if (atm > 0) {
-            validPoints += atm;
-            ovb.QueuedPoints = 0;
+            queuedPoints = overtakeBonus.QueuedPoints;
+        if (queuedPoints > 0) {
+            validPoints += queuedPoints;
+            overtakeBonus.QueuedPoints = 0;
         }
         objectiveValue = Mathf.Clamp(validPoints, 0, TargetPoints).ToString("N0").Replace(",", ".") + " / " + TargetPoints.ToString("N0").Replace(",", ".");
         if (validPoints >= TargetPoints) {
@@ -771,37 +771,29 @@ public class Objective : MonoBehaviour {
         #region Points Objectives
         switch (Type) {
             case ObjectiveTypes.Accelerate:
-                float
-                    fgo = Mathf.Ceil(gCarReg.CarsByName[gPlayer.Current.Car].KmhLimit * TargetSpeed);
-                TargetSpeed = fgo;
+                TargetSpeed = Mathf.Ceil(gCarReg.CarsByName[gPlayer.Current.Car].KmhLimit * TargetSpeed);
                 break;
             case ObjectiveTypes.PointsDefault:
-                float
-                    f1 = TargetPoints + (TargetPoints * gCarReg.CarsByName[gPlayer.Current.Car].RatingPoints);
-                TargetPoints = Mathf.FloorToInt(f1);
+                TargetPoints = Mathf.FloorToInt(TargetPoints + (TargetPoints * gCarReg.CarsByName[gPlayer.Current.Car].RatingPoints));
                 supervisor.AddComponent<MultiplierFromSpeed>();
                 supervisor.AddComponent<MultiplierFromOpposite>();
                 supervisor.AddComponent<MultiplierFromOvertake>();
                 supervisor.AddComponent<MultiplierFromLanes>();
                 supervisor.AddComponent<OnceBonusOvertake>();
-                pc = supervisor.AddComponent<PointsCalculation>().GetComponent<PointsCalculation>();
+                pc = supervisor.AddComponent<PointsCalculation>();
                 break;
             case ObjectiveTypes.PointsOpposite:
-                float
-                    f2 = TargetPoints + (TargetPoints * gCarReg.CarsByName[gPlayer.Current.Car].RatingPoints);
-                TargetPoints = Mathf.FloorToInt(f2);
+                TargetPoints = Mathf.FloorToInt(TargetPoints + (TargetPoints * gCarReg.CarsByName[gPlayer.Current.Car].RatingPoints));
                 supervisor.AddComponent<MultiplierFromSpeed>();
-                op = supervisor.AddComponent<MultiplierFromOpposite>().GetComponent<MultiplierFromOpposite>();
+                op = supervisor.AddComponent<MultiplierFromOpposite>();
                 supervisor.AddComponent<MultiplierFromLanes>();
-                pc = supervisor.AddComponent<PointsCalculation>().GetComponent<PointsCalculation>();
+                pc = supervisor.AddComponent<PointsCalculation>();
                 break;
             case ObjectiveTypes.PointsOvertake:
-                float
-                    f3 = TargetPoints + (TargetPoints * gCarReg.CarsByName[gPlayer.Current.Car].RatingPoints);
-                TargetPoints = Mathf.FloorToInt(f3);
+                TargetPoints = Mathf.FloorToInt(TargetPoints + (TargetPoints * gCarReg.CarsByName[gPlayer.Current.Car].RatingPoints));
                 // Overtake goals use only the queued overtake bonus, not PointsCalculation, so pc
                 // stays unset here.
-                ovb = supervisor.AddComponent<OnceBonusOvertake>();
+                overtakeBonus = supervisor.AddComponent<OnceBonusOvertake>();
                 break;
         }
         #endregion
@@ -814,9 +806,7 @@ public class Objective : MonoBehaviour {
                 timerFactor = gCarReg.CarsByName[gPlayer.Current.Car].RatingTime;
                 break;
             case ConditionTypes.FasterAs:
-                float
-                    fgo = Mathf.Ceil(gCarReg.CarsByName[gPlayer.Current.Car].KmhLimit * FasterAsSpeed);
-                FasterAsSpeed = fgo;
+                FasterAsSpeed = Mathf.Ceil(gCarReg.CarsByName[gPlayer.Current.Car].KmhLimit * FasterAsSpeed);
                 break;
         }
         #endregion
