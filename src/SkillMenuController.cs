@@ -187,20 +187,20 @@ public class SkillMenuController : MonoBehaviour {
 
 	// "button" - "popup"
 	private void callSound(string type) {
-				MenuAudioControl mre = null;
+				MenuAudioControl menuAudioControl = null;
 		
 		// A missing MenuAudioControl just means no sound plays.
 		if (FindObjectOfType<MenuAudioControl> ()) {
-			mre = FindObjectOfType<MenuAudioControl> ();
+			menuAudioControl = FindObjectOfType<MenuAudioControl> ();
 		}
 		
-		if (mre) {
+		if (menuAudioControl) {
 			if(type == "button") {
-				mre.sfxButton ();
+				menuAudioControl.sfxButton ();
 			}
 			
 			if(type == "popup") {
-				mre.sfxPopup ();
+				menuAudioControl.sfxPopup ();
 			}
 		}
 	}
