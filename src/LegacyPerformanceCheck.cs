@@ -23,15 +23,15 @@ public class LegacyPerformanceCheck : MonoBehaviour {
 	  // for good once speed exceeds MaxKmh and writes the samples to PerformanceCurve.
 	  if(startRecord && !endRecord) 
 	  {
-	   float tO = Time.time - tOff;
+	   float elapsed = Time.time - tOff;
 	   	
-	   if(tO > lastStamp) 
-	   { keyRecords.Add(new Keyframe(tO,velo2Kmh,0,0)); lastStamp = tO + 0.5f; }
+	   if(elapsed > lastStamp) 
+	   { keyRecords.Add(new Keyframe(elapsed,velo2Kmh,0,0)); lastStamp = elapsed + 0.5f; }
 		  
 	   if(velo2Kmh > MaxKmh)
 	   {
 	    PerformanceCurve.keys = keyRecords.ToArray();
-		Debug.Log("[PerformanceChart]: Record ended. (" + tO.ToString("n2") + "sec)");
+		Debug.Log("[PerformanceChart]: Record ended. (" + elapsed.ToString("n2") + "sec)");
 	    endRecord = true;
 	   }
 	  }
