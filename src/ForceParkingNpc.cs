@@ -48,7 +48,7 @@ public class ForceParkingNpc : MonoBehaviour
 		Quaternion spawnRot = my.rotation * Quaternion.AngleAxis(Random.Range(-3f, 3f), Vector3.up);
 		
 		int carNumber = Random.Range(0, wpc.availableCars.Length);
-		GameObject instance = (GameObject) Instantiate(wpc.availableCars[carNumber], spawnPos, spawnRot);
+		GameObject instance = Instantiate(wpc.availableCars[carNumber], spawnPos, spawnRot);
 		ParkingCar = instance.GetComponent<NpcParker>();
 		// Set straight after spawning so the car is under this spot's control from its first
 		// frame.

@@ -459,7 +459,7 @@ public class TileProperties : MonoBehaviour {
             } else {
                 pos = Neighbor.Front.Origine.position;
             }
-            GameObject tileInstance = (GameObject)Instantiate(wtManager.TileSources[sourceIndex], pos, InheritsDirection ? Neighbor.Front.Origine.rotation : Quaternion.identity);
+            GameObject tileInstance = Instantiate(wtManager.TileSources[sourceIndex], pos, InheritsDirection ? Neighbor.Front.Origine.rotation : Quaternion.identity);
             TileProperties loadedTile = tileInstance.GetComponent<TileProperties>();
             // The new tile is named after its uniqueId one frame later, since uniqueId is only set
             // in the new tile's Awake.
@@ -494,7 +494,7 @@ public class TileProperties : MonoBehaviour {
             } else {
                 pos = Neighbor.Rear.Origine.position;
             }
-            GameObject tileInstance = (GameObject)Instantiate(wtManager.TileSources[sourceIndex], pos, InheritsDirection ? Neighbor.Rear.Origine.rotation : Quaternion.identity);
+            GameObject tileInstance = Instantiate(wtManager.TileSources[sourceIndex], pos, InheritsDirection ? Neighbor.Rear.Origine.rotation : Quaternion.identity);
             TileProperties loadedTile = tileInstance.GetComponent<TileProperties>();
             yield return new WaitForEndOfFrame();
             loadedTile.name = loadedTile.uniqueId.ToString();
@@ -524,7 +524,7 @@ public class TileProperties : MonoBehaviour {
                 Debug.LogWarning("[TileProperties]: Warning 'sourceIndex' wrong at this frame!");
                 yield return new WaitForEndOfFrame();
             }
-            GameObject tileInstance = (GameObject)Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Front.Origine.position, InheritsDirection ? Neighbor.Front.Origine.rotation : Quaternion.identity);
+            GameObject tileInstance = Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Front.Origine.position, InheritsDirection ? Neighbor.Front.Origine.rotation : Quaternion.identity);
             TileProperties loadedTile = tileInstance.GetComponent<TileProperties>();
             yield return new WaitForEndOfFrame();
             loadedTile.name = loadedTile.uniqueId.ToString();
@@ -544,7 +544,7 @@ public class TileProperties : MonoBehaviour {
                 Debug.LogWarning("[TileProperties]: Warning 'sourceIndex' wrong at this frame!");
                 yield return new WaitForEndOfFrame();
             }
-            GameObject tileInstance = (GameObject)Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Rear.Origine.position, InheritsDirection ? Neighbor.Rear.Origine.rotation : Quaternion.identity);
+            GameObject tileInstance = Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Rear.Origine.position, InheritsDirection ? Neighbor.Rear.Origine.rotation : Quaternion.identity);
             TileProperties loadedTile = tileInstance.GetComponent<TileProperties>();
             yield return new WaitForEndOfFrame();
             loadedTile.name = loadedTile.uniqueId.ToString();
@@ -564,7 +564,7 @@ public class TileProperties : MonoBehaviour {
                 Debug.LogWarning("[TileProperties]: Warning 'sourceIndex' wrong at this frame!");
                 yield return new WaitForEndOfFrame();
             }
-            GameObject tileInstance = (GameObject)Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Left.Origine.position, InheritsDirection ? Neighbor.Left.Origine.rotation : Quaternion.identity);
+            GameObject tileInstance = Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Left.Origine.position, InheritsDirection ? Neighbor.Left.Origine.rotation : Quaternion.identity);
             TileProperties loadedTile = tileInstance.GetComponent<TileProperties>();
             yield return new WaitForEndOfFrame();
             loadedTile.name = loadedTile.uniqueId.ToString();
@@ -584,7 +584,7 @@ public class TileProperties : MonoBehaviour {
                 Debug.LogWarning("[TileProperties]: Warning 'sourceIndex' wrong at this frame!");
                 yield return new WaitForEndOfFrame();
             }
-            GameObject tileInstance = (GameObject)Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Right.Origine.position, InheritsDirection ? Neighbor.Right.Origine.rotation : Quaternion.identity);
+            GameObject tileInstance = Instantiate(wtManager.TileSources[sourceIndex], Neighbor.Right.Origine.position, InheritsDirection ? Neighbor.Right.Origine.rotation : Quaternion.identity);
             TileProperties loadedTile = tileInstance.GetComponent<TileProperties>();
             yield return new WaitForEndOfFrame();
             loadedTile.name = loadedTile.uniqueId.ToString();

@@ -60,7 +60,7 @@ public class TileSpawnPoint : MonoBehaviour {
     }
 
     void callTile() {
-        GameObject tileInstance = (GameObject)Instantiate(wtManager.TileSources[AssociatedIndex], transform.position, Quaternion.identity);
+        GameObject tileInstance = Instantiate(wtManager.TileSources[AssociatedIndex], transform.position, Quaternion.identity);
         Tile = tileInstance.GetComponent<TileProperties>();
         Tile.tsp = this;
     }

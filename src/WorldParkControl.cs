@@ -36,7 +36,7 @@ public class WorldParkControl : MonoBehaviour {
 		int car = Random.Range(0,availableCars.Length);
 		// The check uses the unjittered point, so the jittered spawn spot itself is never tested.
 		if(pointOk(points[rnd].position)){
-			GameObject thisCar = (GameObject)Instantiate(availableCars[car],point,dir);
+			GameObject thisCar = Instantiate(availableCars[car],point,dir);
 			
 			NpcParker npcParker = thisCar.GetComponent<NpcParker>();
 			// Side code passed to the parker: 2 for intersections, 0 for left, 1 for right.
