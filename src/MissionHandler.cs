@@ -313,7 +313,7 @@ public class MissionHandler : MonoBehaviour
         currentObjective = Mission.Objectives[Mission.step];
 
         // objective stuff
-        var newField = Instantiate(EmptyFieldSmall) as TaskDescriptionField;
+        var newField = Instantiate(EmptyFieldSmall);
         newField.transform.parent = FieldObjective.Mover;
         newField.transform.localPosition = new Vector3(-0.5f, -0.03f, 1f);
         FieldObjective.Container.Add(newField);
@@ -337,13 +337,13 @@ public class MissionHandler : MonoBehaviour
 
             if (currentObjective.conRequireXlField)
             {
-                newConditionField = Instantiate(EmptyFieldExt) as TaskDescriptionField;
+                newConditionField = Instantiate(EmptyFieldExt);
                 newConditionField.useColorize = currentObjective.conRequireColor;
             }
 
             else
             {
-                newConditionField = Instantiate(EmptyFieldSmall) as TaskDescriptionField;
+                newConditionField = Instantiate(EmptyFieldSmall);
                 newConditionField.useColorize = currentObjective.conRequireColor;
             }
 
@@ -379,12 +379,12 @@ public class MissionHandler : MonoBehaviour
 
             if (opt[i].ColorCapable)
             {
-                newOptionalField = Instantiate(EmptyFieldExt) as TaskDescriptionField;
+                newOptionalField = Instantiate(EmptyFieldExt);
                 newOptionalField.useColorize = true;
             }
 
             else
-                newOptionalField = Instantiate(EmptyFieldSmall) as TaskDescriptionField;
+                newOptionalField = Instantiate(EmptyFieldSmall);
 
             bool nextOptionalUsesExt;
 
