@@ -57,7 +57,7 @@ public class GameMusicControl : MonoBehaviour
 	void Start()
 	{
 		gp = FindObjectOfType<GamePlayHandler>();
-		MusicBed = Instantiate(Resources.Load<AudioSource>("Music/" + BaseNode.LoadName)) as AudioSource;
+		MusicBed = Instantiate(Resources.Load<AudioSource>("Music/" + BaseNode.LoadName));
 		MusicBed.loop = true;
 		MusicBed.volume = BaseNode.VolumeMax;
 		MusicBed.transform.parent = transform;
@@ -285,7 +285,7 @@ public class GameMusicControl : MonoBehaviour
 	
 	void callMixNode(AudioNodeData data)
 	{
-		data.Source = Instantiate(Resources.Load<AudioSource>("Music/" + data.LoadName)) as AudioSource;
+		data.Source = Instantiate(Resources.Load<AudioSource>("Music/" + data.LoadName));
 		data.Source.loop = data.Loop;
 		data.Source.volume = data.VolumeMax;
 		data.Source.bypassEffects = true;

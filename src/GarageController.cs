@@ -414,7 +414,7 @@ public class GarageController : MonoBehaviour {
 			
 			string[] infos 	= { "'"+carName+"'", (positive?purchasePrice:purchasePrice-pc).ToString("N0").Replace(",",".")+" Credits", string.Empty };
 			
-			dialog = Instantiate(Resources.Load<UniversalDialog>(preset), new Vector3(0.5f,0.5f,0f), Quaternion.identity) as UniversalDialog;
+			dialog = Instantiate(Resources.Load<UniversalDialog>(preset), new Vector3(0.5f,0.5f,0f), Quaternion.identity);
 			dialog.setInfos(infos);
 			dialogActive = true;
 		}
@@ -480,7 +480,7 @@ public class GarageController : MonoBehaviour {
 			MatWheel.mainTexture 	= 
 			MatBody.mainTexture 	= null;
 			
-			GameObject car = Instantiate( Resources.Load<GameObject>("PlayerMenu/"+loadCarName), Vector3.zero, Quaternion.identity ) as GameObject;
+			GameObject car = Instantiate( Resources.Load<GameObject>("PlayerMenu/"+loadCarName), Vector3.zero, Quaternion.identity );
 			
 			car.transform.parent 			= Platform;
 			car.transform.localPosition 	= Vector3.zero;
