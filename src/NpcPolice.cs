@@ -204,14 +204,11 @@ public class NpcPolice : MonoBehaviour {
 	}
 	
 	private float deviationAngle() {
-		Vector3 aim;
-		aim = Navi.target;
 		// The helper transform is turned to face the target, and its yaw gives the signed turn
 		// from -180 to 180 degrees.
-		Navi.Point.LookAt ( aim);
+		Navi.Point.LookAt ( Navi.target);
 		waypointCheck.position = Navi.target;
-		float dev =  Mathf.DeltaAngle(Navi.me.rotation.eulerAngles.y , Navi.Point.rotation.eulerAngles.y );
-		return dev;
+		return Mathf.DeltaAngle(Navi.me.rotation.eulerAngles.y , Navi.Point.rotation.eulerAngles.y );
 	}
 
 	private float overrideSteer() {
