@@ -296,14 +296,12 @@ public class CountEndlessController : MonoBehaviour
 	int earningsFromTime()
 	{
 		// Free ride pays 1.12 per time unit and the other mode pays 1.60.
-		float gain = Mathf.CeilToInt(cachedTime * (gSys.Cached.EndlessFR ? 1.12f : 1.60f));
-		return Mathf.CeilToInt(gain);
+		return Mathf.CeilToInt(cachedTime * (gSys.Cached.EndlessFR ? 1.12f : 1.60f));
 	}
 
 	int earningsFromDistance()
 	{
-		float gain = Mathf.CeilToInt(cachedDistance * (gSys.Cached.EndlessFR ? 0.12f : 0.16f));
-		return Mathf.CeilToInt(gain);
+		return Mathf.CeilToInt(cachedDistance * (gSys.Cached.EndlessFR ? 0.12f : 0.16f));
 	}
 
 	int vaRewFactor()

@@ -226,8 +226,7 @@ public class GamePlayHandler : MonoBehaviour {
 		// factor; e.g. y = -3.5 gives a depth of 3.5, halfway between Min and Max, so the fog
 		// colour sits halfway to FogUnderground.
 		depthFac = FogDepthTrans.EvaluateInv( Mathf.Clamp( pTrans.position.y * -1, 0, 6 ) );
-		Color fogTran = Color.Lerp(FogDefault, FogUnderground, depthFac);
-		RenderSettings.fogColor = fogTran;
+		RenderSettings.fogColor = Color.Lerp(FogDefault, FogUnderground, depthFac);
 	}
 	//==================================================================================
 	private void	updateReverb () {

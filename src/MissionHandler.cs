@@ -351,8 +351,7 @@ public class MissionHandler : MonoBehaviour
             newConditionField.transform.localPosition = new Vector3(-0.5f, -0.03f, 1f);
             FieldCondition.Container.Add(newConditionField);
 
-            string conditionMsg = currentObjective.conditionText;
-            FieldCondition.Container[0].SetMessageDescription(conditionMsg, false);
+            FieldCondition.Container[0].SetMessageDescription(currentObjective.conditionText, false);
 
             StartCoroutine(shwubble(FieldCondition.Container[0].transform, new Vector2(0f, -0.03f), true));
             // Set only after the field is added, since Update reads FieldCondition.Container[0]
@@ -401,8 +400,7 @@ public class MissionHandler : MonoBehaviour
             newOptionalField.transform.localPosition = new Vector3(-0.5f, newPosition, 1f);
             FieldOptional.Container.Add(newOptionalField);
 
-            string msg = opt[i].message;
-            FieldOptional.Container[i].SetMessageDescription(msg, false);
+            FieldOptional.Container[i].SetMessageDescription(opt[i].message, false);
 
             StartCoroutine(shwubble(FieldOptional.Container[i].transform, new Vector2(0f, newPosition), true));
         }
