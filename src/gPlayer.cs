@@ -76,7 +76,7 @@ public static class gPlayer {
 
 	/// <summary>
 	/// A car above 0 is selected only if owned. Passing 0 or less loads the stored selection, or
-	/// writes the value 100 when none exists yet.
+	/// writes Civic86 when none exists yet.
 	/// </summary>
 	public static void SetCarSeat(CarName car) {
 
@@ -97,7 +97,7 @@ public static class gPlayer {
 		}else if(! PlayerPrefs.HasKey(gEncrypt.ToDB("e5z8e9ss3f2ffe2c0"))){
 
 			// Update the global selected value and shares the things also over playerprefs;
-			PlayerPrefs.SetString(gEncrypt.ToDB("e5z8e9ss3f2ffe2c0"), gEncrypt.ToDB( gEncrypt.EncryptINT(100) ) );
+			PlayerPrefs.SetString(gEncrypt.ToDB("e5z8e9ss3f2ffe2c0"), gEncrypt.ToDB( gEncrypt.EncryptINT((int)CarName.Civic86) ) );
 			Debug.Log("[gPlayer]: Can not find Loading-Car-Key! Using Kiwi '86.");
 
 		}else{
