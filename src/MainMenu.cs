@@ -207,15 +207,15 @@ public class MainMenu : MonoBehaviour
             if(ButtonMoreGames.HitTest(cm.releasePixel))
                 switch(gSys.Info.BackLink)
             {
-                case 0:
+                case (int)TeaserController.SignData.Unsigned:
                     Application.OpenURL("http://www.studio.example");
                     break;
                 
-                case 1:
+                case (int)TeaserController.SignData.GooglePlay:
                     Application.OpenURL("https://play.google.com/store/apps/developer?id=Quasavio+Studios");
                     break;
                 
-                case 2:
+                case (int)TeaserController.SignData.SlideMe:
                     Application.OpenURL("http://slideme.org/user/quasaviostudios");
                     break;
                 
