@@ -17,7 +17,7 @@ public class NpcFx : MonoBehaviour {
 	private bool reverse=false;
 	public bool canGlow;
 	public float glowSize = 1;
-	private NpcEngine e;
+	private NpcEngine engine;
 
 
 	public enum BlinkModes {
@@ -29,18 +29,18 @@ public class NpcFx : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		e =GetComponent<NpcEngine>();
+		engine =GetComponent<NpcEngine>();
 	}
 	
 	// Update is called once per frame
 	void Update () {
 		// Brake lights switch on at 0.2 and off below 0.1, so a brake value hovering near one
 		// threshold does not make them flicker.
-		if ( e.Brake >=.2f && !brake) {brake=true;BrakeLights.enabled=brake;}
-		else if ( e.Brake <.1f && brake) {brake=false;BrakeLights.enabled=brake;}
+		if ( engine.Brake >=.2f && !brake) {brake=true;BrakeLights.enabled=brake;}
+		else if ( engine.Brake <.1f && brake) {brake=false;BrakeLights.enabled=brake;}
 		if (ReverseLights) {
-			if ( e.Reverse && !reverse) {reverse=true;ReverseLights.enabled=reverse;}
-			else if ( e.Reverse == false && reverse) {reverse=false;ReverseLights.enabled=reverse;}
+			if ( engine.Reverse && !reverse) {reverse=true;ReverseLights.enabled=reverse;}
+			else if ( engine.Reverse == false && reverse) {reverse=false;ReverseLights.enabled=reverse;}
 		}
 		// A blink coroutine starts only when the mode changes; the running loop ends after its
 		// current cycle, once it sees the mode it was started for has gone.

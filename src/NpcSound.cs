@@ -23,12 +23,12 @@ public class NpcSound : MonoBehaviour {
 	public NpcCarAudio Crash;
 
 	private float kmh;
-	private NpcEngine cc;
+	private NpcEngine engine;
 	private float fadeIn=1;
 
 	// Use this for initialization
 	void Start () {
-		cc = GetComponent<NpcEngine> ();
+		engine = GetComponent<NpcEngine> ();
 		Engine.source.Play ();
 		Rolling.source.Play ();
 		Engine.source.mute = Crash.source.mute = Horn.source.mute = Brake.source.mute = Rolling.source.mute = false;
@@ -36,7 +36,7 @@ public class NpcSound : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		kmh = cc.Kmh;
+		kmh = engine.Kmh;
 		// fadeIn goes from 1 to 0 in the first second and is subtracted from each volume, so the
 		// sounds fade in at spawn.
 		if ( fadeIn > 0 ) {
@@ -50,9 +50,9 @@ public class NpcSound : MonoBehaviour {
 		// to full by 40 km/h.
 		Engine.source.volume = Mathf.Clamp ( 1-kmh/60f, Engine.VolumeRange.x, Engine.VolumeRange.y) - fadeIn;
 		Engine.source.pitch = EnginePitch.Evaluate ( kmh);
-		if ( cc.Brake > .5f) {
+		if ( engine.Brake > .5f) {
 			if ( !Brake.source.isPlaying ) {Brake.source.Play();}
-			Brake.source.volume = Mathf.Clamp(cc.Brake * Mathf.Clamp01 ( kmh/20f), 0, Brake.volume) - fadeIn;
+			Brake.source.volume = Mathf.Clamp(engine.Brake * Mathf.Clamp01 ( kmh/20f), 0, Brake.volume) - fadeIn;
 		} else if ( Brake.source.volume > 0 ) {
 			Brake.source.volume = Brake.source.volume - Time.deltaTime*2;
 		} else if ( Brake.source.isPlaying) { 
