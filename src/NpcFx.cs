@@ -11,7 +11,7 @@ public class NpcFx : MonoBehaviour {
 	public Renderer ReverseLights;
 	public Renderer HeadLights;
 	public BlinkModes BlinkMode;
-	private BlinkModes lastBlinkMode =0;
+	private BlinkModes lastBlinkMode = BlinkModes.None;
 	private bool blink = false;
 	private bool brake=false;
 	private bool reverse=false;
