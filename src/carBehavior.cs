@@ -676,9 +676,9 @@ public class CarBehavior : MonoBehaviour {
         {
             soundControl.blinker.Off.Play();
         }
-        // Resets both modes to the enum's zero value and clears the side flags, so the next
+        // Resets both modes to Off and clears the side flags, so the next
         // SetBlinkMode call is accepted.
-        lastBlinkMode = currentBlinkMode = 0;
+        lastBlinkMode = currentBlinkMode = BlinkerModes.Off;
         blinkLeft = blinkRight = blinking = false;
     }
     
