@@ -43,8 +43,8 @@ public class LoaderController : MonoBehaviour
     private bool playLoop = false;
     private float tOff = 0.0f;
     private float pCache = 0.0f;
-    private int pCacheState = 0;
-    private int realState = 0;
+    private int timedPercent = 0;
+    private int loadPercent = 0;
 
     private string loadName;
     private AsyncOperation async = null;
@@ -105,11 +105,11 @@ public class LoaderController : MonoBehaviour
 
         // Fake progress rises about 24 points per second from the moment the screen opened and
         // stops at 50, so after roughly 2.05 s this half is full whatever the load does.
-        pCacheState = Mathf.Min(Mathf.RoundToInt((Time.time - tOff) * 24.334f), 50);
+        timedPercent = Mathf.Min(Mathf.RoundToInt((Time.time - tOff) * 24.334f), 50);
         if (async != null)
-            realState = Mathf.Min(Mathf.RoundToInt(async.progress * 60.0f), 50);
+            loadPercent = Mathf.Min(Mathf.RoundToInt(async.progress * 60.0f), 50);
 
-        PercentageText.text = (pCacheState + realState) + "%";
+        PercentageText.text = (timedPercent + loadPercent) + "%";
     }
 
     IEnumerator loadNow(string load)
