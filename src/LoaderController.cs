@@ -205,7 +205,7 @@ public class LoaderController : MonoBehaviour
     LoaderTipData[] LoadTipCollection()
     {
         // define collection
-        LoaderTipData[] ll = new LoaderTipData[] {
+        return new LoaderTipData[] {
             // Skills	
             new LoaderTipData() { Name = "skills kaufen",
                 EN = "Purchase 'Skills' to improve your car and\nraise rewards in missions and endless mode.",
@@ -278,7 +278,6 @@ public class LoaderController : MonoBehaviour
                 DE = "Überholen Sie andere Autos knapp, um einen Bonus zu erhalten.\nDer Bonus kann im Skillmenü noch weiter verbessert werden."
             },
         };
-        return ll;
     }
 
     #endregion
