@@ -19,12 +19,11 @@ public static class gShort {
 	/// </summary>
 	public static Rect RmsRect(Rect source, float smallest, float widthOverdrive, float heightOverdrive){
 		float bufferRms = Mathf.Clamp(smallest+RMS, 0f, 2f);
-		Rect newRect = new Rect(
+		return new Rect(
 			source.x * ( bufferRms + bufferRms * widthOverdrive ),
 			source.y * ( bufferRms + bufferRms * heightOverdrive ),
 			source.width * ( bufferRms + bufferRms * widthOverdrive ),
 			source.height * ( bufferRms + bufferRms * heightOverdrive )
 		);
-		return newRect;
 	}
 }
