@@ -394,7 +394,7 @@ public class MainMenu : MonoBehaviour
             // display car
             GameObject car = Instantiate(
                 (GameObject)Resources.Load("PlayerMenu/" + name),
-                new Vector3(0.0f, 0.0f, 0.0f),
+                Vector3.zero,
                 Quaternion.identity
             );
             car.transform.position = Vector3.zero;
