@@ -393,7 +393,7 @@ public class MainMenu : MonoBehaviour
             
             // display car
             GameObject car = Instantiate(
-                (GameObject)Resources.Load("PlayerMenu/" + name),
+                Resources.Load<GameObject>("PlayerMenu/" + name),
                 Vector3.zero,
                 Quaternion.identity
             );
