@@ -18,9 +18,9 @@ public static class gMissionReg
 	/// </summary>
 	private static List<MissionProperties> buildMissionList ()
     {
-        List<MissionProperties> List = new List<MissionProperties>();
+        List<MissionProperties> missions = new List<MissionProperties>();
 
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_01",
             InternalMissionName = "cc02_taxi_001",
@@ -32,7 +32,7 @@ public static class gMissionReg
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_02",
             InternalMissionName = "cc02_taxi_002",
@@ -44,7 +44,7 @@ public static class gMissionReg
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_03",
             InternalMissionName = "cc02_taxi_003",
@@ -56,7 +56,7 @@ public static class gMissionReg
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_04",
             InternalMissionName = "cc02_taxi_004",
@@ -72,7 +72,7 @@ on your own.",
 @"Derzeit gibt es keine Aufträge des Taxi-Service. Suchen Sie selbst
 nach einem Fahrgast."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_05",
             InternalMissionName = "cc02_taxi_005",
@@ -84,7 +84,7 @@ nach einem Fahrgast."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_06",
             InternalMissionName = "cc02_taxi_006",
@@ -96,7 +96,7 @@ nach einem Fahrgast."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_07",
             InternalMissionName = "cc02_taxi_007",
@@ -108,7 +108,7 @@ nach einem Fahrgast."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_taxi_08",
             InternalMissionName = "cc02_taxi_008",
@@ -124,7 +124,7 @@ taxi station.",
 @"Helfen Sie einem Taxi-Kollegen aus, indem Sie seine Fahrgäste zur
 Sammelstelle bringen."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_pizza_01",
             InternalMissionName = "cc02_pizza_001",
@@ -140,7 +140,7 @@ and deliver them on his demand.",
 @"Einem Pizzalieferanten sind einige Pizzen auf seinem Weg abhanden
 gekommen. Sammeln Sie diese schnell auf und liefern Sie sie ab."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_pizza_02",
             InternalMissionName = "cc02_pizza_002",
@@ -152,7 +152,7 @@ gekommen. Sammeln Sie diese schnell auf und liefern Sie sie ab."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_pizza_03",
             InternalMissionName = "cc02_pizza_003",
@@ -168,7 +168,7 @@ Gather some intelligence for him.",
 @"Sammeln Sie im Auftrag eines besorgten Restaurantbesitzers Infor-
 mation über seine Konkurrenz."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_pizza_04",
             InternalMissionName = "cc02_pizza_004",
@@ -184,7 +184,7 @@ some essentials. Go find the ingredients quickly.",
 @"Eine neueröffnete Pizzeria möchte Pizzen ausliefern, jedoch fehlt
 es an allem. Helfen Sie, indem Sie die Zutaten besorgen."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_express_01",
             InternalMissionName = "cc02_express_001",
@@ -196,7 +196,7 @@ es an allem. Helfen Sie, indem Sie die Zutaten besorgen."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_express_02",
             InternalMissionName = "cc02_express_002",
@@ -208,7 +208,7 @@ es an allem. Helfen Sie, indem Sie die Zutaten besorgen."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_express_03",
             InternalMissionName = "cc02_express_003",
@@ -220,7 +220,7 @@ es an allem. Helfen Sie, indem Sie die Zutaten besorgen."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_express_04",
             InternalMissionName = "cc02_express_004",
@@ -236,7 +236,7 @@ collecting the items.",
 @"Ein Zusteller hat auf seinem Weg einige Sendungen verloren. Helfen
 Sie ihm und sammeln Sie die verlorenen Briefe wieder ein."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W01_chauffeur_01",
             InternalMissionName = "cc01_chauffeur_001",
@@ -248,7 +248,7 @@ Sie ihm und sammeln Sie die verlorenen Briefe wieder ein."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W01_chauffeur_02",
             InternalMissionName = "cc01_chauffeur_002",
@@ -264,7 +264,7 @@ meeting. Pick up your passengers.",
 @"Für ein geplantes Geschäftsessen sucht ein Chauffeur-Dienst einen
 Fahrer. Nehmen Sie den Auftrag an und holen Sie die Gäste ab."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W01_chauffeur_03",
             InternalMissionName = "cc01_chauffeur_003",
@@ -280,7 +280,7 @@ driving him and his spouse to lunch.",
 @"Ihre Chauffeursqualitäten haben sich herumgesprochen. Ein Manager
 bucht Sie für eine Fahrt zu seinem Abendtermin."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W01_chauffeur_04",
             InternalMissionName = "cc01_chauffeur_004",
@@ -296,7 +296,7 @@ Help him to track and collect them.",
 @"Ein Politiker hat auf der Fahrt vom Flughafen zum Hotel brisante
 Dokumente verloren. Helfen Sie diese zu besorgen."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_heavy_01",
             InternalMissionName = "cc02_heavy_001",
@@ -308,7 +308,7 @@ Dokumente verloren. Helfen Sie diese zu besorgen."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_heavy_02",
             InternalMissionName = "cc02_heavy_002",
@@ -320,7 +320,7 @@ Dokumente verloren. Helfen Sie diese zu besorgen."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_heavy_03",
             InternalMissionName = "cc02_heavy_003",
@@ -336,7 +336,7 @@ needs you to help him out to correct his mistakes.",
 @"Ein Spediteur hat versehentlich einige Lieferungen an falsche
 Adressen geliefert und bittet Sie dies eilig zu korrigieren."
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W02_heavy_04",
             InternalMissionName = "cc02_heavy_004",
@@ -348,7 +348,7 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W03_training_01",
             InternalMissionName = "cc03_score_001",
@@ -360,7 +360,7 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W03_training_02",
             InternalMissionName = "cc03_score_002",
@@ -372,7 +372,7 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W03_training_03",
             InternalMissionName = "cc03_score_003",
@@ -384,7 +384,7 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W03_training_04",
             InternalMissionName = "cc03_score_004",
@@ -396,7 +396,7 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W03_training_05",
             InternalMissionName = "cc03_score_005",
@@ -408,7 +408,7 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        List.Add(new MissionProperties
+        missions.Add(new MissionProperties
         {
             InternalSceneName = "CC_W03_training_06",
             InternalMissionName = "cc03_score_006",
@@ -420,7 +420,7 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
             DescriptionEN = "",
             DescriptionDE = ""
         });
-        return List;
+        return missions;
     }
     /// <summary>
     /// The number of offered missions is 6 plus the player's PrAgent skill level. For example,
@@ -470,14 +470,14 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
     }
     public static void SaveMissionAtSlotAsDone(int slot, bool successful)
     {
-        string SlotIndex = "RAM_DAC_" + slot.ToString();
-        string OldData = PlayerPrefs.GetString(SlotIndex);
+        string SlotKey = "RAM_DAC_" + slot.ToString();
+        string OldData = PlayerPrefs.GetString(SlotKey);
         // Cutting 12 chars and appending a 12-char flag keeps the length constant. Marking a slot
         // twice replaces the earlier flag instead of stacking flags. An unsaved slot reads as "",
         // and Remove throws on it, so the slot must have been saved first.
         string NewData = OldData.Remove(OldData.Length - 12, 12) + (successful ?
             SuccessFlags[Random.Range(0, SuccessFlags.Length)] : FailFlags[Random.Range(0, FailFlags.Length)]);
-        PlayerPrefs.SetString(SlotIndex, NewData);
+        PlayerPrefs.SetString(SlotKey, NewData);
     }
     public static int ReadSlotIndex(int slot)
     {
@@ -497,8 +497,8 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
     }
     public static int ReadSlotDoneState(int slot)
     {
-        string SlotIndex = "RAM_DAC_" + slot.ToString();
-        string Content = PlayerPrefs.GetString(SlotIndex);
+        string SlotKey = "RAM_DAC_" + slot.ToString();
+        string Content = PlayerPrefs.GetString(SlotKey);
         // Success is checked before failure, so a slot holding both kinds of flag reports 2.
         // Results are 2 for success, 1 for failure and 0 for not yet done.
         foreach (string flag in SuccessFlags) if (Content.Contains(flag)) return 2;
@@ -511,8 +511,8 @@ Adressen geliefert und bittet Sie dies eilig zu korrigieren."
     /// </summary>
     static string[] getSlotContent(int slot)
     {
-        string SlotIndex = "RAM_DAC_" + slot.ToString();
-        string RawContent = PlayerPrefs.GetString(SlotIndex);
+        string SlotKey = "RAM_DAC_" + slot.ToString();
+        string RawContent = PlayerPrefs.GetString(SlotKey);
         // Remove throws if the stored string is shorter than 4 chars, for example when the slot
         // was never saved.
         RawContent = RawContent.Remove(0, 4);
