@@ -51,11 +51,11 @@ public class Pointometer : MonoBehaviour
         }
     }
 
-    public void setScore(int factor)
+    public void setScore(int points)
     {
         // The N0 format groups thousands using the current culture; commas become dots, so 12,345
         // is shown as 12.345.
-        this.Points.text = factor.ToString("N0").Replace(",", ".");
+        this.Points.text = points.ToString("N0").Replace(",", ".");
     }
 
     public void setMultiplier(float factor)
