@@ -4,7 +4,7 @@ using System.Collections;
 public class ThrowMessage : MonoBehaviour{
 	private bool							align;
 	private float							addHeight;
-	private float							det;
+	private float							frameDelta;
 	
 	private float							flySpeed		= 0.01f;
 	private Transform						cam;
@@ -28,10 +28,10 @@ public class ThrowMessage : MonoBehaviour{
 	// Update is called once per frame
 	void Update(){
 		if(align){
-			det = Time.deltaTime;
+			frameDelta = Time.deltaTime;
 			
 			// The step grows every frame, so the rise speeds up over time.
-			addHeight += det * flySpeed; //fly height
+			addHeight += frameDelta * flySpeed; //fly height
 			transform.localPosition = new Vector3(transform.localPosition.x, transform.localPosition.y + addHeight, transform.localPosition.z);
 			transform.LookAt(cam.position);
 		}
@@ -50,8 +50,8 @@ public class ThrowMessage : MonoBehaviour{
 	private IEnumerator rumblePos(float duration){
 		Vector3 spherical = Vector3.zero;
 		while(duration > 0){
-			// det is set only in Update, so the shake counts down by the last frame's delta.
-			duration -= det;
+			// frameDelta is set only in Update, so the shake counts down by the last frame's delta.
+			duration -= frameDelta;
 			spherical = Random.insideUnitSphere * 0.25f;
 			// Shakes only X and Z around the parent origin, leaving the rising height untouched.
 			transform.localPosition = new Vector3(spherical.x, transform.localPosition.y, spherical.z);
