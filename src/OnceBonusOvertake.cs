@@ -11,7 +11,7 @@ public class OnceBonusOvertake : MonoBehaviour
 {
 
 	[HideInInspector]
-	public System.Collections.Generic.List<int> overtakenCarsQueue = new System.Collections.Generic.List<int> ();
+	public List<int> overtakenCarsQueue = new List<int> ();
 	[HideInInspector]
 	public int QueuedPoints;
 
