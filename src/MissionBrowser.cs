@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
 
 /// <summary>
@@ -114,12 +113,12 @@ public class MissionBrowser : MonoBehaviour
 			}
 			// Spacer rows pad both ends so the first and last real fields can scroll into the
 			// middle.
-			ScrollList.Add(Object.Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
+			ScrollList.Add(Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
 			for (int i = 0; i < gMissionReg.TotalMissionCount; i++)
 			{
 				buildSingleMission(i);
 			}
-			ScrollList.Add(Object.Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
+			ScrollList.Add(Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
 			gMissionReg.SetGenerateStamp();
 		}
 		else
@@ -274,14 +273,14 @@ public class MissionBrowser : MonoBehaviour
 		// Only one dialog at a time. Further calls are ignored while one exists.
 		if (!dialog)
 		{
-			dialog = Object.Instantiate(Resources.Load<MissionBrowserDialog>("UI/MissionBrowser/MissionDialog"));
+			dialog = Instantiate(Resources.Load<MissionBrowserDialog>("UI/MissionBrowser/MissionDialog"));
 			dialog.setInfos(gCarReg.CarsByName[car].Name, setType, cat);
 		}
 	}
 
 	private void loadMissionList()
 	{
-		ScrollList.Add(Object.Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
+		ScrollList.Add(Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
 		for (int i = 0; i < gMissionReg.TotalMissionCount; i++)
 		{
 			try
@@ -295,14 +294,14 @@ public class MissionBrowser : MonoBehaviour
 					CarName car = gMissionReg.ReadSlotBonusCar(i);
 					int rarity = gMissionReg.ReadSlotRarity(i);
 					MissionProperties missionProperties = gMissionReg.Missions[missionIndex];
-					MissionBrowserField missionBrowserField = Object.Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
+					MissionBrowserField missionBrowserField = Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
 					setupMissionField(missionBrowserField, i, missionProperties.Type, cat, car, rarity, missionProperties.RewardOptional, missionProperties.RewardMain);
 					ScrollList.Add(missionBrowserField.transform);
 					Fields.Add(missionBrowserField);
 				}
 				else
 				{
-					ScrollList.Add(Object.Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldDone")));
+					ScrollList.Add(Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldDone")));
 				}
 			}
 			catch
@@ -311,7 +310,7 @@ public class MissionBrowser : MonoBehaviour
 				Debug.LogWarning("[MissionBrowser]: Invalid or empty slot detected. Rebuild a mission at slot ( " + i + " )");
 			}
 		}
-		ScrollList.Add(Object.Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
+		ScrollList.Add(Instantiate(Resources.Load<Transform>("UI/MissionBrowser/MissionFieldEmpty")));
 	}
 
 	private void buildSingleMission(int atSlot)
@@ -323,7 +322,7 @@ public class MissionBrowser : MonoBehaviour
 		int rarity = 0;
 		int randomMissionIndex;
 		MissionProperties randomMission;
-		MissionBrowserField missionBrowserField = Object.Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
+		MissionBrowserField missionBrowserField = Instantiate(Resources.Load<MissionBrowserField>("UI/MissionBrowser/MissionField"));
 		if (playable)
 		{
 			// If no owned car category fits any mission, capableMissions is empty and this

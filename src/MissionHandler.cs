@@ -177,7 +177,7 @@ public class MissionHandler : MonoBehaviour
 
         // The !hint check stops a second overshoot hint while one still exists.
         if (nearFinalZone && !isInFront(finalZone.position, gp.pTrans) && RangeToFinalZone.InsideIncl(distToFinalZone) && !hint)
-            hint = UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_overshoot"));
+            hint = Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_overshoot"));
     }
 
     void MissionProcessing()
@@ -467,16 +467,16 @@ public class MissionHandler : MonoBehaviour
         switch (direction)
         {
             case NaviPoint.Directions.Straigth:
-                UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_straight"));
+                Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_straight"));
                 break;
             case NaviPoint.Directions.TurnLeft:
-                UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_left"));
+                Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_left"));
                 break;
             case NaviPoint.Directions.TurnRight:
-                UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_right"));
+                Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_right"));
                 break;
             case NaviPoint.Directions.SlowDown:
-                UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_slow"));
+                Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_slow"));
                 break;
         }
 

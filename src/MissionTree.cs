@@ -50,13 +50,13 @@ public class MissionTree : MonoBehaviour
         switch (InitialHint)
         {
             case NaviPoint.Directions.Straigth:
-                UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_straight"));
+                Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_straight"));
                 break;
             case NaviPoint.Directions.TurnLeft:
-                UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_left"));
+                Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_left"));
                 break;
             case NaviPoint.Directions.TurnRight:
-                UnityEngine.Object.Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_right"));
+                Instantiate(Resources.Load<NaviHint>("UI/Navi/hint_right"));
                 break;
             // Only straight, left and right are valid starting hints; any other value just logs a
             // warning.
