@@ -264,8 +264,7 @@ public class GamePlayHandler : MonoBehaviour {
 		// Max throws on an empty sequence, so the Count check must come first; entries destroyed
 		// elsewhere have to be removed with cleanUpAreas, because reading fac from a null entry
 		// fails.
-		float ret = RevAreas.Count > 0 ? RevAreas.Max(a => a.fac) : 0;
-		return Mathf.Max(depthFac, ret);
+		return Mathf.Max(depthFac, RevAreas.Count > 0 ? RevAreas.Max(a => a.fac) : 0);
 	}
 	//==================================================================================
 	public void cleanUpAreas() {
