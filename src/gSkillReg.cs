@@ -310,22 +310,22 @@ public static class gSkillReg
     /// Any failure while reading or decrypting yields 0 and overwrites the stored entry with an
     /// encrypted 0. A later read then finds a valid value instead of failing again.
     /// </summary>
-    private static int loadSkillLevel(SkillNames data)
+    private static int loadSkillLevel(SkillNames skill)
     {
         int result = 0;
         try
         {
             // This must mirror SaveSkill: ToDB on the key, then FromDB on the stored string before
             // DecryptINT.
-            result = gEncrypt.DecryptINT(gEncrypt.FromDB(PlayerPrefs.GetString(gEncrypt.ToDB(skillRegNames[(int)data]))));
+            result = gEncrypt.DecryptINT(gEncrypt.FromDB(PlayerPrefs.GetString(gEncrypt.ToDB(skillRegNames[(int)skill]))));
         }
         catch
         {
             // The catch also handles exceptions thrown by FromDB or DecryptINT, not only a missing
             // key.
             result = 0;
-            SetSkillLevel(data, 0);
-            Debug.LogWarning("[gPlayer]: Unable to read skill '" + Skills[data].shownNameEN + "'!");
+            SetSkillLevel(skill, 0);
+            Debug.LogWarning("[gPlayer]: Unable to read skill '" + Skills[skill].shownNameEN + "'!");
         }
         return result;
     }
